@@ -696,7 +696,7 @@ public partial class gameSystem
         public System.SByte[] gchr_eve=new System.SByte[180];
         public System.SByte[] gchr_fuk=new System.SByte[180];
         public System.SByte[] gchr_fuk_mode=new System.SByte[180];
-        public System.SByte[] gchr_fuk_move_cnt=new System.SByte[180];
+        public System.Int16[] gchr_fuk_move_cnt=new System.Int16[180];
         public System.SByte[] gchr_ang_cnt=new System.SByte[180];
         public System.SByte[] gchr_ang_idx=new System.SByte[180];
         public System.SByte[] gchr_ang=new System.SByte[180];

@@ -158,7 +158,7 @@ public partial class gameSystem {
 		int i;
 		if (flg == 5 || flg == 4) {
 			for (i = 0; i < 32; i++) {
-				gameLib.efe_draw_slide_x[i] = (short)(-(40 + gameSystem.srnd(gameLib) % 30 * 5));
+				gameLib.efe_draw_slide_x[i] = (short)(-(40 + srnd(gameLib) % 30 * 5));
 				// Speed is scaled by 32 so a row travels from its start to about x=808 in time
 				// ticks. For example, x=-40 and time=20 gives 848*32/20 = 1356, and -40 +
 				// 20*1356/32 = 807.
@@ -233,7 +233,7 @@ public partial class gameSystem {
 			areaHt = this.screen_height;
 		}
 		if (gameLib.gamPha == 34) {
-			gameSystem.str_canvas_flush();
+			str_canvas_flush();
 		}
 		switch (gameLib.efe_draw_flg) {
 		case 10:

@@ -126,9 +126,9 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < 3; i++)
 		{
-			app.fairy_obj_x[i] = (app.fairy_x[i] = (int)app.gchr_x[(int)app.plyIdx]);
-			app.fairy_obj_y[i] = (app.fairy_y[i] = (int)app.gchr_y[(int)app.plyIdx]);
-			app.fairy_disp_muki[i] = (app.fairy_muki[i] = (int)app.gchr_muki[(int)app.plyIdx]);
+			app.fairy_obj_x[i] = (app.fairy_x[i] = (short)app.gchr_x[(int)app.plyIdx]);
+			app.fairy_obj_y[i] = (app.fairy_y[i] = (short)app.gchr_y[(int)app.plyIdx]);
+			app.fairy_disp_muki[i] = (app.fairy_muki[i] = (sbyte)app.gchr_muki[(int)app.plyIdx]);
 			app.fairy_stat = 4;
 			app.fairy_cnt = 0;
 			app.fairy_rot_cnt[i] = 0;
@@ -141,8 +141,8 @@ public partial class gameSystem
 			app.fairy_log_x[i] = -1;
 			app.fairy_log_y[i] = -1;
 		}
-		app.ply_old_x = (int)app.gchr_x[0];
-		app.ply_old_y = (int)app.gchr_y[0];
+		app.ply_old_x = (short)app.gchr_x[0];
+		app.ply_old_y = (short)app.gchr_y[0];
 	}
 
 	private void narabi_chk(gameSystem.GameLib app)
@@ -403,7 +403,7 @@ public partial class gameSystem
 		app.scr_msg_x = array[(int)app.scr_hensu[7]];
 		app.scr_msg_y = array2[(int)app.scr_hensu[7]];
 		app.uin_posi[0][2] = 0;
-		app.msgFlg = (int)array3[(int)app.scr_hensu[7]];
+		app.msgFlg = (short)array3[(int)app.scr_hensu[7]];
 		app.cur_center_flg = 0;
 		app.cur_msg_len = 0;
 		app.msg_null_flg = 1;

@@ -1398,7 +1398,7 @@ public partial class gameSystem {
               app.item_col_idx = 10 + itemKind;
               app.item_chk_cnt = itemNum;
               this.item_chk(app, itemNo, 3);
-              app.code_put_work_str[0] = this.item_nam_tbl[itemNo];
+              app.code_put_work_str[0] = item_nam_tbl[itemNo];
               app.code_put_work[0] = itemNum;
             }
             app.scr_hensu[318] = (short)app.code_put_work[0];

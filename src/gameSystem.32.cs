@@ -579,7 +579,7 @@ public partial class gameSystem
 							ty = ((ty / (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt)) * (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt));
 						}
 						rel = false;
-						bchk = gameSystem.talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), ((sbyte)(px)), 0);
+						bchk = talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), ((sbyte)(px)), 0);
 						if (bchk != -1)
 						{
 							if (app.gchr_move_type[bchk] == KEY_DIR_2)
@@ -588,7 +588,7 @@ public partial class gameSystem
 							}
 							else
 							{
-								rel = gameSystem.Scr_event_go_chk_sub(app, ((short)(bchk)), 1);
+								rel = Scr_event_go_chk_sub(app, ((short)(bchk)), 1);
 							}
 						}
 						if (!rel)
@@ -600,7 +600,7 @@ public partial class gameSystem
 							}
 							else
 							{
-								bchk = gameSystem.talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), ((sbyte)(px)), 99);
+								bchk = talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), ((sbyte)(px)), 99);
 								if (bchk >= 0)
 								{
 									if (app.atrWlk[3] > 0 && bchk <= app.atrWlk[3])
@@ -612,7 +612,7 @@ public partial class gameSystem
 						}
 						if (!rel)
 						{
-							bchk = gameSystem.mov_hit_chk(app, num, ((short)(gcx)), ((short)(gcy)), app.ply_fmov_muki[num], 0);
+							bchk = mov_hit_chk(app, num, ((short)(gcx)), ((short)(gcy)), app.ply_fmov_muki[num], 0);
 							// For a direction with bit 4 set, a blocked step is retried at the
 							// table's slide offset. If that is blocked too, 8192 marks the step as
 							// blocked.
@@ -623,7 +623,7 @@ public partial class gameSystem
 								sbyte vuki = (sbyte)(app.ply_fmov_muki[num]);
 								slide_x = ((((app.gchr_x[num] + nuru_chk_tbl[vuki][0][0])) / (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt)) * (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt));
 								slide_y = ((((app.gchr_y[num] + nuru_chk_tbl[vuki][0][1])) / (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt)) * (USER_KEY_BUTTON_MAX / gameSystem.cel_move_cnt));
-								bchk = gameSystem.mov_hit_chk(app, num, ((short)(slide_x)), ((short)(slide_y)), vuki, 0);
+								bchk = mov_hit_chk(app, num, ((short)(slide_x)), ((short)(slide_y)), vuki, 0);
 								if (bchk >= app.atrWlk[1])
 								{
 									bchk = 8192;
@@ -633,7 +633,7 @@ public partial class gameSystem
 							{
 								// A held skill button, or the trigger bits for player index 1,
 								// stop the walk at the boundary.
-								bool skill_hold = !gameSystem.Scr_lock_chk(app) && (app.ply_nor_skill_button != 0 || old_select_out_flg != 0 || (app.plyIdx == 1 && (app.joyTrg & 201326592) != 0));
+								bool skill_hold = !Scr_lock_chk(app) && (app.ply_nor_skill_button != 0 || old_select_out_flg != 0 || (app.plyIdx == 1 && (app.joyTrg & 201326592) != 0));
 								if (!skill_hold)
 								{
 									// Keep the overshoot: the position takes the unclamped
@@ -648,7 +648,7 @@ public partial class gameSystem
 									ret = 255;
 									if (app.atrWlk[5] > 0)
 									{
-										bchk = gameSystem.talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), app.ply_fmov_muki[num], 3);
+										bchk = talk_chk(app, num, ((short)(gcx)), ((short)(gcy)), app.ply_fmov_muki[num], 3);
 										if (bchk > app.atrWlk[3] && bchk <= app.atrWlk[5] && !spike_chk(app))
 										{
 											srip_spc_key_set(app);
@@ -676,7 +676,7 @@ public partial class gameSystem
 					{
 						if (app.atrWlk[5] > 0)
 						{
-							bchk = gameSystem.talk_chk(app, num, app.gchr_x[num], app.gchr_y[num], app.ply_fmov_muki[num], 3);
+							bchk = talk_chk(app, num, app.gchr_x[num], app.gchr_y[num], app.ply_fmov_muki[num], 3);
 							if (bchk > app.atrWlk[3] && bchk <= app.atrWlk[5] && !spike_chk(app))
 							{
 								srip_spc_key_set(app);

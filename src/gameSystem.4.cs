@@ -944,7 +944,7 @@ public partial class gameSystem
 					app.gamPha = 5;
 					this.__setColor(app, 0);
 					this._fillRect(0, 0, 720, 480);
-					if (this.japan)
+					if (japan)
 					{
 						string url = "fb://profile/000000000000000";
 						string url_web = "http://www.facebook.com/gamestudio.japan";
@@ -1659,10 +1659,10 @@ public partial class gameSystem
 						{
 							if (app.genCnt / 2 >= (int)this.prologue_img_tbl[0][(int)app.pro_img_pha_idx][1])
 							{
-								app.pro_img_old_idx = (int)app.pro_img_idx;
+								app.pro_img_old_idx = (sbyte)app.pro_img_idx;
 								if (this.prologue_img_tbl[0][(int)app.pro_img_pha_idx][0] != -1)
 								{
-									app.pro_img_idx = (int)app.pro_img_pha_idx;
+									app.pro_img_idx = (sbyte)app.pro_img_pha_idx;
 									app.pro_img_pha_idx += 1;
 								}
 								else
@@ -1785,14 +1785,14 @@ public partial class gameSystem
 						}
 						for (int i = 0; i < 9; i++)
 						{
-							if (i + (int)app.pro_str_idx >= 0 && i + (int)app.pro_str_idx < this.prologue_str.Length)
+							if (i + (int)app.pro_str_idx >= 0 && i + (int)app.pro_str_idx < prologue_str.Length)
 							{
-								this.drawString_sub(app, this.prologue_str[i + (int)app.pro_str_idx], 360, (USER_KEY_BUTTON_MAX + i * KEY_DIR_12 - app.genCnt / 2 % KEY_DIR_12) * 2 - 150, 1);
+								this.drawString_sub(app, prologue_str[i + (int)app.pro_str_idx], 360, (USER_KEY_BUTTON_MAX + i * KEY_DIR_12 - app.genCnt / 2 % KEY_DIR_12) * 2 - 150, 1);
 							}
 						}
 						this.setClipPop();
 						// Ends once all lines plus 8 rows and KEY_DIR_16 more ticks have passed.
-						if (app.genCnt / 2 > (this.prologue_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
+						if (app.genCnt / 2 > (prologue_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
 						{
 							app.proPha = 4;
 							this.efe_set(app, 14, 10, 2, 0, 0);
@@ -1842,15 +1842,15 @@ public partial class gameSystem
 						}
 						for (int i = 0; i < 9; i++)
 						{
-							if (i + (int)app.pro_str_idx >= 0 && i + (int)app.pro_str_idx < this.prologue2_str.Length)
+							if (i + (int)app.pro_str_idx >= 0 && i + (int)app.pro_str_idx < prologue2_str.Length)
 							{
-								int num28 = int.Parse(this.prologue2_str[i + (int)app.pro_str_idx][0]);
+								int num28 = int.Parse(prologue2_str[i + (int)app.pro_str_idx][0]);
 								this.__setColor(app, this.col_tbl[num28]);
-								this.drawString_sub(app, this.prologue2_str[i + (int)app.pro_str_idx][1], 360, (USER_KEY_BUTTON_MAX + i * KEY_DIR_12 - app.genCnt % KEY_DIR_12) * 2, 1);
+								this.drawString_sub(app, prologue2_str[i + (int)app.pro_str_idx][1], 360, (USER_KEY_BUTTON_MAX + i * KEY_DIR_12 - app.genCnt % KEY_DIR_12) * 2, 1);
 							}
 						}
 						this.setClipPop();
-						if (app.genCnt > (this.prologue2_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
+						if (app.genCnt > (prologue2_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
 						{
 							app.proPha = 7;
 							this.efe_set(app, 14, 10, 0, 0, 0);
@@ -2039,17 +2039,17 @@ public partial class gameSystem
 						// party sets 2 either way.
 						if (app.scr_hensu[299] <= 0)
 						{
-							this.cel_move_cnt = 8;
+							cel_move_cnt = 8;
 							this.nuru_chk_tbl = this.nuru_chk_tbl_world;
 						}
 						else
 						{
-							this.cel_move_cnt = 4;
+							cel_move_cnt = 4;
 							this.nuru_chk_tbl = this.nuru_chk_tbl_world;
 						}
 						if (this.chk_equ_party(app, 277) != 0)
 						{
-							this.cel_move_cnt = 2;
+							cel_move_cnt = 2;
 						}
 						this.map_bgm_req_set(app);
 						this.ad_banner_request_cancel = 1;
@@ -2617,8 +2617,8 @@ public partial class gameSystem
 				// it matches them.
 				if (this.soft_all_chg_chk(app) != 0)
 				{
-					this._setSoftLabel(app, 1, this.sftKeyTbl[0]);
-					this._setSoftLabel(app, 0, this.sftKeyTbl[0]);
+					this._setSoftLabel(app, 1, sftKeyTbl[0]);
+					this._setSoftLabel(app, 0, sftKeyTbl[0]);
 				}
 				// sftKeyChg -1 means no change is pending. The label is pushed only when it
 				// differs from sftKeyNum, and the request is consumed either way.
@@ -2626,7 +2626,7 @@ public partial class gameSystem
 				{
 					if (app.sftKeyNum != app.sftKeyChg)
 					{
-						this._setSoftLabel(app, 0, this.sftKeyTbl[app.sftKeyChg]);
+						this._setSoftLabel(app, 0, sftKeyTbl[app.sftKeyChg]);
 						app.sftKeyNum = (short)app.sftKeyChg;
 					}
 					app.sftKeyChg = -1;
@@ -2641,7 +2641,7 @@ public partial class gameSystem
 					}
 					if (app.sftKeyNum2 != app.sftKeyChg2)
 					{
-						this._setSoftLabel(app, 1, this.sftKeyTbl[app.sftKeyChg2]);
+						this._setSoftLabel(app, 1, sftKeyTbl[app.sftKeyChg2]);
 						app.sftKeyNum2 = (short)app.sftKeyChg2;
 					}
 					app.sftKeyChg2 = -1;

@@ -229,7 +229,7 @@ public partial class gameSystem {
 				int i = this.get_story_quest_num(app);
 				this.analytics_gameLV_change(app, (int)(app.sys_save[25] & 255), i, 1);
 			}
-			app.scr_flg[140] = (int)app.sys_save[25];
+			app.scr_flg[140] = (sbyte)app.sys_save[25];
 			app.chrMakChk = true;
 			app.selMnu = 8;
 			this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 5, 1);
@@ -239,7 +239,7 @@ public partial class gameSystem {
 			app.selOpt = 0;
 			app.genCnt = 0;
 			app.selEqu = 0;
-			gameSystem.kill_menu();
+			kill_menu();
 		} else {
 			app.selSubMnu = 0;
 		}
@@ -258,7 +258,7 @@ public partial class gameSystem {
 		if (app.title_jump != 0) {
 			app.sub_menu_flg = 1;
 		} else {
-			gameSystem.add_menu(new gameSystem.Delegate(this.menu_setting_ctrl), new gameSystem.Delegate(this.menu_setting_draw), new gameSystem.Delegate(this.menu_setting_ret));
+			add_menu(new gameSystem.Delegate(this.menu_setting_ctrl), new gameSystem.Delegate(this.menu_setting_draw), new gameSystem.Delegate(this.menu_setting_ret));
 		}
 	}
 	
@@ -287,8 +287,8 @@ public partial class gameSystem {
 			if ((app.joy & 2251799813685248L) != 0L || (app.selItm != 0 && (app.joy & 201L) != 0L)) {
 				// The pad is 120% size under either of these settings. menu_setting_draw applies
 				// the same scale, so the clamp and the drawn sprite agree.
-				num3 = (int)gameSystem.get_sys_image_size(2, 0);
-				num4 = (int)gameSystem.get_sys_image_size(2, 1);
+				num3 = (int)get_sys_image_size(2, 0);
+				num4 = (int)get_sys_image_size(2, 1);
 				if (app.sys_save[28] == 3 || app.sys_save[42] == 1) {
 					num3 = num3 * 120 / 100;
 					num4 = num4 * 120 / 100;
@@ -431,7 +431,7 @@ public partial class gameSystem {
 		if (app.sys_save[28] == 3 || app.sys_save[42] == 1) {
 			num = num * 120 / 100;
 		}
-		gameSystem.SprReqSub(this.shared_data.sys_tex_font[2], x2, y2, -1, -1, -1, -1, 0, 0, num, num, 0, -1, 0, (int)app.sys_save[44], 100);
+		SprReqSub(this.shared_data.sys_tex_font[2], x2, y2, -1, -1, -1, -1, 0, 0, num, num, 0, -1, 0, (int)app.sys_save[44], 100);
 		this.sys_key_req(51, 22 - this.disp_size_ofs, 100 + this.screen_ofy + 30, 330, 330, 1, 2);
 		this.__setColor(app, 16777215);
 		this.setShadowColor(app, 0);
@@ -481,7 +481,7 @@ public partial class gameSystem {
 			app.genFlg = 0;
 			app.genCnt = 0;
 			app.selEqu = 0;
-			gameSystem.kill_menu();
+			kill_menu();
 		}
 	}
 	
@@ -494,7 +494,7 @@ public partial class gameSystem {
 		GSYS.res_unload_req_flg = 1;
 		// From the title, help runs as a game phase instead of being pushed on the menu stack.
 		if (app.title_jump == 0) {
-			gameSystem.add_menu(new gameSystem.Delegate(this.menu_help_ctrl), new gameSystem.Delegate(this.menu_help_draw), new gameSystem.Delegate(this.menu_help_ret));
+			add_menu(new gameSystem.Delegate(this.menu_help_ctrl), new gameSystem.Delegate(this.menu_help_draw), new gameSystem.Delegate(this.menu_help_ret));
 			app.sub_cock_draw_cancel_flg = 1;
 		} else {
 			app.sftKeyChg2 = 31;

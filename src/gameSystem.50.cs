@@ -533,8 +533,8 @@ public partial class gameSystem
                                         jyotai_hen              = soubi_kouka_chk(app, cha, KEY_DIR_26);
                                         if (jyotai_hen != 0) {
                                             dcount_dat_set(app, sha, jyotai_hen, 0);
-                                            effect_request(245, (float)app.efe_pos[0], (float)app.efe_pos[1],
-                                                (float)app.efe_pos[2], sha + 1, 0, (btl_efe_size_get(app, sha)),
+                                            effect_request(245, (int)app.efe_pos[0], (int)app.efe_pos[1],
+                                                (int)app.efe_pos[2], sha + 1, 0, (btl_efe_size_get(app, sha)),
                                                 new Vector3(0, 0, 0), new Vector3(0, 0, 0)   );
                                         }
                                     }

@@ -3,31 +3,22 @@ using System;
 
 public partial class gameSystem 
 {		
-	public const int	KEY_DIR_SC_UP			= 12;
-	public const int	KEY_DIR_SC_DN			= 13;
 	public const int	KEY_DIR_1				= 15;
-	public const int	KEY_DIR_2				= 16;
-	public const int	KEY_DIR_3				= 17;
 	public const int	KEY_DIR_4				= 18;
-	public const int	KEY_DIR_6				= 20;
 	public const int	KEY_DIR_8				= 22;
 	public const int	KEY_DIR_11				= 25;
 	public const int	KEY_DIR_12				= 26;
-	public const int	KEY_DIR_16				= 30;
 	public const int	KEY_DIR_18				= 32;
 	public const int	KEY_DIR_19				= 33;
 	public const int	KEY_DIR_20				= 34;
 	public const int	KEY_DIR_21				= 35;
-	public const int	KEY_DIR_22				= 36;
 	public const int	KEY_DIR_23				= 37;
 	public const int	KEY_DIR_24				= 38;
 	public const int	KEY_DIR_25				= 39;
 	public const int	KEY_DIR_31				= 45;
 	public const int	KEY_DIR_MOVE			= 49;
-	public const int	KEY_DIR_ANA_ALL			= 50;
 	
 	
-	public const long	_KEY_DIR_SELECT			= 0x400;
 	public const int	USER_KEY_BUTTON_MAX = 64;
 	public const int	KEY_ALL_WORK_IDX = 120;
 	
@@ -315,7 +306,7 @@ ItemList.stan_e,ItemList.stan_f,ItemList.stan_g,ItemList.stan_h,ItemList.stan_i,
 		app.reflect_cnt				= 0;
 		app.reflect_cnt_keep		= 0;		// 2回攻撃の1回目で死亡した時
 		app.double_atk_death_time	= -1;
-		app.mov_chk_cnt = app.efe_chk_cnt = 0;		// 判定時のキャラ、エフェクトカウンタ
+		app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = 0);		// 判定時のキャラ、エフェクトカウンタ
 		app.btlaniTime2				= -1;
 		app.btl_shouhi_ep			= app.btl_shouhi_hp 	= 0;	
 

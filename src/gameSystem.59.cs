@@ -477,7 +477,7 @@ public partial class gameSystem
 				}
 				// The layout lists must not be empty, because the random pick is taken modulo
 				// their length.
-				app.btbg_kousei_tbl_idx = (int)this.bt_map_kousei_dat_sub[a][(int)this.srnd(app) % this.bt_map_kousei_dat_sub[a].Length];
+				app.btbg_kousei_tbl_idx = (sbyte)this.bt_map_kousei_dat_sub[a][(int)this.srnd(app) % this.bt_map_kousei_dat_sub[a].Length];
 			}
 			else
 			{
@@ -485,11 +485,11 @@ public partial class gameSystem
 				// When the map's own background is used, the map-specific layout list applies.
 				if (a != (int)this.btl_btbg_tbl[(int)app.scr_hensu[299] - 1])
 				{
-					app.btbg_kousei_tbl_idx = (int)this.bt_map_kousei_dat_sub[a][(int)this.srnd(app) % this.bt_map_kousei_dat_sub[a].Length];
+					app.btbg_kousei_tbl_idx = (sbyte)this.bt_map_kousei_dat_sub[a][(int)this.srnd(app) % this.bt_map_kousei_dat_sub[a].Length];
 				}
 				else
 				{
-					app.btbg_kousei_tbl_idx = (int)this.bt_map_kousei_dat_sub2[(int)app.scr_hensu[299] - 1][(int)this.srnd(app) % this.bt_map_kousei_dat_sub2[(int)app.scr_hensu[299] - 1].Length];
+					app.btbg_kousei_tbl_idx = (sbyte)this.bt_map_kousei_dat_sub2[(int)app.scr_hensu[299] - 1][(int)this.srnd(app) % this.bt_map_kousei_dat_sub2[(int)app.scr_hensu[299] - 1].Length];
 				}
 			}
 		}
@@ -497,7 +497,7 @@ public partial class gameSystem
 		{
 			a = 0 + app.scr_btl_field;
 			app.scr_btl_field = -1;
-			app.btbg_kousei_tbl_idx = (int)this.bt_map_kousei_dat_sub[a][0];
+			app.btbg_kousei_tbl_idx = (sbyte)this.bt_map_kousei_dat_sub[a][0];
 		}
 		app.keep_btl_field = (short)a;
 		if (app.btl_retry_flg == 0)

@@ -459,7 +459,7 @@ public partial class gameSystem
 			}
 		}
 		if (i<197){
-			retval = makeTexture(i,texture_tbl[idx],1);
+			retval = makeTexture_png(i,texture_tbl[idx],1);
 		}
 		return retval;
 		

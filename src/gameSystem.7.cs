@@ -174,7 +174,7 @@ public partial class gameSystem {
 	//	概要:指定した座標がマップの範囲内かをチェック
 	//	引数:キャラ番号、座標、オフセット
 	//	戻値:true / false
-	bool chk_scr_area(GameLib app, int num, int x, int y, int ofs)
+	bool chk_scr_area(GameLib app, int num, int x, int y, int ofs, int mode = 0)
 	{
 		int siz_x = app.gchr_atr_size_x[num];
 		int siz_y = app.gchr_atr_size_y[num];

@@ -177,12 +177,12 @@ public partial class gameSystem
 				this.drawString_sub(app, "だれにつかいますか？", 360, 10, 9);
 				if (app.item_use_mode == 1 || app.item_use_mode == 2)
 				{
-					this.drawString_sub(app, this.item_nam_tbl[(int)app.use_item_num], 360, KEY_DIR_20, 9);
+					this.drawString_sub(app, item_nam_tbl[(int)app.use_item_num], 360, KEY_DIR_20, 9);
 					this.draw_kazu_img(app, this.get_have_item_num(app, app.use_item_num, 0), 1, 465, KEY_DIR_23, 0, 1);
 				}
 				else
 				{
-					this.drawString_sub(app, this.skill_name_tbl[this.sp_skill_name_chk(app, app.use_item_chr, app.use_item_num)], 360, KEY_DIR_20, 9);
+					this.drawString_sub(app, skill_name_tbl[this.sp_skill_name_chk(app, app.use_item_chr, app.use_item_num)], 360, KEY_DIR_20, 9);
 				}
 				this.setFont(0, KEY_DIR_10);
 				this.set_font_kind(0);
@@ -294,7 +294,7 @@ public partial class gameSystem
 				this.setShadowColor(app, 0);
 				if (app.item_use_mode == 1 || app.item_use_mode == 2)
 				{
-					string text = string.Format("{0}を使い切りました｡", this.item_nam_tbl[(int)app.use_item_num]);
+					string text = string.Format("{0}を使い切りました｡", item_nam_tbl[(int)app.use_item_num]);
 					this.drawString_sub(app, text, 360, 200, 9);
 				}
 				else
@@ -525,7 +525,7 @@ public partial class gameSystem
 				int haveLimit = 0;
 				if (app.shop_mode == 8)
 				{
-					haveLimit = this.kakin_item_para[app.menu_csr, 4];
+					haveLimit = kakin_item_para[app.menu_csr, 4];
 					if (app.shop_item_list[app.menu_csr] >= KEY_DIR_25 && app.shop_item_list[app.menu_csr] <= KEY_SENSOR_INIT)
 					{
 						for (int i = 0; i < 3; i++)
@@ -556,7 +556,7 @@ public partial class gameSystem
 					{
 						for (int i = 0; i < 2; i++)
 						{
-							this.drawString_sub(app, this.get_quest_setumei_chg(app, this.item_setumei_tbl[(app.shop_item_list[app.menu_csr] << 1) + i]), 360, 300 + i * KEY_DIR_14, 9);
+							this.drawString_sub(app, this.get_quest_setumei_chg(app, item_setumei_tbl[(app.shop_item_list[app.menu_csr] << 1) + i]), 360, 300 + i * KEY_DIR_14, 9);
 						}
 						if ((this.item_dat_tbl[(int)app.shop_item_list[app.menu_csr]][0] & 3) != 0)
 						{
@@ -604,8 +604,8 @@ public partial class gameSystem
 						int maxHave = 99;
 						if (app.shop_mode == 8)
 						{
-							step = this.kakin_item_para[app.menu_csr, 3];
-							maxHave = this.kakin_item_para[app.menu_csr, 4];
+							step = kakin_item_para[app.menu_csr, 3];
+							maxHave = kakin_item_para[app.menu_csr, 4];
 							if (app.shop_item_list[app.menu_csr] >= KEY_DIR_25 && app.shop_item_list[app.menu_csr] <= KEY_SENSOR_INIT)
 							{
 								for (int i = 0; i < 3; i++)
@@ -646,7 +646,7 @@ public partial class gameSystem
 						}
 						else if (app.shop_mode == 8 && this.sint_get(app, app.kakin_hensu, 0) >= app.shop_all_price + app.shop_price_list[app.menu_csr] && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) + (app.shop_buy_num_list[app.menu_csr] + step) <= maxHave)
 						{
-							if (app.scr_hensu[90] != 0 || app.menu_csr < this.kakin_item_para.GetLength(0))
+							if (app.scr_hensu[90] != 0 || app.menu_csr < kakin_item_para.GetLength(0))
 							{
 								canBuy = 1;
 							}

@@ -385,7 +385,7 @@ public partial class gameSystem{
 				if(j != 0){
 					a = get_byte_code(app,j+4);
 					b = get_byte_code(app,j+5);
-					app.worp_flg[i] = (short)1;
+					app.worp_flg[i] = (sbyte)1;
 					// Cell coordinates are turned into positions at 64 per cell; cell 3 becomes
 					// 192.
 					app.worp_x[i] = (short)(a*64);

@@ -1,0 +1,780 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class gameSystem
+{
+	public const int MAP_OFS = 64;
+	public const int MAX_PARTY_NUM = 30;
+	public const int MAX_USE_CHAR = MAX_PARTY_NUM;	// 仲間キャラIDの上限（CSET）
+	public int[][] KyukaTbl;
+	public int[][] MyukaTbl;
+	public int[][] air_ship_jump_pos_tbl;
+	public int[] b_chk_area = new int[4];
+	public int[][] map_emy_tbl = { new int[] { 0 } };	// [マップ番号]{敵出現 0/1}
+	public static short cel_move_cnt;
+	public int chr_draw_scale_half_flg;
+	public short[][] chr_ptn_idx_tbl;
+	public int[][] chr_ptn_tbl;
+	public int[][] chr_ver_chk_tbl;
+	public int cobweb_ctrl_cnt;
+	public int cock_draw_alpha;
+	public short[][][] eve_field_map_tbl;
+	public int fairy_last_jump_flg;
+	public int fairy_rechk_dir;
+	public int fairy_rechk_distance;
+	public int[][] fall_area_tbl;
+	public int[][] fall_worp_tbl;
+	public int[][] flo_thk_tbl;
+	public int[][] home_map_pos_tbl = { new int[] { 0, 5, 5 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] jmp_chk_hosei_tbl;
+	public int[] kumo2_col_tbl;
+	public int[,,] kumo2_ctrl_tbl;
+	public short last_move_size;
+	public static int last_mv_timer;
+	public static int last_mv_x;
+	public static int last_mv_y;
+	public short[][][] mag_bom_tbl;
+	public int mag_trg_cnt;
+	public int mag_trg_flg;
+	public int[][][][] map_ani_ofs_tbl = { new int[][][] { new int[][] { new int[] { -1 } }, new int[][] { new int[] { -1 } } } };	// [画像群][層][行]{元,待ち,コマ...}
+	public int[][] map_bit_tbl;
+	public int[][] map_circle_tbl;
+	public int[][] map_dmg_ptn_tbl;
+	public int[] map_escape_ex_idx_tbl;
+	public short[][] map_escape_ex_tbl;
+	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
+	public int[][] map_flo_max_tbl;
+	public short[][][] map_floor_num_sp_data;
+	public short[][] map_floor_num_sp_tbl;
+	public short[][] map_floor_num_tbl;
+	public int[][] map_floor_tbl;
+	public int[][] map_hit_tbl;
+	public int[][] map_jump_pos_tbl;
+	public int map_name_pos_y;
+	public int[][] map_png_name_tbl = { new int[] { 0 } };	// 画像群ごとのマップ画像番号
+	public int[][] map_png_tbl;
+	public int[][] map_zoom_limit_tbl;
+	public int[][] mini_map_png_data_tbl;
+	public int[] mini_map_png_size_tbl;
+	public int[][] mini_map_town_point;
+	public int[][] move_point_tbl;
+	public int[][] move_point_tbl2;
+	public int move_time_cnter;
+	public int move_time_cnter_w;
+	public int[][][] nuru_chk_tbl;
+	public int[][][] nuru_chk_tbl_world;
+	public int player_move_flg;
+	public int player_old_mov;
+	public int ply_move_size;
+	public int[][] pyon_spd_tbl;
+	public int[][] rikka_jump_pos_tbl;
+	public int[][] rnd_sel_tbl;
+	public int route_move;
+	public short[][] saikoro_ptn_chg_tbl;
+	public int search_fixpi;
+	public int[][] ship_jump_pos_tbl;
+	public short[] sikake_pos = new short[2];
+	public int[] sikake_wit;
+	public int[][] top_half_area_tbl;
+	public short[][] top_obj_make_area_tbl;
+	public int[,] top_obj_make_tbl;
+	public float view_scale;
+	public float view_x;
+	public float view_y;
+	public int warp_chk_flg;
+	public int[,] world_ride_map_flg_idx_tbl;
+	public int[,] world_ride_pos_idx_tbl;
+	public int[,] world_snow_area_tbl;
+	public int[] flg_eve_sys_set_cancel_tbl;
+	public int msg_show_flg;
+	public int msg_skip_wait;
+	public int[][][] prologue_img_tbl;
+	// 仕掛け蜘蛛の巣
+	COBWEB_CTRL[] cobweb_ctrl = new COBWEB_CTRL[8];
+	int map_png_no;
+	int world_map_show_cnt;						// 読込中のマップ画像番号
+	const int MAP_PTN_NO = 1600;		// マップチップ画像のパターン番号（all_idx の末尾側）
+
+	/*
+	 * マップデータファイル（リトルエンディアン）。map_ptn_file_tbl[マップ番号(scr_hensu[299])][種類] が名前。
+	 * 各ファイルはフロア(scr_hensu[300]&15)0,1,...の順に並べたブロック。各ブロックは short 幅w, short 高さh で始まる。
+	 *  種類0 パターン: w*h セル(y→x順)ごとに short 表示パターン(map_data_put), short 当たり(map_data: 下位12bit 属性, 8192 通行止め)
+	 *  種類1 追加層  : w*h セルごとに sbyte パターン(-1 無し), short 当たり(map_ex_data / map_ex_data_hit)　名前が空なら無し
+	 *  種類2 高さ    : w*h セルごとに sbyte 高さ(下位4bit)
+	 *  種類3 停止    : w,h の後 short 件数n, n*(short x0,y0,x1,y1 ドット) スクロール停止エリア(scr_stop)
+	 *  種類4 ワープ  : w,h の後 short 件数n, n*12 sbyte（x,y,向き,幅,高さ,高さ段,行先x,行先y,行先マップ,行先幅,行先高さ,予備 セル単位）
+	 *  種類5 属性    : short 件数n(24), n*short atrWlk(属性区分の上限値), n*short atrWlkCnt, short atrWlkStiStart
+	 * 敵: map_emy_tbl[マップ番号] = {敵出現あり(0/1)}
+	 */
+	int map_blk_get(sbyte[] data, int blk, int cel_size, int ofs_add)
+	{
+		int ofs = 0;
+		for (int i = 0; i < blk; i++) {
+			int w = map_s16(data, ofs), h = map_s16(data, ofs + 2);
+			ofs += 4 + w * h * cel_size;
+			if (ofs_add != 0) {
+				ofs += map_s16(data, ofs) * ofs_add + 2;
+			}
+		}
+		return ofs;
+	}
+	int map_s16(sbyte[] data, int ofs)
+	{
+		return (short)((data[ofs] & 0xFF) | ((data[ofs + 1] & 0xFF) << 8));
+	}
+
+	public int all_warp_use_chk(GameLib app)
+	{
+		// 使えるワープが一つでもあれば1
+		for (int i = 0; i < app.worp_chr_cnt; i++) {
+			if (app.worp_flg[i] != 0) {
+				return 1;
+			}
+		}
+		return 0;
+	}
+	// 範囲内に敵キャラがいるか　戦闘エリア番号(b_chk_area)
+	public int area_chr_chk(GameLib app, int area, int mode)
+	{
+		return area_emy_idx_get(app, area) >= 0 ? 1 : 0;
+	}
+	public int area_emy_idx_get(GameLib app, int area)
+	{
+		for (int i = 0; i < b_chk_area.Length; i++) {
+			if (b_chk_area[i] == area) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	// キャラの表示画面を切り替える（2画面時）
+	public void char_view_change(GameLib app, int num)
+	{
+		gctrl_char_view_change(app, num);
+	}
+	public void gctrl_char_view_change(GameLib app, int num)
+	{
+		int idx = v2_chr_view_chk(app, num);
+		if (idx < 0) {
+			return;
+		}
+		map_stop_set(app, app.gchr_x[num], app.gchr_y[num]);
+		scroll_base_pos_get(app, app.gchr_x[num], app.gchr_y[num]);
+		app.v2_scr_x[idx] = app.scr_x;
+		app.v2_scr_y[idx] = app.scr_y;
+		app.map_rewrite_flg = 1;
+	}
+	public void chr_spd_set(GameLib app, int num, int muki, int spd)
+	{
+		app.gchr_spd_x[num] = (short)(muki_pos_get2(app, 0, 0, muki, spd));
+		app.gchr_spd_y[num] = (short)(muki_pos_get2(app, 1, 0, muki, spd));
+	}
+	private COBWEB_TCB pos_cobweb_tcb_get(GameLib app, int x, int y)
+	{
+		for (int i = 0; i < cobweb_ctrl_cnt; i++) {
+			COBWEB_CTRL c = cobweb_ctrl[i];
+			if (x >= c.posX && x < c.posX + c.sizX && y >= c.posY && y < c.posY + c.sizY) {
+				int w = c.sizX / USER_KEY_BUTTON_MAX;
+				return c.tcb[(y - c.posY) / USER_KEY_BUTTON_MAX * w + (x - c.posX) / USER_KEY_BUTTON_MAX];
+			}
+		}
+		return null;
+	}
+	public int cobweb_pos_chk(GameLib app, int x, int y)
+	{
+		COBWEB_TCB t = pos_cobweb_tcb_get(app, x, y);
+		return (t != null && t.act != 0) ? t.ptn : -1;
+	}
+	public int cobweb_speed_down_chk(GameLib app, int x, int y)
+	{
+		return cobweb_pos_chk(app, x + USER_KEY_BUTTON_MAX / 2, y + USER_KEY_BUTTON_MAX / 2);
+	}
+	// 踏んだ巣は時間で消える
+	public void cobweb_timer_chk(GameLib app, int x, int y)
+	{
+		COBWEB_TCB t = pos_cobweb_tcb_get(app, x, y);
+		if (t != null && t.act != 0 && ++t.timer > 60) {
+			t.act = 0;
+			app.map_rewrite_flg = 1;
+		}
+	}
+	public void draw_chr_sub(GameLib app, int ptn, int x, int y, int flg, int pri, int alpha, int zoom)
+	{
+		if (ptn < 0) {
+			return;
+		}
+		draw_ptn_sub2(app, ptn, x, y, zoom, zoom, flg, alpha, 100, 0, 0, 0, 0, 0, pri);
+	}
+	// キャラ作成（マップ配置データから）
+	public void gchr_Chara(GameLib app, int num, int x, int y, int img, int muki, int typ, int mov, int sx, int sy, int talk, int eve, int spd, int height, int spc, int flg, int think, int weight)
+	{
+		gchr_Reset(app, num);
+		app.gchr_flg[num] = 1;
+		app.gchr_x[num] = app.gchr_object_x[num] = app.gchr_old_x[num] = app.gchr_make_x[num] = (short)(x * USER_KEY_BUTTON_MAX);
+		app.gchr_y[num] = app.gchr_object_y[num] = app.gchr_old_y[num] = app.gchr_make_y[num] = (short)(y * USER_KEY_BUTTON_MAX);
+		app.gchr_image_num[num] = (short)img;
+		app.gchr_muki[num] = app.gchr_make_muki[num] = (sbyte)muki;
+		app.gchr_char_type[num] = (sbyte)typ;
+		app.gchr_move_type[num] = (sbyte)mov;
+		app.gchr_atr_size_x[num] = (sx > 0 ? sx : 1) * USER_KEY_BUTTON_MAX;
+		app.gchr_atr_size_y[num] = (sy > 0 ? sy : 1) * USER_KEY_BUTTON_MAX;
+		app.gchr_eve[num] = (sbyte)eve;
+		app.gchr_spd[num] = app.gchr_bas_spd[num] = (short)(spd > 0 ? spd : USER_KEY_BUTTON_MAX / cel_move_cnt);
+		app.gchr_z[num] = height * 4096;
+		app.gchr_spc[num] = (sbyte)spc;
+		app.gchr_flg2[num] = flg;
+		app.gchr_think_dat[num] = (sbyte)think;
+		app.gchr_weight[num] = (sbyte)weight;
+		app.gchr_talk_flg[num] = (sbyte)muki;
+	}
+	public void gchr_Reset(GameLib app, int num)
+	{
+		app.gchr_flg[num] = 0;
+		app.gchr_flg2[num] = 0;
+		app.gchr_hp[num] = 0;
+		app.gchr_alpha[num] = 100;
+		app.gchr_z[num] = app.gchr_old_z[num] = app.gchr_add_z[num] = 0;
+		app.gchr_add_pru_cnt[num] = 0;
+		app.gchr_rot_add[num] = 0;
+		app.gchr_ang_idx[num] = 0;
+		app.gchr_old_move[num] = 0;
+		app.gchr_stp_cnt[num] = 0;
+		app.gchr_ptn_cnt[num] = 0;
+	}
+	public bool gchr_chk_life(GameLib app, int num)
+	{
+		return app.gchr_flg[num] != 0 && (app.gchr_flg[num] & 0x30) == 0;
+	}
+	// 歩きパターンのカウンタ
+	public void gchr_cnt_ctrl(GameLib app, int num)
+	{
+		if (app.gchr_x[num] != app.gchr_object_x[num] || app.gchr_y[num] != app.gchr_object_y[num] || (app.gchr_flg[num] & 0x40) != 0) {
+			app.gchr_ptn_cnt[num]++;
+		}
+	}
+	public void gchr_disp(GameLib app, int num)
+	{
+		gctrl_gchr_disp(app, num);
+	}
+	public void gchr_draw_chr(GameLib app, int chr, int x, int y, int ptn, int zx, int zy, int idx, int z)
+	{
+		draw_chr_sub(app, chr_ptn_idx_tbl[chr][1] + ptn, x, y - z, 0, idx, 100, zx);
+	}
+	// 全キャラ消去
+	public void gchr_init(GameLib app)
+	{
+		for (int i = 0; i < app.gchr_flg.Length; i++) {
+			if (i != app.plyIdx) {
+				gchr_Reset(app, i);
+			}
+		}
+		app.map_worp_make_flg = 0;
+		cobweb_ctrl_cnt = 0;
+	}
+	public void gchr_ptn_ctrl_draw(GameLib app, int idx, int x, int y, int pri, int alpha, int zoom)
+	{
+		draw_chr_sub(app, idx, x, y, 0, pri, alpha, zoom);
+	}
+	public int gchr_ptn_ctrl_idx_get(GameLib app, int num)
+	{
+		int img = app.gchr_image_num[num];
+		return chr_ptn_idx_tbl[img][0] + (app.gchr_ptn_cnt[num] / 8 & 1);
+	}
+	public void gchr_up_disp(GameLib app, int ptn, int x, int y, int flg, int pri, int alpha, int zoom)
+	{
+		draw_chr_sub(app, ptn, x, y - app.gchr_up_disp_y[0], flg, pri, alpha, zoom);
+	}
+	// 主人公の初期化
+	public void gctrl_gchr_init(GameLib app)
+	{
+		int p = app.plyIdx;
+		app.gchr_flg[p] |= 1;
+		app.gchr_object_x[p] = app.gchr_old_x[p] = app.gchr_x[p];
+		app.gchr_object_y[p] = app.gchr_old_y[p] = app.gchr_y[p];
+		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
+		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
+		if (app.gchr_spd[p] == 0) {
+			app.gchr_spd[p] = (short)(USER_KEY_BUTTON_MAX / cel_move_cnt);
+		}
+	}
+	// マップ読込：高さ
+	public void gctrl_map_height_get(GameLib app, int map, int pla)
+	{
+		sbyte[] buf = app.any_buff;
+		if (map_data_read(app, 2, map, buf) <= 1) {
+			return;
+		}
+		int ofs = map_blk_get(buf, pla, 1, 0);
+		int w = map_s16(buf, ofs), h = map_s16(buf, ofs + 2);
+		ofs += 4;
+		for (int y = 0; y < h; y++) {
+			for (int x = 0; x < w; x++) {
+				app.map_dat_height[x][y] = buf[ofs++];
+			}
+		}
+	}
+	// マップチップ画像
+	public void gctrl_map_png_set(GameLib app, int map, int pla)
+	{
+		map_png_no = map_atr_file_table[map][1];
+		image_ptn_set_name_png(app, string.Format("map_{0:000}", map_png_no), MAP_PTN_NO, null, -1, 0, KEY_ALL_WORK_IDX);
+	}
+	// マップ読込：パターンと当たり、属性区分
+	public void gctrl_map_ptn_tbl_get(GameLib app, int map, int pla)
+	{
+		sbyte[] buf = app.any_buff;
+		if (map_data_read(app, 5, map, buf) > 1) {
+			int n = map_s16(buf, 0);
+			for (int i = 0; i < n; i++) {
+				app.atrWlk[i] = (short)map_s16(buf, 2 + i * 2);
+				app.atrWlkCnt[i] = (short)map_s16(buf, 2 + n * 2 + i * 2);
+			}
+			app.atrWlkStiStart = (short)map_s16(buf, 2 + n * 4);
+		}
+		if (map_data_read(app, 0, map, buf) <= 1) {
+			return;
+		}
+		int ofs = map_blk_get(buf, pla, 4, 0);
+		int w = map_s16(buf, ofs), h = map_s16(buf, ofs + 2);
+		ofs += 4;
+		app.map_size_x = (short)w;
+		app.map_size_y = (short)h;
+		for (int y = 0; y < h; y++) {
+			for (int x = 0; x < w; x++) {
+				app.map_data_put[x][y] = map_s16(buf, ofs) & 0xFFFF;
+				app.map_data[x][y] = map_s16(buf, ofs + 2) & 0xFFFF;
+				app.map_atr_cnt[x][y] = 0;
+				ofs += 4;
+			}
+		}
+	}
+	// マップ読込：スクロール停止エリア
+	public void gctrl_map_stop_get(GameLib app, int map, int pla)
+	{
+		sbyte[] buf = app.any_buff;
+		app.scr_stop_cnt = 0;
+		if (map_data_read(app, 3, map, buf) <= 1) {
+			return;
+		}
+		int ofs = map_blk_get(buf, pla, 0, 8);
+		int n = map_s16(buf, ofs + 4);
+		ofs += 6;
+		for (int i = 0; i < n && i < app.scr_stop.Length; i++) {
+			app.scr_stop[i] = new short[4];
+			for (int j = 0; j < 4; j++) {
+				app.scr_stop[i][j] = (short)map_s16(buf, ofs + j * 2);
+			}
+			ofs += 8;
+			app.scr_stop_cnt++;
+		}
+	}
+	// マップ読込：ワープ
+	public void gctrl_map_worp_get(GameLib app, int map, int pla)
+	{
+		sbyte[] buf = app.any_buff;
+		app.map_worp_cnt = 0;
+		app.map_worp_make_flg = 0;
+		if (map_data_read(app, 4, map, buf) <= 1) {
+			return;
+		}
+		int ofs = map_blk_get(buf, pla, 0, 12);
+		int n = map_s16(buf, ofs + 4);
+		ofs += 6;
+		for (int i = 0; i < n && i < app.map_worp.Length; i++) {
+			app.map_worp[i] = new sbyte[12];
+			Array.Copy(buf, ofs, app.map_worp[i], 0, 12);
+			if (app.worp_para[app.makWorpCnt + i] == null) {
+				app.worp_para[app.makWorpCnt + i] = new int[4];
+			}
+			ofs += 12;
+			app.map_worp_cnt++;
+		}
+	}
+	// キャラがどちらの画面に映るか（1画面なら0）
+	public int gctrl_v2_chr_view_idx_area_get(GameLib app, int num)
+	{
+		for (int i = 0; i <= app.scr_hensu[290]; i++) {
+			if (app.gchr_x[num] >= app.v2_scr_min_x[i] && app.gchr_x[num] < app.v2_scr_max_x[i] &&
+				app.gchr_y[num] >= app.v2_scr_min_y[i] && app.gchr_y[num] < app.v2_scr_max_y[i]) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	// フィールド描画：画面ごとにマップ2層、その上にキャラ
+	public void gctrl_v2_ctrl_draw(GameLib app)
+	{
+		for (int v = 0; v <= app.scr_hensu[290]; v++) {
+			int sx = app.v2_scr_x[v], sy = app.v2_scr_y[v];
+			setClip(app.v2_scr_ofs_x[v], app.v2_scr_ofs_y[v], app.v2_scr_put_dot_size_x[v], app.v2_scr_put_dot_size_y[v]);
+			for (int layer = 0; layer < 2; layer++) {
+				for (int cy = sy / USER_KEY_BUTTON_MAX; cy <= (sy + app.v2_scr_put_dot_size_y[v]) / USER_KEY_BUTTON_MAX; cy++) {
+					for (int cx = sx / USER_KEY_BUTTON_MAX; cx <= (sx + app.v2_scr_put_dot_size_x[v]) / USER_KEY_BUTTON_MAX; cx++) {
+						int p = map_ptn_no_get(app, cx * USER_KEY_BUTTON_MAX, cy * USER_KEY_BUTTON_MAX, layer);
+						if (layer != 0 && (p == -1 || p == 255)) {
+							continue;
+						}
+						draw_ptn_sub2(app, MAP_PTN_NO, cx * USER_KEY_BUTTON_MAX - sx + app.v2_scr_ofs_x[v], cy * USER_KEY_BUTTON_MAX - sy + app.v2_scr_ofs_y[v],
+							100, 100, 0, 100, 100, (p % 16) * USER_KEY_BUTTON_MAX, (p / 16) * USER_KEY_BUTTON_MAX, 0, 0, 0, 0);
+					}
+				}
+			}
+			setClipPop();
+		}
+		char_disp(app);
+	}
+	// 画面(idx)のスクロール設定　view:表示キャラ番号
+	public void gctrl_v2_scr_data_set(GameLib app, int idx, int view, int ofx, int ofy, int cel_x, int cel_y, int dot_x, int dot_y)
+	{
+		v2_scr_data_set(app, idx, view, ofx, ofy, cel_x, cel_y);
+		app.v2_scr_put_dot_size_x[idx] = dot_x;
+		app.v2_scr_put_dot_size_y[idx] = dot_y;
+	}
+	// 画面(idx)を現在のスクロールとして使う
+	public void gctrl_v2_scr_push(GameLib app, int idx)
+	{
+		app.scr_x = app.v2_scr_x[idx];
+		app.scr_y = app.v2_scr_y[idx];
+		app.scr_put_size_x = (short)app.v2_scr_put_size_x[idx];
+		app.scr_put_size_y = (short)app.v2_scr_put_size_y[idx];
+		app.scr_put_dot_size_x = app.v2_scr_put_dot_size_x[idx];
+		app.scr_put_dot_size_y = app.v2_scr_put_dot_size_y[idx];
+	}
+	public void gctrl_v2_scr_stop_set(GameLib app, int idx, int min_x, int min_y, int max_x, int max_y)
+	{
+		v2_scr_stop_set(app, idx, min_x, min_y, max_x, max_y);
+	}
+	public void v2_scr_cnt_set(GameLib app, int cnt)
+	{
+		app.scr_hensu[290] = (short)cnt;
+	}
+	public void v2_scr_data_set(GameLib app, int idx, int view, int ofx, int ofy, int cel_x, int cel_y)
+	{
+		app.scr_hensu[291 + idx] = (short)view;
+		app.v2_scr_ofs_x[idx] = ofx;
+		app.v2_scr_ofs_y[idx] = ofy;
+		app.v2_scr_put_size_x[idx] = cel_x;
+		app.v2_scr_put_size_y[idx] = cel_y;
+		app.v2_scr_put_dot_size_x[idx] = cel_x * MAP_OFS;
+		app.v2_scr_put_dot_size_y[idx] = cel_y * MAP_OFS;
+	}
+	public void v2_scr_stop_set(GameLib app, int idx, int min_x, int min_y, int max_x, int max_y)
+	{
+		app.v2_scr_min_x[idx] = min_x;
+		app.v2_scr_min_y[idx] = min_y;
+		app.v2_scr_max_x[idx] = max_x;
+		app.v2_scr_max_y[idx] = max_y;
+	}
+	// キャラが映っている画面　-1:どこにも無い
+	public int v2_chr_view_chk(GameLib app, int num)
+	{
+		for (int i = 0; i <= app.scr_hensu[290]; i++) {
+			if (app.scr_hensu[291 + i] == num) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	// 停止エリアからスクロール範囲を決める
+	public void map_stop_set(GameLib app, int x, int y)
+	{
+		app.scr_min_x = app.scr_min_y = 0;
+		app.scr_max_x = app.map_size_x * USER_KEY_BUTTON_MAX;
+		app.scr_max_y = app.map_size_y * USER_KEY_BUTTON_MAX;
+		if (app.scr_stop_cnt > 0) {
+			int i = map_stop_area_chk(app, x, y);
+			app.scr_min_x = app.scr_stop[i][0];
+			app.scr_min_y = app.scr_stop[i][1];
+			app.scr_max_x = app.scr_stop[i][2];
+			app.scr_max_y = app.scr_stop[i][3];
+		}
+	}
+	// (x,y)を画面中央にしたスクロール位置（範囲内に収める）
+	public void scroll_base_pos_get(GameLib app, int x, int y)
+	{
+		int w = app.scr_put_dot_size_x > 0 ? app.scr_put_dot_size_x : screen_width;
+		int h = app.scr_put_dot_size_y > 0 ? app.scr_put_dot_size_y : screen_height;
+		int sx = x + USER_KEY_BUTTON_MAX / 2 - w / 2;
+		int sy = y + USER_KEY_BUTTON_MAX / 2 - h / 2;
+		if (sx > app.scr_max_x - w) sx = app.scr_max_x - w;
+		if (sy > app.scr_max_y - h) sy = app.scr_max_y - h;
+		if (sx < app.scr_min_x) sx = app.scr_min_x;
+		if (sy < app.scr_min_y) sy = app.scr_min_y;
+		app.scr_x = sx;
+		app.scr_y = sy;
+		app.mini_scr_x = sx / USER_KEY_BUTTON_MAX;
+		app.mini_scr_y = sy / USER_KEY_BUTTON_MAX;
+	}
+	// 毎フレーム：各画面を映しているキャラに合わせてスクロール
+	public void view_scrl_ctrl(GameLib app)
+	{
+		for (int i = 0; i <= app.scr_hensu[290]; i++) {
+			int n = app.scr_hensu[291 + i];
+			if (n < 0 || n >= app.gchr_x.Length) {
+				n = app.plyIdx;
+			}
+			gctrl_v2_scr_push(app, i);
+			scroll_base_pos_get(app, app.gchr_x[n], app.gchr_y[n]);
+			app.v2_scr_x[i] = app.scr_x;
+			app.v2_scr_y[i] = app.scr_y;
+		}
+		gctrl_v2_scr_push(app, 0);
+	}
+	// 主人公の位置・向きを保存用にも写す
+	public void gctrl_play_pos_set(GameLib app, int num)
+	{
+		app.gchr_object_x[num] = app.gchr_old_x[num] = app.gchr_x[num];
+		app.gchr_object_y[num] = app.gchr_old_y[num] = app.gchr_y[num];
+		if (num < 2) {
+			app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+			app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+		}
+	}
+	public void gctrl_play_muki_set(GameLib app, int num)
+	{
+		app.gchr_move_muki[num] = app.gchr_muki[num];
+		if (num < 2) {
+			app.ply_fmov_muki[num] = app.gchr_muki[num];
+		}
+	}
+	// 影の描画を使うか　0:使う
+	public int hard_shadow_chk(int mode)
+	{
+		return SystemInfo.supportsShadows ? 0 : 1;
+	}
+	// リフトに乗ったキャラ
+	public void lift_chr_flg_set(GameLib app, int num)
+	{
+		app.gchr_flg2[num] |= 4;
+	}
+	public void map_chr_img_free(GameLib app)
+	{
+		image_delete(app, KEY_ALL_WORK_IDX);
+	}
+	public void map_chr_img_set(GameLib app, int map)
+	{
+		map_chr_img_set2(app, map);
+	}
+	// マップのキャラ画像
+	public void map_chr_img_set2(GameLib app, int map)
+	{
+		image_ptn_set_name_png(app, map <= 0 ? "chr_f" : "chr_d", 0, null, -1, 1, KEY_ALL_WORK_IDX);
+	}
+	public void map_emy_tbl_get(GameLib app, int map, int pla)
+	{
+		app.map_emy_flg = (short)(map >= 0 && map < map_emy_tbl.Length ? map_emy_tbl[map][0] : 0);
+	}
+	// マップ読込：追加層
+	public void map_ex_ptn_tbl_get(GameLib app, int map, int pla)
+	{
+		sbyte[] buf = app.any_buff;
+		bool has = map_data_read(app, 1, map, buf) > 1;
+		int ofs = has ? map_blk_get(buf, pla, 3, 0) + 4 : 0;
+		for (int y = 0; y < app.map_size_y; y++) {
+			for (int x = 0; x < app.map_size_x; x++) {
+				app.map_ex_data[x][y] = has ? buf[ofs] : (sbyte)-1;
+				app.map_ex_data_hit[x][y] = (short)(has ? map_s16(buf, ofs + 1) : 0);
+				ofs += 3;
+			}
+		}
+	}
+	// 地名表示開始
+	public void map_name_chk(GameLib app, int idx)
+	{
+		app.map_name_idx = idx;
+		app.map_name_pha = (sbyte)(app.map_name_cancel != 0 ? 0 : 1);
+		app.map_name_cnt = 0;
+		app.map_name_alpha = 0;
+		app.map_name_cancel = 0;
+	}
+	// 地名フェード　1:出る 2:待つ 3:消える
+	public void map_name_ctrl(GameLib app)
+	{
+		switch (app.map_name_pha) {
+		case 1:
+			app.map_name_alpha += 10;
+			if (app.map_name_alpha >= 100) { app.map_name_alpha = 100; app.map_name_pha = 2; }
+			break;
+		case 2:
+			if (++app.map_name_cnt >= 60) { app.map_name_pha = 3; }
+			break;
+		case 3:
+			app.map_name_alpha -= 10;
+			if (app.map_name_alpha <= 0) { app.map_name_alpha = 0; app.map_name_pha = 0; }
+			break;
+		}
+		map_name_pos_y = app.map_name_y;
+	}
+	// 地名にフロア数を付ける
+	public string map_name_floor_chg(GameLib app, int idx, int floor, int w)
+	{
+		return string.Format("{0}F", floor + 1);
+	}
+	public bool move_char_chk(GameLib app, int num)
+	{
+		return move_chr_chk(app, num) >= 0;
+	}
+	// 移動ルートを持つキャラの移動番号　-1:無し
+	public int move_chr_chk(GameLib app, int num)
+	{
+		for (int i = 0; i < app.MoveChr.Length; i++) {
+			if (app.move_pos_cnt[i] > 0 && app.MoveChr[i] == num) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	public void move_chr_kill(GameLib app, int num)
+	{
+		int i = move_chr_chk(app, num);
+		if (i >= 0) {
+			app.move_pos_cnt[i] = 0;
+			app.move_pos_idx[i] = 0;
+			app.MoveChr[i] = -1;
+			app.move_chr_cnt--;
+		}
+	}
+	// 空いている移動番号（既にあればそれ）
+	public int move_chr_make_idx_get(GameLib app, int num)
+	{
+		int i = move_chr_chk(app, num);
+		if (i >= 0) {
+			return i;
+		}
+		for (i = 0; i < app.MoveChr.Length; i++) {
+			if (app.move_pos_cnt[i] == 0) {
+				return i;
+			}
+		}
+		return -1;
+	}
+	// 主人公が動けない状態か
+	public bool move_play_chk(GameLib app, int num)
+	{
+		return (app.gchr_flg[num] & 0x30) != 0 || app.move_act_flg != 0 && move_chr_chk(app, num) >= 0;
+	}
+	// 向き(0右 1上 2左 3下、4以上は斜め)に spd 進めた座標（mode 0:x 1:y）
+	public short muki_pos_get2(GameLib app, int mode, int pos, int muki, int spd)
+	{
+		int[,] tbl = { { 1, 0 }, { 0, -1 }, { -1, 0 }, { 0, 1 }, { 1, -1 }, { -1, -1 }, { -1, 1 }, { 1, 1 } };
+		return (short)(pos + tbl[muki & 7, mode] * spd);
+	}
+	// 地名番号から主人公位置
+	public void set_map_pos(GameLib app, int idx)
+	{
+		int i = home_map_idx_get(app, idx);
+		if (i >= 0) {
+			app.scr_hensu[251] = (short)(home_map_pos_tbl[i][1] * USER_KEY_BUTTON_MAX);
+			app.scr_hensu[252] = (short)(home_map_pos_tbl[i][2] * USER_KEY_BUTTON_MAX);
+		}
+	}
+	// (x1,y1)から(x2,y2)への角度（0右、90上）
+	public short sub_deg_get(GameLib app, int x1, int y1, int x2, int y2)
+	{
+		int d = (int)(Math.Atan2(y1 - y2, x2 - x1) * 180 / Math.PI);
+		return (short)((d + 360) % 360);
+	}
+	public int sub_dis_get(GameLib app, int x1, int y1, int x2, int y2)
+	{
+		return (int)Math.Sqrt((double)(x2 - x1) * (x2 - x1) + (double)(y2 - y1) * (y2 - y1));
+	}
+	// マス数（縦横の大きい方）
+	public int sub_dis_get2(GameLib app, int x1, int y1, int x2, int y2)
+	{
+		return Math.Max(Math.Abs(x2 - x1), Math.Abs(y2 - y1)) / USER_KEY_BUTTON_MAX;
+	}
+	public int sub_dis_get_light(GameLib app, int x1, int y1, int x2, int y2)
+	{
+		return Math.Abs(x2 - x1) + Math.Abs(y2 - y1);
+	}
+	public void tama_spd_set(GameLib app, int idx, int deg, int spd)
+	{
+		app.tama_spd_x[idx] = (int)(Math.Cos(deg * Math.PI / 180) * spd * 65536);
+		app.tama_spd_y[idx] = (int)(-Math.Sin(deg * Math.PI / 180) * spd * 65536);
+	}
+	public int time_tama_make(GameLib app, int x, int y, int typ, int deg, int spd, int lv, int chr)
+	{
+		for (int i = 0; i < app.tama_cnt.Length; i++) {
+			if (app.tama_cnt[i] == 0) {
+				app.tama_cnt[i] = 1;
+				app.tama_lv[i] = (sbyte)lv;
+				app.tama_x[i] = x * 65536;
+				app.tama_y[i] = y * 65536;
+				tama_spd_set(app, i, deg, spd);
+				return i;
+			}
+		}
+		return -1;
+	}
+	public void world_map_show_init(GameLib app)
+	{
+		world_map_show_cnt = 0;
+	}
+	// 全体地図：主人公位置を点滅表示
+	public void world_map_show(GameLib app)
+	{
+		world_map_show_cnt++;
+		draw_ptn_sub2(app, MAP_PTN_NO, 0, 0, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+	}
+	public void worp_char_make_set(GameLib app)
+	{
+		app.map_worp_make_flg = 0;
+	}
+	public void del_msg_com(GameLib app, string com)
+	{
+		app.diaStr = app.diaStr.Replace(com, "");
+	}
+	public void del_msg_str(GameLib app, System.Text.StringBuilder sb, string str)
+	{
+		sb.Replace(str, "");
+	}
+	// 吹き出し（キャラの頭上）　chk 100:範囲チェック無し
+	public void fukidasi_ctrl(GameLib app, int chk)
+	{
+		for (int i = 0; i < app.eveChrCnt; i++) {
+			if (app.gchr_fuk[i] > 0) {
+				app.gchr_fuk[i]--;
+			}
+		}
+	}
+	public void scr_eve_move_para_set(GameLib app, string str, string sep, int c, int x, int y, int spd)
+	{
+		app.chr_mov_x = (short)x;
+		app.chr_mov_y = (short)y;
+		app.chr_mov_spd = (sbyte)spd;
+	}
+	public void scr_eve_move_suikomi_init(GameLib app)
+	{
+		app.scr_eve_move_suikomi_eve = -1;
+		app.scr_eve_move_suikomi_chr = -1;
+	}
+	public void scr_eve_move_suikomi_req(GameLib app, int eve, int chr)
+	{
+		app.scr_eve_move_suikomi_eve = (short)eve;
+		app.scr_eve_move_suikomi_chr = (short)chr;
+	}
+	public void scr_flg_set(GameLib app, int idx, int val)
+	{
+		app.scr_flg[idx] = (sbyte)val;
+	}
+	public void scr_hensu_set(GameLib app, int idx, int val)
+	{
+		app.scr_hensu[idx] = (short)val;
+	}
+	public void scr_msg_code_set(GameLib app)
+	{
+		msg_show_flg = 0;
+		msg_skip_wait = 0;
+	}
+	public void scr_msg_draw(GameLib app)
+	{
+		msg_window_draw(app, 0, 320, 0);
+		_drawString(app.diaStr, 40, 350);
+	}
+	public void scr_name_draw(GameLib app)
+	{
+		name_window_draw(app, 20, 280, 160, 40);
+		_drawString(app.diaSubStr, 40, 290);
+	}
+}
