@@ -271,9 +271,9 @@ public partial class gameSystem {
 	{
 int tim = 0x2D;
 	
-	    // Phases 0x0B and 0x07 mean save or load was entered from the title, and then no menu
+	    // Phases KEY_DIR_11 and KEY_DIR_7 mean save or load was entered from the title, and then no menu
 	    // title is drawn.
-	    if(app.gamPha!=0x0B && app.gamPha!=0x07){
+	    if(app.gamPha!=KEY_DIR_11 && app.gamPha!=KEY_DIR_7){
 	    	menu_title_draw(app,254,4);
 	    }
 	}
@@ -301,8 +301,8 @@ int tim = 0x2D;
 		} else {
 			app.sftKeyChg2=0;
 			// Coming from the title, the screen runs as a game phase instead of a pushed menu.
-			// title_menu_back_end tests for this 0x0B value.
-			app.gamPha=0x0B;
+			// title_menu_back_end tests for this KEY_DIR_11 value.
+			app.gamPha=KEY_DIR_11;
 		}
 		
 		// Clear and trial saves use soft-key set 9, which overrides the value above.
@@ -891,8 +891,8 @@ int tim = 0x2D;
 		app.bk_selLoopMode=app.selLoopMode;
 		
 		app.menu_csr = app.sys_save[4];
-		// Unlike save, load uses selSys 1 and phase 0x07, and from the title it runs as game phase
-		// 0x07.
+		// Unlike save, load uses selSys 1 and phase KEY_DIR_7, and from the title it runs as game phase
+		// KEY_DIR_7.
 		app.selSys=1;
 		app.menu_idx_start = app.menu_csr;
 		save_item_make(app);
@@ -905,7 +905,7 @@ int tim = 0x2D;
 			app.sub_cock_draw_cancel_flg=1;
 		} else {
 			app.sftKeyChg2=0;
-			app.gamPha=0x07;
+			app.gamPha=KEY_DIR_7;
 			menu_bup_img_set(app);
 		}
 

@@ -277,6 +277,9 @@ public partial class gameSystem {
 			new short[]{ KEY_DIR_19, 0, 0x106A, 0, 1 },
 			new short[]{ KEY_DIR_19, 1, 0x106A, 1, 1 },
 
+			new short[]{ 0x22, 0, 0x1066, 0, 1 },
+			new short[]{ 0x22, 1, 0x1066, 1, 1 },
+
 			new short[]{ (-1), 0, 0, 0, 0 },
 		};
 

@@ -61,7 +61,7 @@ public partial class gameSystem
 		"sys_00", "sys_01", "sys_02", "sys_03", "sys_04", "sys_05", "sys_06", "sys_07",
 		"sys_08", "sys_09", "start"
 	};
-	public Dictionary<int, char> uni;
+	public Dictionary<int, char> uni = new Dictionary<int, char>();
 
 	Color now_color = new Color(1.0f, 1.0f, 1.0f, 1.0f);	// setColor の色
 	Texture2D fill_tex;										// 塗りつぶし用
@@ -353,8 +353,6 @@ public partial class gameSystem
 	//=========================================================================
 	public void font_init()
 	{
-		uni = new Dictionary<int, char>();
-		sjis_tbl_set();
 		font_kind = 0;
 		font_size = KEY_DIR_10;
 	}

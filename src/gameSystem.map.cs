@@ -14,7 +14,7 @@ public partial class gameSystem
 	public int[][] map_emy_tbl = { new int[] { 0 } };	// [マップ番号]{敵出現 0/1}
 	public static short cel_move_cnt;
 	public int chr_draw_scale_half_flg;
-	public short[][] chr_ptn_idx_tbl;
+	public short[][] chr_ptn_idx_tbl = { new short[] { 0, 0 }, new short[] { 0, 0 } };	// [キャラ画像]{chr_ptn_tbl行, パターン基準}
 	public int[][] chr_ptn_tbl;
 	public int[][] chr_ver_chk_tbl;
 	public int cobweb_ctrl_cnt;

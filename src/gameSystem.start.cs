@@ -75,13 +75,6 @@ public partial class gameSystem
 		drawString_sub(app, "Not enough free space to save data.", 360, 240, 9);
 	}
 
-	//	アプリ用ワークの確保
-	public void app_mem_init(GameLib app)
-	{
-		app.get_res_mode = 0;
-		app.get_res_mode_idx = 0;
-	}
-
 	//	ゲーム開始時の初期化
 	public void gctrl_game_init(GameLib app)
 	{

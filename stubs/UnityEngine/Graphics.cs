@@ -63,7 +63,8 @@ namespace UnityEngine
 	}
 
 	// Reads the data folder: UNITY_RESOURCES, else the first src/Resources found walking up
-	// from the program's folder. Paths are given without extension, as in Unity.
+	// from the program's folder, then from the working folder. Paths are given without
+	// extension, as in Unity.
 	public static class Resources
 	{
 		static string root;
@@ -79,10 +80,13 @@ namespace UnityEngine
 		{
 			string env = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
 			if (!string.IsNullOrEmpty(env)) return env;
-			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 			{
-				string p = Path.Combine(d.FullName, "src", "Resources");
-				if (Directory.Exists(p)) return p;
+				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+				{
+					string p = Path.Combine(d.FullName, "src", "Resources");
+					if (Directory.Exists(p)) return p;
+				}
 			}
 			return null;
 		}

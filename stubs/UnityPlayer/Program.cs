@@ -53,7 +53,7 @@ namespace UnityPlayer
 
 		// Calls a message if the game defines it; a returned IEnumerator runs as a coroutine.
 		// As in Unity, an exception is reported and the frame goes on.
-		void Send(string message)
+		public void Send(string message)
 		{
 			MethodInfo m = Game?.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (m == null) return;

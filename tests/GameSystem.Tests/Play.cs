@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityPlayer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GameSystem.Tests
+{
+	// Starts the game as the player program does, with its own empty save folder.
+	public class Play
+	{
+		public readonly Player Player = new Player();
+		public readonly string SaveDir;
+
+		public Play(string saveDir = null)
+		{
+			SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "gs-test-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+			Player.Start();
+		}
+
+		public string Screen => string.Join("\n", Player.Screen());
+		public bool Shows(string text) => Player.Screen().Any(l => l.Contains("\"" + text + "\""));
+
+		// Runs frames until the screen shows the text, or fails after the limit.
+		public void WaitFor(string text, int limit = 600)
+		{
+			for (int i = 0; i < limit && !Shows(text); i++) Player.Frame();
+			Assert.True(Shows(text), "never showed \"" + text + "\":\n" + Screen);
+		}
+
+		// First start: notice, consent (allow), logo, then the title.
+		public void ToTitle()
+		{
+			WaitFor("しょうかい");
+			Player.Wait(100);
+			Player.Key(KeyCode.Return);
+			Player.Wait(5);
+			Player.Key(KeyCode.Return);
+			Player.Wait(30);
+			Player.Key(KeyCode.DownArrow);
+			Player.Wait(5);
+			Player.Key(KeyCode.Return);
+			Player.Wait(200);
+			// the press-to-start screen: Return shows the menu
+			Player.Key(KeyCode.Return);
+			WaitFor("はじめから");
+		}
+	}
+}
