@@ -49,8 +49,8 @@ public partial class gameSystem
 	public int[] sin90_tbl = sin90_make();
 	public int sys_height;
 	public int sys_width;
-	public int[] tbl_make_base = new int[2];
-	public int[] tbl_make_makFlg = new int[2];
+	public int[] tbl_make_base = { 16, 2, 3 };		// スクリプトのキャラ/イベント表の1件のサイズ
+	public int[] tbl_make_makFlg = { 1, 2, 0 };	// 作成フラグ
 	// フォント用テクスチャ（tex_tbl[198],[199]に対応）
 	public UnityEngine.Object[] tex_font_res = new UnityEngine.Object[2];
 	// 0-78:画像スロット 79-196:フォント/システム 100-:キャラ 197:キャプチャ 198-199:フォント

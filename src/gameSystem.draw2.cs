@@ -249,10 +249,15 @@ public partial class gameSystem
 		return (file_free_size(app) >= size) ? 1 : 0;
 	}
 
-	// 保存先フォルダを用意する。空きが無ければ err_code 1
+	// 保存先フォルダを用意する。作れない・空きが無ければ err_code 1
 	public void _initRecordStore(GameLib app)
 	{
-		Directory.CreateDirectory(mem_path);
+		try {
+			Directory.CreateDirectory(mem_path);
+		} catch (IOException) {
+			shared_data.err_code = 1;
+			return;
+		}
 		if (file_free_size(app) == 0) {
 			shared_data.err_code = 1;
 		}

@@ -7,15 +7,15 @@ public partial class gameSystem
 	public const int MAP_OFS = 64;
 	public const int MAX_PARTY_NUM = 30;
 	public const int MAX_USE_CHAR = MAX_PARTY_NUM;	// 仲間キャラIDの上限（CSET）
-	public int[][] KyukaTbl;
-	public int[][] MyukaTbl;
+	public int[][] KyukaTbl = { new int[] { -1, 0 } };	// [画像群]{氷床のパターン -1:無し, 層}
+	public int[][] MyukaTbl = { new int[] { -1, -1, 0 } };	// [画像群]{自動床パターン 最初, 最後 -1:無し, 層}
 	public int[][] air_ship_jump_pos_tbl;
 	public int[] b_chk_area = new int[4];
-	public int[][] map_emy_tbl = { new int[] { 0 } };	// [マップ番号]{敵出現 0/1}
+	public int[][] map_emy_tbl = map_emy_make(33);	// [マップ番号]{敵出現 0/1}
 	public static short cel_move_cnt;
 	public int chr_draw_scale_half_flg;
-	public short[][] chr_ptn_idx_tbl = { new short[] { 0, 0 }, new short[] { 0, 0 } };	// [キャラ画像]{chr_ptn_tbl行, パターン基準}
-	public int[][] chr_ptn_tbl;
+	public short[][] chr_ptn_idx_tbl = map_rows(165, new short[] { 0, 0 });	// [キャラ画像(image_ptn と同じ165)]{chr_ptn_tbl行, パターン基準}
+	public int[][] chr_ptn_tbl = map_rows(200, new int[] { 0, 1, 0, 1, 2, 3, 2, 3, 4, 5, 4, 5, 6, 7, 6, 7 });	// [行][向き*4+コマ] パターン
 	public int[][] chr_ver_chk_tbl;
 	public int cobweb_ctrl_cnt;
 	public int cock_draw_alpha;
@@ -26,9 +26,9 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl;
-	public int[][] home_map_pos_tbl = { new int[] { 0, 5, 5 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 7 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl;
-	public int[] kumo2_col_tbl;
+	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
 	public short last_move_size;
 	public static int last_mv_timer;
@@ -39,31 +39,32 @@ public partial class gameSystem
 	public int mag_trg_flg;
 	public int[][][][] map_ani_ofs_tbl = { new int[][][] { new int[][] { new int[] { -1 } }, new int[][] { new int[] { -1 } } } };	// [画像群][層][行]{元,待ち,コマ...}
 	public int[][] map_bit_tbl;
-	public int[][] map_circle_tbl;
-	public int[][] map_dmg_ptn_tbl;
+	public int[][] map_circle_tbl = map_rows(33, new int[] { -1 });	// [マップ-1]{円形表示の停止エリア… -1:無し}
+	public int[][] map_dmg_ptn_tbl = { new int[] { -1 } };	// [画像群]{ダメージ床パターン 最初, 最後, 層}… -1:無し
 	public int[] map_escape_ex_idx_tbl;
 	public short[][] map_escape_ex_tbl;
-	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
-	public int[][] map_flo_max_tbl;
+	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
+	public int[][] map_flo_max_tbl = map_rows(33, new int[] { 1 });	// [マップ]{フロアごとの数}
 	public short[][][] map_floor_num_sp_data;
 	public short[][] map_floor_num_sp_tbl;
 	public short[][] map_floor_num_tbl;
-	public int[][] map_floor_tbl;
+	public int[][] map_floor_tbl = map_rows(33, new int[] { 0 });	// [地名-1]{階表示 0:無し}
 	public int[][] map_hit_tbl;
 	public int[][] map_jump_pos_tbl;
 	public int map_name_pos_y;
-	public int[][] map_png_name_tbl = { new int[] { 0 } };	// 画像群ごとのマップ画像番号
+	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20 } };	// 画像群ごとのマップ画像番号
 	public int[][] map_png_tbl;
-	public int[][] map_zoom_limit_tbl;
+	public int[][] map_zoom_limit_tbl = map_rows(33, new int[0]);	// [マップ-1]{停止エリア, 拡大率}…
 	public int[][] mini_map_png_data_tbl;
 	public int[] mini_map_png_size_tbl;
 	public int[][] mini_map_town_point;
-	public int[][] move_point_tbl;
-	public int[][] move_point_tbl2;
+	// 移動先で調べる角（0左上 1右上 2左下 3右下）[向き 0右1上2左3下 4-7斜め]
+	public int[][] move_point_tbl = { new int[] { 1, 3 }, new int[] { 0, 1 }, new int[] { 0, 2 }, new int[] { 2, 3 }, new int[] { 1, 0, 3 }, new int[] { 0, 1, 2 }, new int[] { 2, 0, 3 }, new int[] { 3, 1, 2 } };
+	public int[][] move_point_tbl2 = { new int[] { 1, 3, 0, 2 }, new int[] { 0, 1, 2, 3 }, new int[] { 0, 2, 1, 3 }, new int[] { 2, 3, 0, 1 } };	// [向き]4角を前から
 	public int move_time_cnter;
 	public int move_time_cnter_w;
 	public int[][][] nuru_chk_tbl;
-	public int[][][] nuru_chk_tbl_world;
+	public int[][][] nuru_chk_tbl_world = nuru_tbl_make();	// すべり無し（{dx,dy,向き}、-1 で終わり）
 	public int player_move_flg;
 	public int player_old_mov;
 	public int ply_move_size;
@@ -76,17 +77,17 @@ public partial class gameSystem
 	public int[][] ship_jump_pos_tbl;
 	public short[] sikake_pos = new short[2];
 	public int[] sikake_wit;
-	public int[][] top_half_area_tbl;
-	public short[][] top_obj_make_area_tbl;
+	public int[][] top_half_area_tbl = { };	// {フラグ, マップ, 色, 濃さ, 合成, 停止エリア…}
+	public short[][] top_obj_make_area_tbl = map_rows(33, new short[] { 0 });	// [マップ-1]{種類, 停止エリア…}
 	public int[,] top_obj_make_tbl;
 	public float view_scale;
 	public float view_x;
 	public float view_y;
 	public int warp_chk_flg;
-	public int[,] world_ride_map_flg_idx_tbl;
-	public int[,] world_ride_pos_idx_tbl;
-	public int[,] world_snow_area_tbl;
-	public int[] flg_eve_sys_set_cancel_tbl;
+	public int[,] world_ride_map_flg_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 } };	// [乗り物, 世界]乗っているフラグ番号 -1:無し
+	public int[,] world_ride_pos_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 } };	// [乗り物*2+x/y 0-5, 6+乗り物 フラグ, 世界] 変数番号 -1:無し
+	public int[,] world_snow_area_tbl = new int[0, 4];	// {x0,y0,x1,y1} 雪の範囲（無し）
+	public int[] flg_eve_sys_set_cancel_tbl = { };	// フラグ230+nを立てないイベント番号
 	public int msg_show_flg;
 	public int msg_skip_wait;
 	public int[][][] prologue_img_tbl;
@@ -95,6 +96,36 @@ public partial class gameSystem
 	int map_png_no;
 	int world_map_show_cnt;						// 読込中のマップ画像番号
 	const int MAP_PTN_NO = 1600;		// マップチップ画像のパターン番号（all_idx の末尾側）
+	const int MAP_IMG_NO = 70;			// マップチップ画像のスロット
+	const short FIELD_HP_START = 100;	// 新しいゲームのフィールド体力
+	static readonly short[] map_chip_ptn = { 0, 0, 64, 64 };	// 1チップ分。描画時にずらして切り出す
+
+	static T[][] map_rows<T>(int n, T[] row)
+	{
+		T[][] tbl = new T[n][];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = row;
+		}
+		return tbl;
+	}
+	// 角をすべらせて進む表：行0(速い時),行2(遅い時)から。どちらもすぐ終わる
+	static int[][][] nuru_tbl_make()
+	{
+		int[][][] tbl = new int[8][][];
+		for (int v = 0; v < 8; v++) {
+			tbl[v] = new int[][] { new int[] { 0, 0, v }, new int[] { -1, -1, 0 }, new int[] { 0, 0, v }, new int[] { -1, -1, 0 } };
+		}
+		return tbl;
+	}
+	// 敵が出るマップ：20（最初の村19の外の野原）
+	static int[][] map_emy_make(int n)
+	{
+		int[][] tbl = new int[n][];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = new int[] { i == 20 ? 1 : 0 };
+		}
+		return tbl;
+	}
 
 	/*
 	 * マップデータファイル（リトルエンディアン）。map_ptn_file_tbl[マップ番号(scr_hensu[299])][種類] が名前。
@@ -285,17 +316,35 @@ public partial class gameSystem
 	{
 		draw_chr_sub(app, ptn, x, y - app.gchr_up_disp_y[0], flg, pri, alpha, zoom);
 	}
-	// 主人公の初期化
+	// 主人公の初期化　ワープ先（worpPos）に置く。位置の無いワープと新しいゲーム（出発点 251,252 が未設定）は地名の出発点(set_map_pos)
 	public void gctrl_gchr_init(GameLib app)
 	{
 		int p = app.plyIdx;
+		if (app.worpFlg != 0 && app.worpPosX >= 0) {
+			app.gchr_x[p] = (short)app.worpPosX;
+			app.gchr_y[p] = (short)app.worpPosY;
+			app.gchr_muki[p] = (sbyte)app.worpMuki;
+		} else if (app.worpFlg != 0 || app.continue_flg == 0 && app.scr_hensu[251] == 0 && app.scr_hensu[252] == 0) {
+			set_map_pos(app, app.scr_hensu[260]);
+			app.gchr_x[p] = app.scr_hensu[251];
+			app.gchr_y[p] = app.scr_hensu[252];
+		}
+		app.worpFlg = 0;
+		// フィールドの体力は 3718+キャラ（最大 3720+キャラ）に預けてある。新しいゲームでは最初の値
+		int c = app.scr_hensu[269 + p];
+		if (c >= 0 && c < 2) {
+			if (app.scr_hensu[3720 + c] == 0) {
+				app.scr_hensu[3720 + c] = app.scr_hensu[3718 + c] = FIELD_HP_START;
+			}
+			app.gchr_hp[p] = app.scr_hensu[3718 + c];
+		}
 		app.gchr_flg[p] |= 1;
 		app.gchr_object_x[p] = app.gchr_old_x[p] = app.gchr_x[p];
 		app.gchr_object_y[p] = app.gchr_old_y[p] = app.gchr_y[p];
 		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
 		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
 		if (app.gchr_spd[p] == 0) {
-			app.gchr_spd[p] = (short)(USER_KEY_BUTTON_MAX / cel_move_cnt);
+			app.gchr_spd[p] = (short)(USER_KEY_BUTTON_MAX / (cel_move_cnt > 0 ? cel_move_cnt : 8));	// 最初の読込では未設定
 		}
 	}
 	// マップ読込：高さ
@@ -318,7 +367,7 @@ public partial class gameSystem
 	public void gctrl_map_png_set(GameLib app, int map, int pla)
 	{
 		map_png_no = map_atr_file_table[map][1];
-		image_ptn_set_name_png(app, string.Format("map_{0:000}", map_png_no), MAP_PTN_NO, null, -1, 0, KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png(app, "map", MAP_IMG_NO, map_chip_ptn, MAP_PTN_NO, map_png_no, KEY_ALL_WORK_IDX);
 	}
 	// マップ読込：パターンと当たり、属性区分
 	public void gctrl_map_ptn_tbl_get(GameLib app, int map, int pla)
@@ -407,6 +456,7 @@ public partial class gameSystem
 	{
 		for (int v = 0; v <= app.scr_hensu[290]; v++) {
 			int sx = app.v2_scr_x[v], sy = app.v2_scr_y[v];
+			setClipPush();
 			setClip(app.v2_scr_ofs_x[v], app.v2_scr_ofs_y[v], app.v2_scr_put_dot_size_x[v], app.v2_scr_put_dot_size_y[v]);
 			for (int layer = 0; layer < 2; layer++) {
 				for (int cy = sy / USER_KEY_BUTTON_MAX; cy <= (sy + app.v2_scr_put_dot_size_y[v]) / USER_KEY_BUTTON_MAX; cy++) {

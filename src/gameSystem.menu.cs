@@ -4,7 +4,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public int[] amr_def_tbl = new int[70];	// 防具 175..244 の防御値
+	public int[] amr_def_tbl = amr_def_make();	// 防具 175..244 の防御値
 	public int[,] bk_party_soubi_idx_tbl = new int[8, 4];
 	public short[] bup00_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] bup01_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
@@ -16,43 +16,48 @@ public partial class gameSystem
 	public short[] bup07_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] bup08_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] bup09_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
-	public short[][] bup_num_tbl;
-	public int[] bup_pos_tbl;
-	public int[] chk_flg_tbl;
+	// 会話の立ち絵 1..10 (11 以上は行 10): 基本パターン番号, 予備, face_pos_tbl の行, 横のずらし
+	public short[][] bup_num_tbl = bup_num_make();
+	public int[] bup_pos_tbl = { 160, 560, 360, 360 };	// 立ち絵の位置 (左, 右, 中央) の中心 X
+	public int[] chk_flg_tbl = new int[8];	// sup_skill_tbl の行ごと: 見るフラグ (0 btl_chr_flg, 1 flg2, 2 stat, 3 flg3)
 	public bool code_menu_on;
 	public short[] copy_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public int delegate_idx;
 	public int[] fld_menu_idx_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14 };	// 0-9 メインメニュー, 10-14 システム
-	public short[][] gatya_atk_tbl;
-	public short[][][][] gatya_item_tbl;
-	public short[][] gatya_op_lv_tbl;
-	public int[] gatya_op_num_tbl;
-	public short[][][] gatya_op_tbl;
-	public int[][][] gatya_rare_tbl;
-	public short[][][][] gatya_seed_item_tbl;
+	// うんだめし: 行 = ランク (0 ふくびきけん, 1-4 種類１-４)
+	public short[][] gatya_atk_tbl = gatya_atk_make();		// [ランク][レア度] 武器の攻撃力
+	public short[][][][] gatya_item_tbl = gatya_item_make();	// [ランク][武器の種類][レア度] 出る武器
+	public short[][] gatya_op_lv_tbl = gatya_op_lv_make();		// [ランク][段階] 付加能力のレベル
+	public int[] gatya_op_num_tbl = new int[5];			// [ランク] 付加能力の数 (なし)
+	public short[][][] gatya_op_tbl = gatya_op_make();		// [ランク][段階] 付加能力の番号 (なし)
+	public int[][][] gatya_rare_tbl = gatya_rare_make();		// [0 武器 1 付加能力 2 レベル 3 種][ランク][段階] 確率(%)
+	public short[][][][] gatya_seed_item_tbl = gatya_seed_item_make();	// [ランク][レア度][組] (アイテム, 個数) の並び
 	public short[] help_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
-	public int[][] help_ptn_tbl;
+	public int[][] help_ptn_tbl = help_ptn_make();	// ヘルプ文の #nnn: パターン番号 (負で表示なし), X, Y
 	public int[] item_base_tbl = { 0, 115, 175, 245, 295 };	// 道具, 武器, 防具, 装飾品, 貴重品 の先頭番号
-	public int[][] item_dat_tbl = new_int_tbl(331, 4);
+	// アイテム: 0 フラグ, 1 スキル番号・割合, 2 効果番号, 3 装備できるキャラのビット (item_dat_make)
+	public int[][] item_dat_tbl = item_dat_make();
 	public int[] item_grp_tbl = { 0, 1, 2, 3 };	// アイテム画面の分類 → item_list_make の種類
-	public short[] item_guild_shop_tbl;
-	public int[][] item_heal_hmp_add_tbl;
-	public int[] item_heal_hp_add_tbl;
-	public int[] item_heal_mp_add_tbl;
-	public int[] item_shop_tbl = new int[295];
+	public short[] item_guild_shop_tbl = item_guild_shop_make();	// 交換所: (メダル数, アイテム) の並び
+	// 回復量: ＨＰ 効果 1-8 (6-8 全員), ＭＰ 効果 9-13, ＨＰとＭＰ 効果 14-19 (18,19 全員)
+	public int[][] item_heal_hmp_add_tbl = { new int[] { 500, 1000, 3000, 6000, 1000, 3000 }, new int[] { 100, 200, 400, 800, 200, 400 } };
+	public int[] item_heal_hp_add_tbl = { 100, 500, 1000, 3000, 6000, 1000, 2250, 5500 };
+	public int[] item_heal_mp_add_tbl = { 50, 100, 200, 400, 999 };
+	public int[] item_shop_tbl = item_shop_make();	// アイテムごと: 売っている店のビット (1 << 店番号)
 	public int[] item_type_tbl = { 0, 1, 2, 4, 5 };	// 種類 → 装備タイプ (4 = 装飾品)
-	public int[][] job_equ_rank;
-	public int[] job_equ_stat_tbl;
+	public int[][] job_equ_rank = job_equ_rank_make();	// [ジョブ][0 こうげき 1 ぼうぎょ] equ_par_tbl の段階
+	public int[] job_equ_stat_tbl = job_equ_stat_make();	// [レベル] 装備の基本値 (キャラ 3 以降)
 	Delegate[][] menu_func_tbl = new Delegate[16][];
 	public int menu_ok_wait;
 	public int menu_ret_cancel_flg;
 	public int menu_ret_req_flg;
 	public int menu_ret_snd_cancel_flg;
 	public sbyte menu_stat_img_set_flg;
-	public string[][] name_input_btn_str_tbl;
-	public short[][][] name_input_btn_tbl;
-	public string[] name_input_str2_tbl = new string[5];
-	public string[] name_input_str3_tbl = new string[4];
+	// 名前入力: [モード][キー] キーの文字コード (name_str_tbl の添字) と表示
+	public short[][][] name_input_btn_tbl = name_btn_make();
+	public string[][] name_input_btn_str_tbl = name_btn_str_make();
+	public string[] name_input_str2_tbl = { "ひらがな", "カタカナ", "きごう", "決定" };	// 右の列
+	public string[] name_input_str3_tbl = { "＜", "＞", "もどる", "けす" };	// 記号ページのボタン
 	public static int[] num_keta_tbl;
 	public static int[][] opt_chg_chk_tbl;
 	public int[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 9, 11 };	// せってい画面の行 → opt_dat_str の番号
@@ -64,25 +69,25 @@ public partial class gameSystem
 		{ 100, 44, 50 }, { 100, 44, 50 }, { 100, 44, 60 }, { 96, 40, 48 }, { 96, 36, 38 },
 		{ 279, 0, 138 }, { 210, 0, 138 }, { 141, 0, 138 }, { 72, 0, 138 }, { 3, 0, 138 },
 	};
-	public int[] sort_mode_tbl;
-	public int[][] soubi_kouka_tbl = new_int_tbl(180, 2);	// 装備 115..294: 効果番号, 効果量
-	public int[] soubi_stat_idx_tbl = new int[6];
+	public int[] sort_mode_tbl = new int[8];	// sup_skill_tbl の行ごと: param_chr_sort_set の並べ方
+	public int[][] soubi_kouka_tbl = soubi_kouka_make();	// 装備 115..294: 効果番号, 効果量
+	public int[] soubi_stat_idx_tbl = { 10, 11, 2, 3, 4, 5 };	// そうび画面の能力 (chr_para_get の mode)
 	public int[] soubi_type_tbl = { 1, 2, 3, 3 };	// 装備欄 → item_base_tbl の種類
 	public int[] soubi_type_tbl2 = { 0, 1 };	// さいきょう装備の種類 → 装備欄
-	public string[,] spe_chr_soubi_tbl;
-	public int[] stat_bup_start_tbl;
-	public int[] stat_darw_icon_tbl;
-	public int[] stat_darw_list;
-	public int[,] stat_hyoujyou_ofs_tbl;
-	public int[] stat_hyoujyou_start_tbl;
-	public int[] stat_idx_tbl;
+	public string[,] spe_chr_soubi_tbl = spe_chr_soubi_make();	// キャラ KEY_DIR_5 以降の固定装備の表示
+	public int[] stat_bup_start_tbl = stat_bup_make(0);		// [キャラ] 立ち絵の基本パターン (bupNN_ptn の先頭)
+	public int[] stat_darw_icon_tbl = { 90, 91, 92, 93, 94, 95, 96 };	// stat_darw_list の行ごとのアイコンのパターン
+	public int[] stat_darw_list = { 512, 1024, 2048, 4096, 8192, 16384, 32768 };	// じょうたい異常のビット
+	public int[,] stat_hyoujyou_ofs_tbl = new int[KEY_DIR_12, 4];	// [キャラ] 顔 X,Y, 口 X,Y のずらし
+	public int[] stat_hyoujyou_start_tbl = stat_bup_make(15);	// [キャラ] 表情パターンの先頭
+	public int[] stat_idx_tbl = { 2, 3, 4, 5, 8, 9 };	// ステータス画面の能力 (stat_str_tbl の順, chr_para_get の mode)
 	public short[] sys00_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] sys01_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] sys02_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public short[] title_new_ptn;	// 切り出しデータ (x,y,w,h の並び)、無ければ null
 	public int[] top_msg_col_tbl = { 0xFFFFFF, 0xFFFF00, 0xFF7676, 0x76B0FF, 0x76FF76, 0xFFB000, 0x949494, 0xFFFFFF };
 	public short[] wep_list_idx_tbl = new_order_tbl(115, 60);	// 店に並べる武器の順
-	public int[] wep_str_tbl = new int[60];	// 武器 115..174 の攻撃力
+	public int[] wep_str_tbl = wep_str_make();	// 武器 115..174 の攻撃力
 	public int[] win_col_ptn_tbl = { 0x102040, 0x204080, 0x402020, 0x204020, 0x404040, 0x102040, 0x102040, 0x102040, 0x102040, 0x102040, 0x102040, 0x000000, 0x102040, 0x102040, 0x102040, 0x102040 };
 	// 入手順の所持品 (item_chk が追加し、無くなったら詰める)
 	short[] have_item_keep_list = new short[450];

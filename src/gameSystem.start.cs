@@ -80,6 +80,7 @@ public partial class gameSystem
 	{
 		app.startGameTime = currentTimeMillis();
 		app.suspendTime = 0;
+		bos_war_item_init(app);
 	}
 
 	//	ゲーム進行時間（1/1000秒）：セーブ済み時間＋今回のプレイ時間

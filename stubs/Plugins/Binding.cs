@@ -29,7 +29,6 @@ public class Binding {
 		if (string.IsNullOrEmpty(dir)) {
 			dir = Path.Combine(Directory.GetCurrentDirectory(), "savedata");
 		}
-		Directory.CreateDirectory(dir);
 		return dir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir : dir + Path.DirectorySeparatorChar;
 	}
 
