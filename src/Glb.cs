@@ -21,15 +21,3 @@ namespace Glb
 namespace glb_Def
 {
 }
-
-namespace LNUI
-{
-}
-
-namespace Slb.AprDrv
-{
-}
-
-namespace Asyncoroutine
-{
-}
