@@ -19,6 +19,9 @@ namespace GameSystem.Tests
 		{
 			SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "gs-test-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+			// a new process of the game: its start-up state is static
+			gameSystem.gameWork = new gameSystem.GameWork();
+			gameSystem.first_exec_flg = 0;
 			Player.Start();
 		}
 

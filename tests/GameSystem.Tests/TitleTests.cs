@@ -1,0 +1,218 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace GameSystem.Tests
+{
+	// Boot, title, settings, help, the title's links, exit dialog, suspend/resume.
+	public class TitleTests
+	{
+		static gameSystem Game(Play p) => (gameSystem)p.Player.Game;
+		static gameSystem.GameLib App(Play p) => Game(p).gameLibWork;
+		static object Shared(Play p) => typeof(gameSystem).GetField("shared_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game(p));
+		static void SetCrack(Play p, int v)
+		{
+			object s = Shared(p);
+			s.GetType().GetField("crack_flg").SetValue(s, v);
+		}
+		// Taps a title entry twice (the first tap highlights it); x,y in screen pixels.
+		static void Choose(Play p, int x, int y)
+		{
+			p.Player.Touch(x, y);
+			p.Player.Wait(3);
+			p.Player.Touch(x, y);
+			p.Player.Wait(30);
+		}
+		// A later start: the consent is answered, so the logo and the press screen lead to the title.
+		static Play Restart(string dir)
+		{
+			Play p = Start(dir);
+			p.Player.Wait(150);
+			// the first key event of a start only switches the key reader on (icade_key_event_chk)
+			p.Player.Key(KeyCode.Return);
+			p.Player.Key(KeyCode.Return);
+			p.WaitFor("はじめから");
+			return p;
+		}
+		static Play Start(string dir = null) => new Play(dir);
+		static Play Title()
+		{
+			Play p = Start();
+			p.ToTitle();
+			p.Player.Wait(10);
+			return p;
+		}
+
+		[Fact]
+		public void BootCreatesTheSystemSaveAndKeepsTheConsent()
+		{
+			Play p = Title();
+			Assert.True(File.Exists(Path.Combine(p.SaveDir, "savedata0")));
+			Assert.Equal(1, App(p).sys_save[gameSystem.KEY_DIR_MOVE]);
+			Assert.Equal(1, App(p).sys_save[gameSystem.KEY_DIR_SHARP]);
+			Assert.True(Analytics.enabled);
+			// the next start reads it: no consent question, straight to the logo and the title
+			Play q = Start(p.SaveDir);
+			q.Player.Wait(60);
+			Assert.NotEqual(79, (int)App(q).gamPha);
+			Assert.NotEqual(111, (int)App(q).gamPha);
+			Assert.Equal(1, App(q).sys_save[gameSystem.KEY_DIR_SHARP]);
+			q.Player.Wait(90);
+			q.Player.Key(KeyCode.Return);
+			q.Player.Key(KeyCode.Return);
+			q.WaitFor("はじめから");
+		}
+
+		[Fact]
+		public void BootErrorShowsTheErrorScreen()
+		{
+			Play p = Start("/dev/null/sub");
+			p.WaitFor("ERROR 1", 60);
+			Assert.False(p.Shows("しょうかい"));
+		}
+
+		[Fact]
+		public void TitleMenuKeysAndTouch()
+		{
+			Play p = Title();
+			gameSystem.GameLib a = App(p);
+			Assert.Equal(0, (int)a.selNum);
+			p.Player.Key(KeyCode.RightArrow);
+			p.Player.Wait(3);
+			Assert.Equal(2, (int)a.selNum);
+			p.Player.Key(KeyCode.DownArrow);
+			p.Player.Wait(3);
+			Assert.Equal(3, (int)a.selNum);
+			p.Player.Key(KeyCode.Return);
+			p.WaitFor("ＢＧＭ音量", 60);
+		}
+
+		[Fact]
+		public void TitleDisablesContinueAndLoadWithoutASave()
+		{
+			Play p = Title();
+			gameSystem.GameLib a = App(p);
+			Assert.Equal(0, a.ttlDsp);
+			// a tap on つづきから (key 16) or コンティニュー (key 26) does nothing
+			Choose(p, 880, 430);
+			Choose(p, 150, 430);
+			Assert.Equal(7, (int)a.gamPha);
+		}
+
+		[Fact]
+		public void SettingsAreKept()
+		{
+			Play p = Title();
+			Choose(p, 600, 530);
+			p.WaitFor("ＢＧＭ音量", 60);
+			sbyte bgm = App(p).sys_save[2];
+			p.Player.Key(KeyCode.RightArrow);
+			p.Player.Wait(3);
+			p.Player.Key(KeyCode.RightArrow);
+			p.Player.Wait(3);
+			Assert.NotEqual(bgm, App(p).sys_save[2]);
+			bgm = App(p).sys_save[2];
+			p.Player.Key(KeyCode.Escape);
+			p.WaitFor("はじめから", 120);
+			Play q = Restart(p.SaveDir);
+			Assert.Equal(bgm, App(q).sys_save[2]);
+		}
+
+		[Fact]
+		public void HelpOpensAndReturns()
+		{
+			Play p = Title();
+			Choose(p, 300, 530);
+			Assert.Equal(18, (int)App(p).gamPha);
+			Assert.False(p.Shows("はじめから"));
+			p.Player.Key(KeyCode.Escape);
+			p.WaitFor("はじめから", 60);
+			Assert.Equal(7, (int)App(p).gamPha);
+			Assert.Equal(0, App(p).game_end_flg);
+		}
+
+		[Fact]
+		public void LinksOpenTheirUrlsAndReturn()
+		{
+			Play p = Title();
+			Application.OpenedURLs.Clear();
+			// 攻略／お問い合わせ
+			p.Player.Touch(780, 30);
+			p.Player.Wait(20);
+			Assert.Contains(Application.OpenedURLs, u => u.Contains("support"));
+			Assert.Equal(7, (int)App(p).gamPha);
+			// the social page (top left image)
+			p.Player.Touch(60, 30);
+			p.Player.Wait(20);
+			Assert.Contains(Application.OpenedURLs, u => u.Contains("facebook"));
+			p.Player.Key(KeyCode.Return);
+			p.Player.Key(KeyCode.Return);
+			p.WaitFor("はじめから", 60);
+		}
+
+		[Fact(Skip = "open: in phase 81 Return does not reach review_jump_set (kakin_chk_ctrl, selSys 1)")]
+		public void ReviewIsHiddenBehindTheCopyCheck()
+		{
+			Play p = Title();
+			Assert.False(p.Shows("レビュー"));
+			SetCrack(p, 0);
+			p.Player.Wait(2);
+			Assert.True(p.Shows("レビュー"));
+			Application.OpenedURLs.Clear();
+			Choose(p, 820, 530);
+			Assert.Equal(81, (int)App(p).gamPha);
+			p.Player.Key(KeyCode.Return);
+			p.Player.Wait(5);
+			p.Player.Key(KeyCode.Return);
+			p.Player.Wait(30);
+			Assert.Contains(Application.OpenedURLs, u => u.StartsWith("market://"));
+			p.WaitFor("はじめから", 60);
+		}
+
+		[Fact]
+		public void EscapeOnTheTitleAsksAndYesQuits()
+		{
+			Play p = Title();
+			p.Player.Key(KeyCode.Escape);
+			p.WaitFor("ゲームを終了しますか？", 20);
+			// いいえ returns to the title
+			p.Player.Key(KeyCode.Return);
+			p.Player.Wait(10);
+			Assert.Equal(4, (int)App(p).game_end_flg);
+			p.Player.Key(KeyCode.Escape);
+			p.WaitFor("ゲームを終了しますか？", 20);
+			p.Player.Key(KeyCode.UpArrow);
+			p.Player.Wait(3);
+			p.Player.Key(KeyCode.Return);
+			p.Player.Wait(3);
+			Assert.True(Application.QuitRequested);
+		}
+
+		[Fact(Skip = "open: a key held into the pause and let go during it still moves the title cursor after the resume")]
+		public void SuspendLeavesOutThePauseAndDropsHeldKeys()
+		{
+			Play p = Title();
+			gameSystem.GameLib a = App(p);
+			MethodInfo pause = typeof(gameSystem).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			long start = a.startGameTime;
+			Assert.NotEqual(0, start);
+			p.Player.Held.Add(KeyCode.RightArrow);
+			p.Player.Wait(1);
+			int sel = a.selNum;
+			// ten seconds away: no frames run while the program is paused
+			pause.Invoke(p.Player.Game, new object[] { true });
+			Time.Advance(10f);
+			p.Player.Held.Remove(KeyCode.RightArrow);
+			pause.Invoke(p.Player.Game, new object[] { false });
+			p.Player.Wait(1);
+			Assert.Equal(0, a.suspendTime);
+			Assert.InRange(a.startGameTime - start, 9900, 10200);
+			p.Player.Wait(5);
+			Assert.Equal(sel, (int)a.selNum);
+			Assert.Equal(7, (int)a.gamPha);
+		}
+	}
+}
