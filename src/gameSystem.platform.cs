@@ -609,6 +609,12 @@ public partial class gameSystem
 	void kakin_sub_ctrl(GameLib app, long back)
 	{
 		int ans = -1;
+		// 入ったばかり（タイトルのレビュー等）はカーソルを「はい」に
+		if (app.selAsk > 1)
+		{
+			app.selAsk = 0;
+			sel_ctrl_init(app, 0, 0, 2);
+		}
 		if ((app.joyTrg & tap_key_get(14, 2)) != 0L)
 		{
 			int idx = get_tap_key_idx(app.joyTrg, 14, 2);

@@ -105,6 +105,18 @@ namespace UnityPlayer
 			Wait(1);
 		}
 
+		// The program is paused for some seconds: no frames run, and what the keys did meanwhile
+		// is not seen as presses or releases when it resumes.
+		public void Pause(float seconds)
+		{
+			MethodInfo m = Game?.GetType().GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			m?.Invoke(Game, new object[] { true });
+			Time.Advance(seconds);
+			Input.SetFrame(Held);
+			Input.SetFrame(Held);
+			m?.Invoke(Game, new object[] { false });
+		}
+
 		// What the last frame drew: texts, then images.
 		public List<string> Screen()
 		{

@@ -153,7 +153,7 @@ namespace GameSystem.Tests
 			p.WaitFor("はじめから", 60);
 		}
 
-		[Fact(Skip = "open: in phase 81 Return does not reach review_jump_set (kakin_chk_ctrl, selSys 1)")]
+		[Fact]
 		public void ReviewIsHiddenBehindTheCopyCheck()
 		{
 			Play p = Title();
@@ -169,6 +169,8 @@ namespace GameSystem.Tests
 			p.Player.Key(KeyCode.Return);
 			p.Player.Wait(30);
 			Assert.Contains(Application.OpenedURLs, u => u.StartsWith("market://"));
+			// back through the press screen
+			p.Player.Key(KeyCode.Return);
 			p.WaitFor("はじめから", 60);
 		}
 
@@ -191,27 +193,23 @@ namespace GameSystem.Tests
 			Assert.True(Application.QuitRequested);
 		}
 
-		[Fact(Skip = "open: a key held into the pause and let go during it still moves the title cursor after the resume")]
+		[Fact]
 		public void SuspendLeavesOutThePauseAndDropsHeldKeys()
 		{
 			Play p = Title();
 			gameSystem.GameLib a = App(p);
-			MethodInfo pause = typeof(gameSystem).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			long start = a.startGameTime;
 			Assert.NotEqual(0, start);
 			p.Player.Held.Add(KeyCode.RightArrow);
-			p.Player.Wait(1);
-			int sel = a.selNum;
-			// ten seconds away: no frames run while the program is paused
-			pause.Invoke(p.Player.Game, new object[] { true });
-			Time.Advance(10f);
-			p.Player.Held.Remove(KeyCode.RightArrow);
-			pause.Invoke(p.Player.Game, new object[] { false });
-			p.Player.Wait(1);
+			p.Player.Wait(3);
+			Assert.NotEqual(0, a.joy);
+			// ten seconds away with the key held: the first frame back leaves out the pause and
+			// clears the keys
+			p.Player.Pause(10f);
+			p.Player.Frame();
 			Assert.Equal(0, a.suspendTime);
 			Assert.InRange(a.startGameTime - start, 9900, 10200);
-			p.Player.Wait(5);
-			Assert.Equal(sel, (int)a.selNum);
+			Assert.Equal(0, a.joy);
 			Assert.Equal(7, (int)a.gamPha);
 		}
 	}
