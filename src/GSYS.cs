@@ -39,12 +39,25 @@ public class GSYS
 		return hit < app.atrWlk[1] && (hit & 8192) == 0;
 	}
 
-	// 主人公のいるセルから(ax,ay)隣のセルへ進めるか　1:進める 0:進めない
+	// 主人公(x,y ドット)が(ax,ay)の向きへ KEY_DIR_18 ドット進めるか　1:進める 0:進めない
+	// タッチ移動は半マス(KEY_DIR_18)ずつ進むので、進んだ先で体(1マス)が掛かるセルを全部調べる
 	public int easy_map_chk(int x, int y, int ax, int ay)
 	{
-		int mx = x / gameSystem.USER_KEY_BUTTON_MAX + ax;
-		int my = y / gameSystem.USER_KEY_BUTTON_MAX + ay;
-		return cel_walk_chk(mx, my) ? 1 : 0;
+		int nx = x + ax * gameSystem.KEY_DIR_18;
+		int ny = y + ay * gameSystem.KEY_DIR_18;
+		int c = gameSystem.USER_KEY_BUTTON_MAX;
+		for (int my = cel_floor(ny, c); my <= cel_floor(ny + c - 1, c); my++) {
+			for (int mx = cel_floor(nx, c); mx <= cel_floor(nx + c - 1, c); mx++) {
+				if (!cel_walk_chk(mx, my)) {
+					return 0;
+				}
+			}
+		}
+		return 1;
+	}
+	static int cel_floor(int v, int c)
+	{
+		return v < 0 ? -1 : v / c;
 	}
 
 	// モデルを読み込んで idx に置く

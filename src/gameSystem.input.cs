@@ -83,8 +83,8 @@ public partial class gameSystem
 	public static byte backKeyPadFlg;
 	public static long backKeyTrg;
 	public int back_enable_flg;
-	public int[] bk_touch_pos_x = new int[3];
-	public int[] bk_touch_pos_y = new int[3];
+	public int[] bk_touch_pos_x = { -1, -1, -1 };	// -1: 保存したタップなし
+	public int[] bk_touch_pos_y = { -1, -1, -1 };
 	public int calac_key_x = -9999;	// -9999: mirrored origin not worked out yet
 	public int calac_key_y;
 	public int check_dim_key_csr_num;

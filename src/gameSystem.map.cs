@@ -90,7 +90,7 @@ public partial class gameSystem
 	public int[] flg_eve_sys_set_cancel_tbl = { };	// フラグ230+nを立てないイベント番号
 	public int msg_show_flg;
 	public int msg_skip_wait;
-	public int[][][] prologue_img_tbl;
+	public int[][][] prologue_img_tbl = { new int[0][] };	// [0]プロローグの絵 {絵 -1:間, 開始, 長さ, x, y, 0:全画面}（絵なし）
 	// 仕掛け蜘蛛の巣
 	COBWEB_CTRL[] cobweb_ctrl = new COBWEB_CTRL[8];
 	int map_png_no;
@@ -320,14 +320,15 @@ public partial class gameSystem
 	public void gctrl_gchr_init(GameLib app)
 	{
 		int p = app.plyIdx;
+		short x = app.gchr_x[p], y = app.gchr_y[p], muki = app.gchr_muki[p];
 		if (app.worpFlg != 0 && app.worpPosX >= 0) {
-			app.gchr_x[p] = (short)app.worpPosX;
-			app.gchr_y[p] = (short)app.worpPosY;
-			app.gchr_muki[p] = (sbyte)app.worpMuki;
+			x = (short)app.worpPosX;
+			y = (short)app.worpPosY;
+			muki = (short)app.worpMuki;
 		} else if (app.worpFlg != 0 || app.continue_flg == 0 && app.scr_hensu[251] == 0 && app.scr_hensu[252] == 0) {
 			set_map_pos(app, app.scr_hensu[260]);
-			app.gchr_x[p] = app.scr_hensu[251];
-			app.gchr_y[p] = app.scr_hensu[252];
+			x = app.scr_hensu[251];
+			y = app.scr_hensu[252];
 		}
 		app.worpFlg = 0;
 		// フィールドの体力は 3718+キャラ（最大 3720+キャラ）に預けてある。新しいゲームでは最初の値
@@ -339,13 +340,16 @@ public partial class gameSystem
 			app.gchr_hp[p] = app.scr_hensu[3718 + c];
 		}
 		app.gchr_flg[p] |= 1;
-		app.gchr_object_x[p] = app.gchr_old_x[p] = app.gchr_x[p];
-		app.gchr_object_y[p] = app.gchr_old_y[p] = app.gchr_y[p];
 		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
 		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
 		if (app.gchr_spd[p] == 0) {
 			app.gchr_spd[p] = (short)(USER_KEY_BUTTON_MAX / (cel_move_cnt > 0 ? cel_move_cnt : 8));	// 最初の読込では未設定
 		}
+		// 置く（固定小数点の位置、スクロール、主人公の効果の解除）。タップの行き先は捨てる（ワープと同じ）
+		gctrl_chara_worp(app, p, x, y, muki);
+		app.gchr_old_x[p] = x;
+		app.gchr_old_y[p] = y;
+		ply_next_pos_init(app);
 	}
 	// マップ読込：高さ
 	public void gctrl_map_height_get(GameLib app, int map, int pla)
