@@ -325,6 +325,11 @@ public partial class gameSystem
 			x = (short)app.worpPosX;
 			y = (short)app.worpPosY;
 			muki = (short)app.worpMuki;
+		} else if (app.worpFlg == 0 && app.continue_flg != 0) {
+			// ロード直後：メニューを開いた時（セーブ時）の位置
+			x = app.scr_hensu[294];
+			y = app.scr_hensu[295];
+			muki = app.scr_hensu[1110];
 		} else if (app.worpFlg != 0 || app.continue_flg == 0 && app.scr_hensu[251] == 0 && app.scr_hensu[252] == 0) {
 			set_map_pos(app, app.scr_hensu[260]);
 			x = app.scr_hensu[251];

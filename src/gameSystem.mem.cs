@@ -13,7 +13,7 @@ public partial class gameSystem
 		{
 			shared_data.key_disp_ofs[i] = new KeyOfs();
 		}
-		layer_zoom = new float[7];
+		layer_zoom = new float[] { 1f, 1f, 1f, 1f, 1f, 1f, 1f };	// 等倍
 		// ドラッグリスト・ドラム（drag_id 0～2）
 		drag_key_area_ofy = new int[3];
 		drag_btn_height = new int[3];

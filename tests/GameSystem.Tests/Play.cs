@@ -52,5 +52,24 @@ namespace GameSystem.Tests
 			Player.Key(KeyCode.Return);
 			WaitFor("はじめから");
 		}
+
+		public gameSystem Game => (gameSystem)Player.Game;
+		public gameSystem.GameLib App => Game.gameLibWork;
+
+		// New game from the title to the first map (village, map 19): difficulty, prologue, map load.
+		public void NewGame()
+		{
+			ToTitle();
+			Player.Key(KeyCode.Return);	// はじめから
+			WaitFor("難易度選択");
+			Player.Key(KeyCode.Return);	// ふつう
+			// the prologue scrolls faster while Return is held
+			Player.Held.Add(KeyCode.Return);
+			for (int i = 0; i < 600 && App.gamPha == 43; i++) Player.Frame();
+			Player.Held.Remove(KeyCode.Return);
+			for (int i = 0; i < 300 && App.gamPha != 13; i++) Player.Frame();
+			Assert.Equal(13, App.gamPha);
+			Player.Wait(30);	// the map fades in
+		}
 	}
 }
