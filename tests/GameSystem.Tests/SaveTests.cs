@@ -93,6 +93,32 @@ namespace GameSystem.Tests
 			play.Player.Wait(10);
 			Assert.Equal(1, play.App.clr_save_flg);
 			Assert.Equal(1, play.App.sys_save[gameSystem.KEY_DIR_5]);
+			// the clear save goes to a slot, then the title
+			play.WaitFor("セーブをする", 30);
+			for (int i = 0; i < 4 && !play.Shows("データ．１にセーブしますか？"); i++)
+			{
+				play.Player.Key(KeyCode.Return);
+				play.Player.Wait(10);
+			}
+			play.WaitFor("データ．１にセーブしますか？", 30);
+			Choose(play, 560, 340);
+			play.WaitFor("データ．１にセーブしました｡", 60);
+			Assert.True(play.Shows("◆"));
+			// back asks to return to the title (the first back after the message only closes
+			// it); yes, then the press screen
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(10);
+			play.Player.Key(KeyCode.Escape);
+			play.Player.Wait(10);
+			play.Player.Key(KeyCode.Escape);
+			play.Player.Wait(10);
+			Assert.Equal(1, play.App.genCnt);
+			play.Player.Key(KeyCode.UpArrow);
+			play.Player.Wait(5);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(60);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("はじめから", 300);
 		}
 	}
 }
