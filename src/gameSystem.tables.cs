@@ -37,8 +37,8 @@ public partial class gameSystem
 	public static string[] skill_name_tbl;
 	public static string[] skill_setumei_tbl;
 
-	// 戦闘コマンド(0-5 はボタン、3 は入れかえ、6 は右上の にげる)
-	public string[] btl_command_str = { "こうげき", "スキル", "オート", "いれかえ", "ぼうぎょ", "アイテム", "にげる" };
+	// 戦闘コマンド(0-5 はボタン、3 は入れかえ、6 は右上の にげる; 最初のカーソルは 2 = こうげき, btl_data_ini)
+	public string[] btl_command_str = { "ぼうぎょ", "スキル", "こうげき", "いれかえ", "オート", "アイテム", "にげる" };
 	// 全滅時の問い(q_active2 ごとに2行)と選択肢
 	public string[] btl_death_ask_msg = {
 		"全滅しました。", "",
@@ -92,11 +92,11 @@ public partial class gameSystem
 
 	// 確認ウィンドウの問い(空文字で終り)と答え
 	public string[][] menu_sel_str_tbl = {
-		new string[] { "確認0", "" },
+		new string[] { "スキルを確認したい", "キャラクターを選んでください", "" },
 		new string[] { "確認1", "" },
 		new string[] { "確認2", "" },
 		new string[] { "確認3", "" },
-		new string[] { "確認4", "" },
+		new string[] { "タイトルに戻りますか？", "" },
 		new string[] { "自動回復しますか？", "" },
 		new string[] { "確認6", "" },
 		new string[] { "確認7", "" },

@@ -333,6 +333,8 @@ namespace UnityEngine
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static bool QuitRequested { get; private set; }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+		// The player may set what the device's network reports; a new start is on a local network.
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); }
 		public static void Quit() { QuitRequested = true; }
@@ -340,8 +342,11 @@ namespace UnityEngine
 		{
 			OpenedURLs.Clear();
 			QuitRequested = false;
+			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 	}
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
 	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
