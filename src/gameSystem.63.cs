@@ -428,6 +428,8 @@ public partial class gameSystem
 			pngname = pngname + "1";
 		}
 		shared_data.sys_tex_font[idx] = makeTexture_png(79 + idx, pngname, 1);
+		image_file_size[idx * 2] = Iget_image_width(shared_data.sys_tex_font[idx]);
+		image_file_size[idx * 2 + 1] = Iget_image_height(shared_data.sys_tex_font[idx]);
 	}
 	void app_image_load()
 	{
@@ -885,6 +887,11 @@ public partial class gameSystem
 			news_window_release();
 			gameLibWork.end_idx = 1;
 			icade_key_csr_init();
+		}
+		// 4 (いいえ, back, or the title effect done) closes the dialog
+		if (gameLibWork.game_end_flg == 4) {
+			gameLibWork.game_end_flg = 0;
+			return;
 		}
 
 		if (gameLibWork.game_end_flg >= 2) {

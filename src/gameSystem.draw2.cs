@@ -9,7 +9,7 @@ public partial class gameSystem
 {
 	public sbyte[] file_cash_buff;
 	public int[] file_cash_buff_size;
-	public int[] image_file_size;
+	public int[] image_file_size = new int[22];	// システム画像 0-10 の幅, 高さ (image_set_tbl)
 	public sbyte[] img_load_type = new sbyte[SYS_KEY_BUTTON_ON];
 	// マップ番号(0-32)ごと：[1] マップチップ画像番号（map_nnn）
 	public int[][] map_atr_file_table = map_atr_file_make(33);

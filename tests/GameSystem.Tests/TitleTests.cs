@@ -37,6 +37,12 @@ namespace GameSystem.Tests
 			p.WaitFor("はじめから");
 			return p;
 		}
+		// A key press and a few frames, as a player types.
+		static void Press(Play p, KeyCode k)
+		{
+			p.Player.Key(k);
+			p.Player.Wait(3);
+		}
 		static Play Start(string dir = null) => new Play(dir);
 		static Play Title()
 		{
@@ -180,10 +186,11 @@ namespace GameSystem.Tests
 			Play p = Title();
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("ゲームを終了しますか？", 20);
-			// いいえ returns to the title
+			// いいえ closes the dialog and returns to the title
 			p.Player.Key(KeyCode.Return);
 			p.Player.Wait(10);
-			Assert.Equal(4, (int)App(p).game_end_flg);
+			Assert.Equal(0, (int)App(p).game_end_flg);
+			Assert.True(p.Shows("はじめから"));
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("ゲームを終了しますか？", 20);
 			p.Player.Key(KeyCode.UpArrow);
@@ -191,6 +198,97 @@ namespace GameSystem.Tests
 			p.Player.Key(KeyCode.Return);
 			p.Player.Wait(3);
 			Assert.True(Application.QuitRequested);
+		}
+
+		[Fact]
+		public void PadScreenMovesAndKeepsThePad()
+		{
+			Play p = Title();
+			Choose(p, 600, 530);
+			p.WaitFor("ＢＧＭ音量", 60);
+			// entry 5 opens the pad position screen
+			for (int i = 0; i < 5; i++) Press(p, KeyCode.DownArrow);
+			Press(p, KeyCode.Return);
+			p.WaitFor("操作パッド", 20);
+			// Left takes the pad, held Up moves it, Escape lets go, けっていする keeps it
+			Press(p, KeyCode.LeftArrow);
+			p.Player.Key(KeyCode.UpArrow, 5);
+			p.Player.Wait(3);
+			int y = App(p).genCnt;
+			Assert.True(y < 0);
+			Press(p, KeyCode.Escape);
+			Press(p, KeyCode.Return);
+			Assert.Equal(y, (short)((App(p).sys_save[203] & 255) << 8 | (App(p).sys_save[202] & 255)));
+			Press(p, KeyCode.Escape);
+			p.WaitFor("はじめから", 60);
+			// the next start opens the screen with the pad where it was left
+			Play q = Restart(p.SaveDir);
+			Choose(q, 600, 530);
+			q.WaitFor("ＢＧＭ音量", 60);
+			for (int i = 0; i < 5; i++) Press(q, KeyCode.DownArrow);
+			Press(q, KeyCode.Return);
+			q.WaitFor("操作パッド", 20);
+			Assert.Equal(y, App(q).genCnt);
+		}
+
+		[Fact]
+		public void EachHelpTopicOpensAndScrolls()
+		{
+			Play p = Title();
+			Choose(p, 300, 530);
+			// after the taps the first key press only brings back the key cursor
+			Press(p, KeyCode.Return);
+			string[] topics = { "基本そうさ", "つよさ", "スキル", "種族", "Ｊｏｂ．", "せんとうの説明", "せんとう結果", "その他" };
+			for (int t = 0; t < topics.Length; t++)
+			{
+				Assert.Equal(t, (int)App(p).help_sub_idx);
+				Press(p, KeyCode.Return);
+				Assert.True(p.Shows(topics[t]));
+				Assert.False(p.Shows(topics[(t + 1) % topics.Length]));
+				Assert.True(App(p).sys_menu_pha == 1, "topic " + t);
+				p.Player.Key(KeyCode.DownArrow, 10);
+				p.Player.Wait(3);
+				Assert.True(App(p).help_idx_sta > 0);
+				// back to the list, then to the next topic (two columns)
+				Press(p, KeyCode.Escape);
+				Assert.Equal(0, App(p).sys_menu_pha);
+				Press(p, t % 2 == 0 ? KeyCode.RightArrow : KeyCode.DownArrow);
+				if (t % 2 == 1) Press(p, KeyCode.LeftArrow);
+			}
+			Press(p, KeyCode.Escape);
+			p.WaitFor("はじめから", 60);
+		}
+
+		[Fact]
+		public void EscapeElsewhereReturnsToTheTitle()
+		{
+			Play p = Title();
+			// はじめから: on the difficulty screen Escape goes back to the title
+			Press(p, KeyCode.Return);
+			p.WaitFor("難易度選択");
+			Press(p, KeyCode.Escape);
+			p.WaitFor("はじめから", 30);
+			// in the prologue it asks; いいえ stays, はい ends at the press screen of the title
+			Press(p, KeyCode.Return);
+			p.WaitFor("難易度選択");
+			Press(p, KeyCode.Return);
+			p.Player.Wait(20);
+			Assert.Equal(43, (int)App(p).gamPha);
+			Press(p, KeyCode.Escape);
+			p.WaitFor("タイトルに戻りますか？", 20);
+			Press(p, KeyCode.Return);
+			p.Player.Wait(3);
+			Assert.False(p.Shows("タイトルに戻りますか？"));
+			Assert.Equal(43, (int)App(p).gamPha);
+			Press(p, KeyCode.Escape);
+			p.WaitFor("タイトルに戻りますか？", 20);
+			Press(p, KeyCode.UpArrow);
+			Press(p, KeyCode.Return);
+			p.Player.Wait(40);
+			Assert.Equal(0, (int)App(p).game_end_flg);
+			Assert.False(Application.QuitRequested);
+			Press(p, KeyCode.Return);
+			p.WaitFor("はじめから", 60);
 		}
 
 		[Fact]
