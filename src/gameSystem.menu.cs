@@ -995,6 +995,11 @@ public partial class gameSystem
 				snd_req_sub(app, 15, 1);
 				app.scr_hensu[301] = 0;
 				app.scr_hensu[303] = 0;
+				// \G1 の店: メッセージへ戻す (闘技場と同じ)
+				if (app.scr_hensu[276] == 3 && app.scr_hensu[277] == 1) {
+					app.scr_hensu[276] = 1;
+					app.scr_hensu[277] = 0;
+				}
 				app.cptDrw &= ~4096;
 				app.map_rewrite_flg = 1;
 				app.sftKeyChg = 0;

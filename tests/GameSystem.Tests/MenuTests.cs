@@ -158,5 +158,35 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 60);
 			Assert.Equal(7, play.App.gamPha);
 		}
+
+		// The ショップ tile: the copy check (crack_chk; the stand-in cannot vouch for the install)
+		// keeps it shut; behind the check it opens the DRP shop.
+		[Fact]
+		public void ShopTileIsShutByTheCopyCheck()
+		{
+			Play play = NewGame();
+			Tile(play, 9);
+			Assert.Equal(32, play.App.mnuFlg);
+			Assert.False(play.Shows("ＤＲＰショップ"));
+			object sd = typeof(gameSystem).GetField("shared_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(play.Game);
+			Assert.Equal(1, sd.GetType().GetField("crack_flg").GetValue(sd));
+			sd.GetType().GetField("crack_flg").SetValue(sd, 0);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("ＤＲＰショップ", 10);
+		}
+
+		// System: オプション (the fourth button) opens the settings as from the title; back returns.
+		[Fact]
+		public void SystemOptionsOpenTheSettings()
+		{
+			Play play = NewGame();
+			Tile(play, 8);
+			for (int i = 0; i < 3; i++) K(play, KeyCode.RightArrow, 3);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("せってい", 10);
+			Assert.True(play.Shows("ＢＧＭ音量"));
+			K(play, KeyCode.Escape, 10);
+			play.WaitFor("操作したい項目を選択してください", 10);
+		}
 	}
 }
