@@ -10,12 +10,13 @@ public partial class gameSystem
 	public int[][] KyukaTbl = { new int[] { -1, 0 } };	// [画像群]{氷床のパターン -1:無し, 層}
 	public int[][] MyukaTbl = { new int[] { -1, -1, 0 } };	// [画像群]{自動床パターン 最初, 最後 -1:無し, 層}
 	public int[][] air_ship_jump_pos_tbl;
-	public int[] b_chk_area = new int[4];
+	public int[] b_chk_area = { 4, 5, 6, 7 };	// 敵選択の4行の戦闘エリア (btl_emy_make の並び)
 	public int[][] map_emy_tbl = map_emy_make(33);	// [マップ番号]{敵出現 0/1}
 	public static short cel_move_cnt;
 	public int chr_draw_scale_half_flg;
-	public short[][] chr_ptn_idx_tbl = map_rows(165, new short[] { 0, 0 });	// [キャラ画像(image_ptn と同じ165)]{chr_ptn_tbl行, パターン基準}
-	public int[][] chr_ptn_tbl = map_rows(200, new int[] { 0, 1, 0, 1, 2, 3, 2, 3, 4, 5, 4, 5, 6, 7, 6, 7 });	// [行][向き*4+コマ] パターン
+	// [キャラ画像(image_ptn と同じ165)]{chr_ptn_tbl行 (0x8000|コマ:固定), パターン基準}　1:主人公 2:村人 3:宝箱(閉) 4:宝箱(開)
+	public short[][] chr_ptn_idx_tbl = chr_ptn_idx_make(165);
+	public int[][] chr_ptn_tbl = map_rows(200, new int[] { 0, 1, 0, 1, 2, 3, 2, 3, 4, 5, 4, 5, 6, 7, 6, 7 });	// [行][向き*4+コマ] シート上のコマ（向き 0右1上2左3下、2コマ歩き）
 	public int[][] chr_ver_chk_tbl;
 	public int cobweb_ctrl_cnt;
 	public int cock_draw_alpha;
@@ -97,6 +98,9 @@ public partial class gameSystem
 	int world_map_show_cnt;						// 読込中のマップ画像番号
 	const int MAP_PTN_NO = 1600;		// マップチップ画像のパターン番号（all_idx の末尾側）
 	const int MAP_IMG_NO = 70;			// マップチップ画像のスロット
+	const int CHR_IMG_NO = 17;			// マップのキャラ画像（chr_f/chr_d）のスロット
+	const int CHR_PTN_NO = 1610;		// キャラ画像のパターン番号（64x64 のコマ 8列x4段）
+	static readonly short[] chr_cel_ptn = chr_cel_make(8, 4);
 	const short FIELD_HP_START = 100;	// 新しいゲームのフィールド体力
 	static readonly short[] map_chip_ptn = { 0, 0, 64, 64 };	// 1チップ分。描画時にずらして切り出す
 
@@ -105,6 +109,29 @@ public partial class gameSystem
 		T[][] tbl = new T[n][];
 		for (int i = 0; i < n; i++) {
 			tbl[i] = row;
+		}
+		return tbl;
+	}
+	// キャラ画像の行：シートの段ごとに8コマ。宝箱は固定コマ
+	static short[][] chr_ptn_idx_make(int n)
+	{
+		short[][] tbl = new short[n][];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = new short[] { 0, (short)(CHR_PTN_NO + 8) };
+		}
+		tbl[1] = new short[] { 82, CHR_PTN_NO };
+		tbl[3] = new short[] { unchecked((short)0x8000), CHR_PTN_NO + 16 };
+		tbl[4] = new short[] { unchecked((short)0x8001), CHR_PTN_NO + 16 };
+		return tbl;
+	}
+	// 64x64 のコマを左上から横に並べた切り出し表 (x,y,w,h)
+	static short[] chr_cel_make(int w, int h)
+	{
+		short[] tbl = new short[w * h * 4];
+		for (int i = 0; i < w * h; i++) {
+			tbl[i * 4] = (short)(i % w * 64);
+			tbl[i * 4 + 1] = (short)(i / w * 64);
+			tbl[i * 4 + 2] = tbl[i * 4 + 3] = 64;
 		}
 		return tbl;
 	}
@@ -170,14 +197,10 @@ public partial class gameSystem
 	{
 		return area_emy_idx_get(app, area) >= 0 ? 1 : 0;
 	}
+	// 戦闘エリア 4..12 (3x3) にいる敵の番号 (area_emy_idx_set が書く)、いなければ -1
 	public int area_emy_idx_get(GameLib app, int area)
 	{
-		for (int i = 0; i < b_chk_area.Length; i++) {
-			if (b_chk_area[i] == area) {
-				return i;
-			}
-		}
-		return -1;
+		return (area >= 4 && area < 4 + app.area_emy_idx_tbl.Length) ? app.area_emy_idx_tbl[area - 4] : -1;
 	}
 	// キャラの表示画面を切り替える（2画面時）
 	public void char_view_change(GameLib app, int num)
@@ -230,12 +253,13 @@ public partial class gameSystem
 			app.map_rewrite_flg = 1;
 		}
 	}
-	public void draw_chr_sub(GameLib app, int ptn, int x, int y, int flg, int pri, int alpha, int zoom)
+	// キャラ画像のパターン基準 bas からコマ ptn を描く（bas -1:無し）
+	public void draw_chr_sub(GameLib app, int bas, int x, int y, int ptn, int pri, int alpha, int zoom)
 	{
-		if (ptn < 0) {
+		if (bas < 0) {
 			return;
 		}
-		draw_ptn_sub2(app, ptn, x, y, zoom, zoom, flg, alpha, 100, 0, 0, 0, 0, 0, pri);
+		draw_ptn_sub2(app, bas + ptn, x, y, zoom, zoom, 0, alpha, 100, 0, 0, 0, 0, 0, pri);
 	}
 	// キャラ作成（マップ配置データから）
 	public void gchr_Chara(GameLib app, int num, int x, int y, int img, int muki, int typ, int mov, int sx, int sy, int talk, int eve, int spd, int height, int spc, int flg, int think, int weight)
@@ -277,12 +301,16 @@ public partial class gameSystem
 	{
 		return app.gchr_flg[num] != 0 && (app.gchr_flg[num] & 0x30) == 0;
 	}
-	// 歩きパターンのカウンタ
+	// 歩きパターンのカウンタ（6カウントで1コマ、4コマか -1 で最初へ）
 	public void gchr_cnt_ctrl(GameLib app, int num)
 	{
-		if (app.gchr_x[num] != app.gchr_object_x[num] || app.gchr_y[num] != app.gchr_object_y[num] || (app.gchr_flg[num] & 0x40) != 0) {
-			app.gchr_ptn_cnt[num]++;
+		int cnt = app.gchr_ptn_cnt[num] + 1;
+		int row = app.image_ptn[app.gchr_image_num[num]];
+		int muki = app.gchr_muki[num] & 3;
+		if (cnt / 6 >= 4 || (row & 0x8000) == 0 && chr_ptn_tbl[row & 0x7fff][muki * 4 + cnt / 6] == -1) {
+			cnt = 0;
 		}
+		app.gchr_ptn_cnt[num] = (sbyte)cnt;
 	}
 	public void gchr_disp(GameLib app, int num)
 	{
@@ -290,7 +318,7 @@ public partial class gameSystem
 	}
 	public void gchr_draw_chr(GameLib app, int chr, int x, int y, int ptn, int zx, int zy, int idx, int z)
 	{
-		draw_chr_sub(app, chr_ptn_idx_tbl[chr][1] + ptn, x, y - z, 0, idx, 100, zx);
+		draw_chr_sub(app, chr_ptn_idx_tbl[chr][1], x, y - z, ptn, idx, 100, zx);
 	}
 	// 全キャラ消去
 	public void gchr_init(GameLib app)
@@ -307,14 +335,16 @@ public partial class gameSystem
 	{
 		draw_chr_sub(app, idx, x, y, 0, pri, alpha, zoom);
 	}
+	// 主人公を操作用のパターン（一枚絵）で描くときのパターン番号　-1:普通の歩き絵
+	// このマップデータのキャラ画像は歩き絵だけなので、常に -1
 	public int gchr_ptn_ctrl_idx_get(GameLib app, int num)
 	{
-		int img = app.gchr_image_num[num];
-		return chr_ptn_idx_tbl[img][0] + (app.gchr_ptn_cnt[num] / 8 & 1);
+		return -1;
 	}
-	public void gchr_up_disp(GameLib app, int ptn, int x, int y, int flg, int pri, int alpha, int zoom)
+	// 持ち上げられたキャラ（頭上の高さ分だけ上へ）
+	public void gchr_up_disp(GameLib app, int bas, int x, int y, int ptn, int pri, int alpha, int zoom)
 	{
-		draw_chr_sub(app, ptn, x, y - app.gchr_up_disp_y[0], flg, pri, alpha, zoom);
+		draw_chr_sub(app, bas, x, y - app.gchr_up_disp_y[0], ptn, pri, alpha, zoom);
 	}
 	// 主人公の初期化　ワープ先（worpPos）に置く。位置の無いワープと新しいゲーム（出発点 251,252 が未設定）は地名の出発点(set_map_pos)
 	public void gctrl_gchr_init(GameLib app)
@@ -345,6 +375,12 @@ public partial class gameSystem
 			app.gchr_hp[p] = app.scr_hensu[3718 + c];
 		}
 		app.gchr_flg[p] |= 1;
+		app.gchr_image_num[p] = 1;	// 主人公の絵は image_ptn[1]（get_ply_ptn）
+		// 穴に落ちる縮小表示は無し（対象キャラ -1、拡大率 100）
+		app.draw_chr_zoom_idx = app.draw_chr_zoom_idx_sub = app.chr_eve_num = app.chr_eve_num_sub = -1;
+		app.draw_chr_zoom = app.draw_chr_zoom_fall[0] = app.draw_chr_zoom_fall[1] = 100;
+		app.ply_act_flg = app.ply_act_num = -1;	// 動作（持ち上げ等）無し
+		app.worp_name_bk = -1;	// ワープ床の地名は使い終えた（-1:無し。0 だと次のワープで地名0に戻る）
 		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
 		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
 		if (app.gchr_spd[p] == 0) {
@@ -618,7 +654,7 @@ public partial class gameSystem
 	// マップのキャラ画像
 	public void map_chr_img_set2(GameLib app, int map)
 	{
-		image_ptn_set_name_png(app, map <= 0 ? "chr_f" : "chr_d", 0, null, -1, 1, KEY_ALL_WORK_IDX);
+		image_ptn_set_name_png(app, map <= 0 ? "chr_f" : "chr_d", CHR_IMG_NO, chr_cel_ptn, CHR_PTN_NO, 1, KEY_ALL_WORK_IDX);
 	}
 	public void map_emy_tbl_get(GameLib app, int map, int pla)
 	{
@@ -664,6 +700,21 @@ public partial class gameSystem
 			break;
 		}
 		map_name_pos_y = app.map_name_y;
+		if (app.map_name_pha == 0 || app.map_name_idx < 0 || app.map_name_idx >= map_str.Length) {
+			return;
+		}
+		// 画面上の中央に帯と地名（フロアのある地名は階も）
+		string text = japan ? map_str[app.map_name_idx] : eng_map_str[app.map_name_idx];
+		if (app.map_name_floor_flg >= 0) {
+			text += " " + map_name_floor_chg(app, app.map_name_idx, app.scr_hensu[300] & 15, 0);
+		}
+		int w = get_str_width(text) + KEY_DIR_18;
+		int x = (screen_width - w) / 2;
+		app.map_name_y = 24;
+		map_name_pos_y = app.map_name_y + KEY_DIR_26;
+		fillRectRGB(x, app.map_name_y, w, KEY_DIR_26, (app.map_name_alpha * 255 / 200) << 24, -1, 1);
+		__setColor(app, 16777215u);
+		drawString_sub(app, text, x + w / 2, app.map_name_y + 4, 1);
 	}
 	// 地名にフロア数を付ける
 	public string map_name_floor_chg(GameLib app, int idx, int floor, int w)
@@ -826,14 +877,36 @@ public partial class gameSystem
 		msg_show_flg = 0;
 		msg_skip_wait = 0;
 	}
+	// スクリプトのメッセージ：窓(msg_window_draw の位置)の中に3行、出し終えた文字数(scr_msg_put_cnt / KEY_DIR_6)まで
 	public void scr_msg_draw(GameLib app)
 	{
-		msg_window_draw(app, 0, 320, 0);
-		_drawString(app.diaStr, 40, 350);
+		int put = app.scr_msg_put_cnt / KEY_DIR_6;
+		if (app.scr_msg_wait == 2) {
+			put = 0xffff;	// 選択中は全文（%@ が選択肢 uin_cnt を数える）
+		}
+		for (int i = 0; i < app.scr_msg.Length && put > 0; i++) {
+			if (!string.IsNullOrEmpty(app.scr_msg[i])) {
+				// 履歴(now_scr_msg)はこの行に一度だけ足される。出し終えた行はまとめて描く
+				app.scr_keep_msg_idx2 = (short)i;
+				app.scr_keep_msg_line[i] = 0;
+				_code_drawString(app, app.scr_msg[i], 0, 0, KEY_DIR_ANA_ALL3 + 32, 324 + screen_ofy + 16 + i * 40, 0, put >= app.scr_msg_cnt[i] ? 0xffff : put);
+			}
+			put -= app.scr_msg_cnt[i];
+		}
+		// 描いた回数（scr_go の入力止め）と、全文を描き終えた印（scr_msg_draw_chk 0 で次へ進める）
+		app.scr_msg_draw_cnt++;
+		msg_show_flg = 2;	// 出ている間は msg_skip_wait を戻さない（paint_sub）
+		if (app.scr_msg_put_cnt >= app.scr_msg_cnt_max) {
+			app.scr_msg_draw_chk = 0;
+		}
 	}
+	// 話し手の名前（%N の番号、999:無し）を窓の上に
 	public void scr_name_draw(GameLib app)
 	{
-		name_window_draw(app, 20, 280, 160, 40);
-		_drawString(app.diaSubStr, 40, 290);
+		if (app.name_win_cod == 999 || app.name_win_cod >= chr_name_tbl.Length) {
+			return;
+		}
+		name_window_draw(app, KEY_DIR_ANA_ALL3, 324 + screen_ofy - 48, 224, 48);
+		_drawString(chr_name_tbl[app.name_win_cod], KEY_DIR_ANA_ALL3 + 24, 324 + screen_ofy - 40);
 	}
 }

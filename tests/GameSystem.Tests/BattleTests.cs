@@ -1,0 +1,311 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace GameSystem.Tests
+{
+	// Battles on the field (map 20): encounter, the turn, victory, defeat menu, escape.
+	public class BattleTests
+	{
+		// New game, then the field through the warp request the scripts' warp command makes.
+		static gameSystem.GameLib ToField(Play play)
+		{
+			play.NewGame();
+			gameSystem.GameLib app = play.App;
+			app.worpMap = 20 << 2;
+			app.worpFlg = 2;
+			app.worpPosX = -1;
+			app.scr_hensu[6] = 6;
+			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
+			Assert.Equal(20, app.scr_hensu[299]);
+			app.ply_act_flg = -1;	// no action running (the player init leaves 0)
+			play.Player.Wait(30);
+			return app;
+		}
+
+		// Walks up and down the field until a battle starts and asks for the first command.
+		static int WalkToBattle(Play play, gameSystem.GameLib app)
+		{
+			// walk-ends counted by the encounter counter, which starts at 8 to 31 (encounter_init)
+			int steps = 0, left = play.Game.encount_step;
+			Assert.InRange(left, 1, 31);
+			for (int i = 0; i < 3000 && app.gamPha == 13; i++) {
+				int n = play.Game.encount_step;
+				play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);
+				if (play.Game.encount_step == n - 1) steps++;
+			}
+			Assert.Equal(left - 1, steps);	// the last walk-end meets the enemies
+			Assert.NotEqual(13, app.gamPha);
+			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
+			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
+			return steps;
+		}
+
+		// Presses Return whenever the battle asks for a command or target, until the battle ends.
+		static void FightWithReturn(Play play, gameSystem.GameLib app)
+		{
+			for (int i = 0; i < 3000 && app.gamPha == 34 && app.btl_pha != 53; i++) {
+				if (app.btl_pha == 2 || app.btl_pha == 7) play.Player.Key(KeyCode.Return, 1);
+				else play.Player.Frame();
+			}
+		}
+
+		// One key, then the frames the game needs before it takes the next one.
+		static void Press(Play play, KeyCode key)
+		{
+			play.Player.Key(key);
+			play.Player.Wait(4);
+		}
+
+		static int Gold(gameSystem.GameLib app) => app.scr_hensu[1] & 0xffff | app.scr_hensu[2] << 16;
+
+		[Fact]
+		public void WalkingOnTheFieldMeetsEnemiesAndShowsTheCommands()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			Assert.Equal(1, app.map_emy_flg);
+			WalkToBattle(play, app);
+			Assert.InRange(play.Game.encount_step, 8, 31);	// counted again for the next battle
+			foreach (string s in new[] { "こうげき", "スキル", "ぼうぎょ", "アイテム", "オート", "にげる", "スライム", "ワーカービー", "コボルト" })
+				Assert.True(play.Shows(s), s + "\n" + play.Screen);
+			Assert.Contains(play.Player.Screen(), l => l.Contains("ＨＰ30／30"));
+		}
+
+		[Fact]
+		public void AttacksWinTheBattleGiveExpGoldLevelAndGoBackToTheMap()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			int x = app.gchr_x[app.plyIdx], y = app.gchr_y[app.plyIdx];
+			int chr = app.scr_hensu[7931 + app.scr_hensu[7943] * 4];
+			int lv = app.scr_hensu[4001 + chr * 130 + 12], gold = Gold(app);
+			FightWithReturn(play, app);
+			play.WaitFor("戦闘に勝利した！", 100);
+			Assert.True(play.Shows("経験値　26"), play.Screen);
+			Assert.True(play.Shows("ゴールド　9"), play.Screen);
+			Assert.True(play.Shows("エイブラムはレベルが上がった！"), play.Screen);
+			Press(play, KeyCode.Return);
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal(20, app.scr_hensu[299]);
+			Assert.Equal((x, y), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+			Assert.Equal(gold + 9, Gold(app));
+			Assert.Equal(lv + 1, app.scr_hensu[4001 + chr * 130 + 12]);
+			// the next battle: the raised level gives a higher maximum HP
+			int hpmax = app.btl_chr_hp_max[0];
+			WalkToBattle(play, app);
+			Assert.True(app.btl_chr_hp_max[0] > hpmax, $"max HP {hpmax} -> {app.btl_chr_hp_max[0]}");
+		}
+			[Fact]
+		public void AutoBattleFightsAlone()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			// the cursor starts on こうげき (2); オート is below-left of it (4)
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.Return);
+			Assert.True(app.btl_auto_flg);
+			for (int i = 0; i < 2000 && app.gamPha == 34; i++) {
+				play.Player.Frame();
+				Assert.NotEqual(2, app.btl_pha);	// never asks for a command
+			}
+			play.WaitFor("戦闘に勝利した！", 100);
+		}
+
+		[Fact]
+		public void EscapeLeavesTheBattleBackOnTheMap()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			int x = app.gchr_x[app.plyIdx], y = app.gchr_y[app.plyIdx], gold = Gold(app);
+			Press(play, KeyCode.UpArrow);	// にげる (top right)
+			Press(play, KeyCode.Return);
+			play.WaitFor("戦闘から離脱しますか？", 10);
+			Press(play, KeyCode.Return);	// 離脱する
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.False(play.Shows("戦闘に勝利した！"));
+			Assert.Equal((x, y), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+			Assert.Equal(gold, Gold(app));
+		}
+
+		// The hero at 1 HP falls to the first blow.
+		static void LoseBattle(Play play, gameSystem.GameLib app)
+		{
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 1;
+			FightWithReturn(play, app);
+			Assert.Equal((34, 53), (app.gamPha, app.btl_pha));
+			play.Player.Wait(2);
+		}
+
+		[Fact]
+		public void DefeatMenuRefusesUnpaidReviveRetriesAndQuitsToTheTitle()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			LoseBattle(play, app);
+			Assert.True(play.Shows("メンバー全員が倒れました。"), play.Screen);
+			Assert.True(play.Shows("現在の所持ＤＲＰ：0"), play.Screen);
+			// row 0, the paid revive, needs 100 points: refused
+			Assert.Equal(0, app.selAsk);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(2);
+			Assert.Equal((34, 53, 0), (app.gamPha, app.btl_pha, (int)app.q_active2));
+			// row 1: retry from the snapshot, asked first
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(2);
+			Assert.Equal(54, app.btl_pha);
+			Assert.True(play.Shows("は　い"), play.Screen);
+			Press(play, KeyCode.Return);
+			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
+			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
+			Assert.Equal(30, app.btl_chr_hp[0]);
+			Assert.Equal(3, app.btl_chr_max - app.btl_ply_max);
+			Assert.True(play.Shows("スライム"), play.Screen);
+			// lose again; row 2: quit to the title
+			LoseBattle(play, app);
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(2);
+			Assert.Equal(54, app.btl_pha);
+			Press(play, KeyCode.Return);
+			for (int i = 0; i < 300 && app.gamPha != 7; i++) play.Player.Frame();
+			play.Player.Wait(200);
+			Press(play, KeyCode.Return);	// the press-to-start screen
+			play.WaitFor("はじめから");
+		}
+
+		[Fact]
+		public void AnItemHealsTheHeroAndLeavesTheBag()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			app.scr_flg[660 + 0] = 2;	// two of item 0 (HP +100) in the bag
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 10;
+			Press(play, KeyCode.DownArrow);	// アイテム (below こうげき)
+			Press(play, KeyCode.Return);
+			Assert.True(play.Shows("低級きずぐすり　2"), play.Screen);
+			Assert.Equal(2, (int)app.btl_com_pha);
+			Press(play, KeyCode.Return);	// the first item
+			Assert.Equal(6, app.btl_pha);	// on a member
+			int t0 = app.btl_all_trun;
+			Press(play, KeyCode.Return);	// the hero
+			bool used = false;
+			for (int i = 0; i < 400 && app.btl_all_trun == t0 && app.gamPha == 34; i++) {
+				play.Player.Frame();
+				used |= play.Shows("エイブラムは低級きずぐすりをつかった");
+			}
+			Assert.True(used);
+			Assert.Equal(1, (int)app.scr_flg[660 + 0]);
+			// +100 up to the maximum 30, less the enemies' blows of the turn (under 20)
+			Assert.InRange(app.btl_chr_hp[0], 11, 30);
+		}
+
+		// ---- rules the jobs rest on ----
+
+		[Fact]
+		public void GuardHalvesTheDamage()
+		{
+			Play play = new Play();
+			gameSystem game = play.Game;
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.Return);	// ぼうぎょ
+			for (int i = 0; i < 200 && (app.btl_chr_flg[0] & 1) == 0; i++) play.Player.Frame();
+			Assert.True(play.Shows("エイブラムは身を守っている"), play.Screen);
+			// an enemy of strength 100 on the guarding hero: half of 100 - def/2, spread 1/8
+			int e = app.btl_ply_max, full = 100 - app.btl_chr_def[0] / 2;
+			app.btl_chr_str[e] = 100;
+			app.nor_atk_cri_flg[0] = false;
+			for (int k = 0; k < 20; k++)
+				Assert.InRange(game.btl_damage_get(app, e, 0, 0), full * 44 / 100 - 1, full * 56 / 100 + 1);
+			app.btl_chr_flg[0] &= ~1;
+			for (int k = 0; k < 20; k++)
+				Assert.InRange(game.btl_damage_get(app, e, 0, 0), full * 88 / 100 - 1, full * 112 / 100 + 1);
+		}
+
+		[Fact]
+		public void SleepBlocksTheActionUntilItWearsOff()
+		{
+			Play play = new Play();
+			gameSystem game = play.Game;
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = app.btl_chr_hp_max[0] = 999;
+			// the sleep ailment (status 11, bit 2048) for two turn ends
+			game.btl_status_set(app, 0, 11, 100);
+			Assert.True(app.attack_hit_flg);
+			game.stat_counter_set(app, 0, 4, 2, 2);
+			int[] hp = Enumerable.Range(app.btl_ply_max, 3).Select(i => app.btl_chr_hp[i]).ToArray();
+			// this turn's command was asked already: it is dropped when its turn comes
+			Press(play, KeyCode.Return);
+			Press(play, KeyCode.Return);
+			play.WaitFor("エイブラムはうごけない！", 300);
+			int asked = 0;
+			for (int i = 0; i < 600 && app.btl_all_trun < 3; i++) {
+				if (app.btl_pha == 2) asked++;
+				play.Player.Frame();
+			}
+			Assert.Equal(0, asked);
+			Assert.Equal(hp, Enumerable.Range(app.btl_ply_max, 3).Select(i => app.btl_chr_hp[i]).ToArray());
+			// awake from the third turn: asked for a command again
+			for (int i = 0; i < 300 && app.btl_pha != 2; i++) play.Player.Frame();
+			Assert.Equal(2, app.btl_pha);
+			Assert.Equal(0, app.btl_chr_stat[0] & 2048);
+		}
+
+		[Fact]
+		public void AFallenEnemyNoLongerActs()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			int e = app.btl_ply_max;	// スライム
+			app.btl_chr_hp[e] = app.btl_chr_hp_write[e] = 1;
+			app.btl_chr_agl[0] = 100;	// the hero first
+			bool dead = false;
+			for (int i = 0; i < 600 && app.btl_all_trun < 3 && app.gamPha == 34; i++) {
+				if (app.btl_pha == 2 || app.btl_pha == 7) play.Player.Key(KeyCode.Return, 1); else play.Player.Frame();
+				if (app.btl_chr_hp[e] <= 0) dead = true;
+				if (dead && app.btl_pha == 32) Assert.NotEqual(e, (int)app.btl_act_que_tbl[0]);
+			}
+			Assert.True(dead);
+		}
+
+		[Fact]
+		public void AnEventBattleRefusesEscapeAndLetsTheMessageGoOn()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			// what a script's message \G0 with group 0 sets (msg_game_set, then message wait 5)
+			app.scr_hensu[317] = 0;
+			app.scr_hensu[277] = 0;
+			app.scr_hensu[276] = 2;
+			app.scr_msg_wait = 5;
+			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
+			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
+			Assert.False(app.btl_esc_flg);
+			Assert.False(play.Shows("にげる"), play.Screen);
+			Press(play, KeyCode.UpArrow);
+			Press(play, KeyCode.Return);
+			Assert.NotEqual(49, app.btl_pha);	// no escape question
+			FightWithReturn(play, app);
+			play.WaitFor("戦闘に勝利した！", 100);
+			Press(play, KeyCode.Return);
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal(1, (int)app.scr_hensu[276]);	// 1: the waiting message (scr_msg_wait 5) goes on
+		}
+	}
+}
