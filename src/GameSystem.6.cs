@@ -57,7 +57,16 @@ public partial class gameSystem
 		return ret;
 	}
 	private short get_atr_data(GameLib app, int x, int y) {
-		return 0;
+		// マップの当たりに、立っているキャラ（足元で調べる種類以外）の印 0xaa を重ねる
+		int hit = map_data_get(app, x / USER_KEY_BUTTON_MAX, y / USER_KEY_BUTTON_MAX);
+		for( int i = 0; i < app.eveChrCnt; i++ ) {
+			int t = app.gchr_char_type[i];
+			if( i != app.plyIdx && gchr_chk_life(app, i) && t != 2 && t != 9 && t != 11 && t != KEY_DIR_SC_UP &&
+				x >= app.gchr_x[i] && x < app.gchr_x[i] + app.gchr_atr_size_x[i] && y >= app.gchr_y[i] && y < app.gchr_y[i] + app.gchr_atr_size_y[i] ) {
+				hit |= 0xaa;
+			}
+		}
+		return (short)hit;
 	}
 
 	//----------------------------------------------------------------------

@@ -27,7 +27,7 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl;
-	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 7 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl;
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
@@ -880,10 +880,10 @@ public partial class gameSystem
 	// スクリプトのメッセージ：窓(msg_window_draw の位置)の中に3行、出し終えた文字数(scr_msg_put_cnt / KEY_DIR_6)まで
 	public void scr_msg_draw(GameLib app)
 	{
-		int put = app.scr_msg_put_cnt / KEY_DIR_6;
 		if (app.scr_msg_wait == 2) {
-			put = 0xffff;	// 選択中は全文（%@ が選択肢 uin_cnt を数える）
+			app.scr_msg_put_cnt = app.scr_msg_cnt_max;	// 選択肢が開いたら全文を出し終えた事に（%@ の部分描画と同じ）
 		}
+		int put = app.scr_msg_put_cnt / KEY_DIR_6;
 		for (int i = 0; i < app.scr_msg.Length && put > 0; i++) {
 			if (!string.IsNullOrEmpty(app.scr_msg[i])) {
 				// 履歴(now_scr_msg)はこの行に一度だけ足される。出し終えた行はまとめて描く

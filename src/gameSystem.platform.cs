@@ -150,9 +150,10 @@ public partial class gameSystem
 	}
 
 	// mode 0 shows the banner at the next paint; mode 1 only prepares it (kept hidden).
+	// No banner while ads are off (sys_save[70]) or the ad-removal item is bought.
 	public void ad_banner_request(GameLib app, int pos, int mode)
 	{
-		if (ad_disable_chk())
+		if (app.sys_save[70] == 0 || ad_disable_chk())
 		{
 			return;
 		}
@@ -280,7 +281,7 @@ public partial class gameSystem
 		analytics_item_init();
 	}
 
-	// mode 0: level chosen for a new game (rows 82-85), 1: level changed in the options (86-89),
+	// mode 0: level chosen for a new game (rows 84-87), 1: level changed in the options (88-91),
 	// sent with the story quest number.
 	public void analytics_gameLV_change(GameLib app, int lv, int quest, int mode)
 	{
@@ -288,7 +289,7 @@ public partial class gameSystem
 		{
 			return;
 		}
-		int idx = (mode == 0) ? 82 : 86;
+		int idx = (mode == 0) ? 84 : 88;
 		analytics_send_idx(app, idx + lv, quest);
 	}
 
@@ -396,20 +397,22 @@ public partial class gameSystem
 	//=========================================================================
 	// 通知・お知らせ・ＷＥＢ
 	//=========================================================================
-	public int notify_req_flg;
+	public int notify_req_flg;		// 1: the reminders the platform holds are cleared at the next frame
 	public int news_window_stat;		// 0 closed, 1 open
+	public string news_url = "http://www.game-server.example/news/";
 
-	// Local notifications: none are pending when the game starts.
+	// At start the reminders left from the last play are cleared.
 	public void notify_ctrl_init()
 	{
-		notify_req_flg = 0;
+		notify_req_flg = 1;
 	}
 
-	// Each frame: a pending notification is handed over once.
+	// Each frame: a pending clear is handed to the platform once.
 	public void notify_ctrl()
 	{
 		if (notify_req_flg != 0)
 		{
+			LocalNotification.cancel_all();
 			notify_req_flg = 0;
 		}
 	}
@@ -419,17 +422,23 @@ public partial class gameSystem
 		news_window_stat = 0;
 	}
 
-	// The news window opens on the title when the network is there; its page comes from the net.
+	// The news page opens in a web view over the title menu when the network is there.
 	public void news_window_ctrl()
 	{
 		if (news_window_stat == 0 && network_act_chk(0))
 		{
+			NewsView.open(news_url);
 			news_window_stat = 1;
 		}
 	}
 
+	// Leaving the title menu closes it.
 	public void news_window_release()
 	{
+		if (news_window_stat != 0)
+		{
+			NewsView.close();
+		}
 		news_window_stat = 0;
 	}
 
@@ -464,7 +473,7 @@ public partial class gameSystem
 
 	public bool network_act_chk(int mode)
 	{
-		return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+		return Application.internetReachability != NetworkReachability.NotReachable;
 	}
 
 	//=========================================================================

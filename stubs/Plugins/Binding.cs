@@ -15,7 +15,7 @@ public class Binding {
 	// billing answers; a test may set these before it runs a purchase
 	public static int point_add = 0;		// points a finished buy or check adds
 	public static int dialog_result = -1;	// -1: the purchase dialog is closed (cancelled)
-	public static List<string> owned_items = new List<string>();
+	public static bool owns_items = false;	// true: every billing item counts as bought
 
 	// what the game asked of the billing service
 	public static int point_max;
@@ -58,5 +58,5 @@ public class Binding {
 		return n;
 	}
 	public static void user_priritec_point_update(int point) { user_point = point; }
-	public static bool priritec_buy_item_chk(string item_id) { return owned_items.Contains(item_id); }
+	public static bool priritec_buy_item_chk(string item_id) { return owns_items; }
 }

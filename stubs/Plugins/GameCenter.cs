@@ -1,5 +1,5 @@
 // Stands in for the platform's achievements service (game center). Nobody signs in here; what
-// the game reports is kept in the lists below.
+// the game reports is kept in the lists below. An achievement is kept once, as the service does.
 using System.Collections.Generic;
 
 public class GameCenter {
@@ -9,6 +9,8 @@ public class GameCenter {
 	public static List<string> scores = new List<string>();			// "counter,value"
 
 	public static void sign_in() { sign_in_cnt++; authenticated = false; }
-	public static void report_achievement(int group, int no) { achievements.Add(group + "," + no); }
+	public static void report_achievement(int group, int no) {
+		if (!achievements.Contains(group + "," + no)) achievements.Add(group + "," + no);
+	}
 	public static void report_score(int counter, long value) { scores.Add(counter + "," + value); }
 }

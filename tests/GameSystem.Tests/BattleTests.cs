@@ -307,5 +307,141 @@ namespace GameSystem.Tests
 			Assert.Equal(13, app.gamPha);
 			Assert.Equal(1, (int)app.scr_hensu[276]);	// 1: the waiting message (scr_msg_wait 5) goes on
 		}
+
+		[Fact]
+		public void ASkillFromTheListSpendsMpAndHurtsTheEnemy()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			int e = app.btl_ply_max, hp = app.btl_chr_hp[e], sp = app.btl_chr_sp[0];
+			app.btl_chr_agl[0] = 100;	// the hero first
+			Press(play, KeyCode.LeftArrow);	// スキル
+			Press(play, KeyCode.Return);
+			Assert.True(play.Shows("ファイア　ＭＰ3"), play.Screen);
+			Press(play, KeyCode.Return);	// the skill
+			Assert.Equal(7, app.btl_pha);	// on an enemy
+			Press(play, KeyCode.Return);	// スライム
+			bool used = false;
+			for (int i = 0; i < 300 && app.btl_chr_sp[0] == sp; i++) {
+				play.Player.Frame();
+				used |= play.Shows("エイブラムのファイア！");
+			}
+			for (int i = 0; i < 100 && app.btl_pha == 32; i++) play.Player.Frame();
+			Assert.True(used || play.Shows("エイブラムのファイア！"));
+			Assert.Equal(sp - 3, app.btl_chr_sp[0]);
+			Assert.True(app.btl_chr_hp[e] < hp, $"enemy HP {hp} -> {app.btl_chr_hp[e]}");
+		}
+
+		static void Menu(Play play, KeyCode key)
+		{
+			play.Player.Key(key);
+			play.Player.Wait(12);
+		}
+
+		// Opens the main menu (Y) and its tile (5 a row).
+		static void Tile(Play play, int tile)
+		{
+			Press(play, KeyCode.Y);
+			play.Player.Wait(6);
+			if (tile >= 5) Press(play, KeyCode.DownArrow);
+			for (int i = 0; i < tile % 5; i++) Press(play, KeyCode.RightArrow);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(6);
+		}
+
+		[Fact]
+		public void AutoBattleFollowsTheTacticsChosenInTheMenu()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			// さくせん: the whole team's row, then 防御重視で！ (the fifth tactic)
+			Tile(play, 3);
+			if (!play.Shows("全力で戦え！")) Press(play, KeyCode.Return);
+			Assert.True(play.Shows("ぜんいん"), play.Screen);
+			Menu(play, KeyCode.Return);	// ぜんいん: every member of the team
+			for (int i = 0; i < 20 && app.itemIdx < 4; i++) Menu(play, KeyCode.DownArrow);
+			Menu(play, KeyCode.Return);
+			Assert.True(4 == app.scr_hensu[4001 + 0x6d], play.Screen);
+			for (int i = 0; i < 4 && app.mnuFlg != 0; i++) { Press(play, KeyCode.Escape); play.Player.Wait(6); }
+			if (app.mnuFlg != 0) Press(play, KeyCode.Y);
+			play.Player.Wait(10);
+			WalkToBattle(play, app);
+			Assert.Equal(4, (int)app.scr_hensu[1013]);
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.Return);	// オート
+			bool guarded = false;
+			for (int i = 0; i < 3000 && app.gamPha == 34 && !guarded; i++) {
+				play.Player.Frame();
+				guarded = play.Shows("エイブラムは身を守っている");
+			}
+			Assert.True(guarded);
+		}
+
+		[Fact]
+		public void PoisonHurtsAtTheTurnEnd()
+		{
+			Play play = new Play();
+			gameSystem game = play.Game;
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = app.btl_chr_hp_max[0] = 100;
+			game.btl_status_set(app, 0, 9, 100);	// どく (bit 512, counter 1)
+			game.stat_counter_set(app, 0, 1, 5, 5);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.Return);	// ぼうぎょ
+			int hp = app.btl_chr_hp[0];
+			for (int i = 0; i < 600 && !play.Shows("エイブラムはどくのダメージをうけた"); i++) {
+				hp = app.btl_chr_hp[0];
+				play.Player.Frame();
+			}
+			Assert.Equal(hp - 10, app.btl_chr_hp[0]);	// a tenth of 100
+			Assert.NotEqual(0, app.btl_chr_stat[0] & 512);	// still poisoned
+		}
+
+		[Fact]
+		public void ABlowWakesASleeper()
+		{
+			Play play = new Play();
+			gameSystem game = play.Game;
+			gameSystem.GameLib app = ToField(play);
+			WalkToBattle(play, app);
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = app.btl_chr_hp_max[0] = 999;
+			for (int e = app.btl_ply_max; e < app.btl_chr_max; e++) app.btl_chr_str[e] = 100;
+			game.btl_status_set(app, 0, 11, 100);
+			game.stat_counter_set(app, 0, 4, 9, 9);
+			Press(play, KeyCode.Return);
+			Press(play, KeyCode.Return);
+			for (int i = 0; i < 400 && app.btl_chr_hp[0] == 999; i++) play.Player.Frame();
+			Assert.True(app.btl_chr_hp[0] < 999);
+			Assert.Equal(0, app.btl_chr_stat[0] & 2048);
+		}
+
+		[Fact]
+		public void SwapBringsInTheOtherTeam()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			app.scr_hensu[7935] = 1;	// team 2: character 1
+			WalkToBattle(play, app);
+			Assert.Equal(2, (int)app.btl_party_max);
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.LeftArrow);
+			Press(play, KeyCode.Return);	// いれかえ
+			Assert.True(51 == app.btl_pha, app.btl_pha + " " + app.selBtlBk + "\n" + play.Screen);
+			Assert.True(play.Shows("チーム２と交代"), play.Screen);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(4);
+			Assert.Equal(1, (int)app.btl_active_party);
+			Assert.Equal(2, app.btl_pha);
+			string name = play.Game.emy_name_get(app, 0);
+			Assert.NotEqual("エイブラム", name);
+			Assert.Contains(play.Player.Screen(), l => l.Contains(name + "　ＨＰ"));
+			Assert.True(app.btl_change_flg);	// once a turn
+		}
+
 	}
 }
