@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -56,7 +57,7 @@ namespace GameSystem.Tests
 			play.Player.Wait(10);
 			Assert.Equal((9 * Cell, 6 * Cell), (X(app), Y(app)));
 
-			// a tap on a cell of the room above walks round the wall through the gap at (4,5),
+			// a tap on a cell of the room above walks round the wall through a gap in row 5,
 			// never standing on a wall cell
 			TapCell(play, app, 5, 3);
 			for (int i = 0; i < 90; i++) {
@@ -66,6 +67,153 @@ namespace GameSystem.Tests
 						Assert.True(game.map_hit_get(app, app.plyIdx, cx, cy) < app.atrWlk[1], $"on a wall at ({X(app)},{Y(app)})");
 			}
 			Assert.Equal((5 * Cell, 3 * Cell), (X(app), Y(app)));
+		}
+
+		// Walks to the cell with a tap, then turns with a key press (a blocked step only turns).
+		static void StandAndFace(Play play, gameSystem.GameLib app, int cx, int cy, KeyCode face)
+		{
+			TapCell(play, app, cx, cy);
+			for (int i = 0; i < 120 && (X(app), Y(app)) != (cx * Cell, cy * Cell); i++) play.Player.Frame();
+			Assert.True((cx * Cell, cy * Cell) == (X(app), Y(app)), $"stopped at ({X(app)},{Y(app)}) for ({cx},{cy})");
+			play.Player.Wait(10);
+			play.Player.Key(face);
+			play.Player.Wait(10);
+		}
+
+		// Steps with single key presses until the map number changes, then waits for the new map to run.
+		static void WalkToMap(Play play, gameSystem.GameLib app, KeyCode key, int map)
+		{
+			for (int i = 0; i < 6 && app.scr_hensu[299] != map; i++) {
+				play.Player.Key(key);
+				play.Player.Wait(15);
+			}
+			Assert.Equal(map, app.scr_hensu[299]);
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			play.Player.Wait(30);
+		}
+
+		// "image x,y wxh name" drawn at (x, y) within a pixel
+		static bool Near(string line, float x, float y)
+		{
+			string[] xy = line.Split(' ')[1].Split(',');
+			return System.Math.Abs(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture) - x) < 1
+				&& System.Math.Abs(float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture) - y) < 1;
+		}
+
+		[Fact]
+		public void FieldScreenShowsTilesPartyAndPlaceName()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			var screen = play.Player.Screen();
+			Assert.Contains(screen, l => l.EndsWith(" map_019"));
+			// the party's sprite sits on its cell: (8,8) minus the scroll, game 720x480 on 960x640
+			float px = (8 * Cell - app.scr_x) * 4 / 3f, py = (8 * Cell - app.scr_y) * 4 / 3f;
+			Assert.Contains(screen, l => l.EndsWith(" chr_d_001") && Near(l, px, py));
+			Assert.True(play.Shows("フィールド"), play.Screen);
+		}
+
+		[Fact]
+		public void TalkShowsMessageChoiceMovesCursorAndBranches()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			StandAndFace(play, app, 3, 4, KeyCode.UpArrow);	// the villager stands at (3,2)
+			play.Player.Key(KeyCode.UpArrow);
+			play.Player.Wait(10);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("Do you like this village?");
+			Assert.True(play.Shows("Yes") && play.Shows("No"));
+			Assert.Equal(0, app.sel_idx);
+			play.Player.Wait(10);
+			play.Player.Key(KeyCode.DownArrow);
+			play.Player.Wait(5);
+			Assert.Equal(1, app.sel_idx);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("That is a pity.");
+			Assert.Equal(1, app.scr_hensu[4]);
+			// Return closes the message and ends the event
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(30);
+			Assert.False(play.Shows("That is a pity."));
+			Assert.Equal(0, app.scr_hensu[0]);
+		}
+
+		[Fact]
+		public void ChoiceFirstAnswerTakesItsOwnBranch()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			StandAndFace(play, app, 3, 4, KeyCode.UpArrow);
+			play.Player.Key(KeyCode.UpArrow);
+			play.Player.Wait(10);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("Do you like this village?");
+			play.Player.Wait(5);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("I am glad to hear that.");
+			Assert.Equal(0, app.scr_hensu[4]);
+		}
+
+		[Fact]
+		public void ChestGivesGoldOnceAndStaysOpenAfterLeavingTheMap()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			StandAndFace(play, app, 3, 4, KeyCode.LeftArrow);	// the chest is at (2,4)
+			Assert.Equal(0, app.scr_hensu[308]);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("Found 50 GOLD in the chest.");
+			Assert.Equal(50, app.scr_hensu[308]);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(30);
+			// the open chest (image 4) stands in its place and gives nothing more
+			Assert.Equal(4, app.gchr_image_num[7]);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(60);
+			Assert.Equal(50, app.scr_hensu[308]);
+			Assert.False(play.Shows("Found 50 GOLD in the chest."));
+			// out to the field and back: still open
+			StandAndFace(play, app, 8, 8, KeyCode.DownArrow);
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			WalkToMap(play, app, KeyCode.UpArrow, 19);
+			Assert.Equal(0, app.gchr_flg[4]);
+			Assert.NotEqual(0, app.gchr_flg[7]);
+			Assert.Equal((2 * Cell, 4 * Cell), (app.gchr_x[7], app.gchr_y[7]));
+			Assert.Equal(50, app.scr_hensu[308]);
+		}
+
+		[Fact]
+		public void WarpTileTakesThePartyToTheFieldAndBack()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			// the warp tiles of the village are (7,10) and (8,10); the field's place start is (7,2)
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			Assert.Equal(7 * Cell, X(app));	// placed at (7,2), then walks on down out of the warp
+			Assert.InRange(Y(app), 2 * Cell, 6 * Cell);
+			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_020"));
+			// the field's warp tiles (7,1), (8,1) lead back to the village start (8,8); the party walks on up a little
+			WalkToMap(play, app, KeyCode.UpArrow, 19);
+			Assert.Equal(8 * Cell, X(app));
+			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);
+			// and walks on with the keys
+			play.Player.Key(KeyCode.RightArrow);
+			play.Player.Wait(15);
+			Assert.Equal(9 * Cell, X(app));
+		}
+
+		[Fact]
+		public void QuickSaveIsWrittenWhenTheWarpWalkEnds()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			string file = System.IO.Path.Combine(play.SaveDir, "savedata5");
+			byte[] before = System.IO.File.Exists(file) ? System.IO.File.ReadAllBytes(file) : new byte[0];
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			play.Player.Wait(60);
+			Assert.True(System.IO.File.Exists(file));
+			Assert.False(before.SequenceEqual(System.IO.File.ReadAllBytes(file)));
 		}
 	}
 }
