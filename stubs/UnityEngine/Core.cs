@@ -211,8 +211,6 @@ namespace UnityEngine
 			parent_ = p;
 			p?.children.Add(this);
 		}
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 
 		// World position is the parents' positions added up (rotation and scale not applied).
 		public Vector3 localPosition { get; set; }
@@ -284,7 +282,6 @@ namespace UnityEngine
 		{
 			if (playing == name) playing = null;
 		}
-		public bool IsPlaying(string name) => playing == name;
 	}
 
 	public class Material : Object
@@ -313,7 +310,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
 		// Follows the frame clock too, so runs repeat exactly.
 		public static float realtimeSinceStartup { get; private set; }
 
@@ -321,9 +317,8 @@ namespace UnityEngine
 		{
 			time += dt;
 			realtimeSinceStartup += dt;
-			deltaTime = dt;
 		}
-		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0; }
+		internal static void Reset() { time = realtimeSinceStartup = 0; }
 	}
 
 	public enum RuntimePlatform { OSXEditor, WindowsPlayer, WindowsWebPlayer, WindowsEditor, Android }
