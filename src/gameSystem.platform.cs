@@ -479,10 +479,10 @@ public partial class gameSystem
 	//=========================================================================
 	// 振動・コントローラー
 	//=========================================================================
-	// n frames of vibration; 99 stops it.
+	// n frames of vibration; 99 stops it. Option off (sys_save[3] 0) vibrates never.
 	public void vib_time_set(GameLib app, int n)
 	{
-		if (n == 99 || n < 0)
+		if (n == 99 || n < 0 || app.sys_save[3] == 0)
 		{
 			app.vib_cnt = 0;
 			return;
@@ -587,7 +587,173 @@ public partial class gameSystem
 			}
 			return;
 		}
+		if (app.selGrp == 0 && app.selItm == 2)
+		{
+			kakin_item_ctrl(app);
+			return;
+		}
+		if (app.selGrp == 1)
+		{
+			kakin_gatya_ctrl(app, back);
+			return;
+		}
 		kakin_sub_ctrl(app, back);
+	}
+
+	// ＤＲＰのアイテム一覧 (selItm 2): select_shop_item が動かし、一覧で戻ると質問へ戻る
+	// (shop_menu_make 9 は scr_hensu[301] を 0 にしておくので、それは見ない)
+	void kakin_item_ctrl(GameLib app)
+	{
+		bool leave = app.shop_sel_flg == 0 && (app.joyTrg & _KEY_DIR_SOFT1) != 0L;
+		select_shop_item(app, 9);
+		if (leave)
+		{
+			app.selItm = 1;
+			app.selAsk = 0;
+			sel_ctrl_init(app, 0, 0, 2);
+		}
+	}
+
+	// 1 回 (renzoku 0) か 11 回の消費ＤＲＰ
+	int kakin_gatya_price(GameLib app)
+	{
+		return app.gatya_renzoku_flg == 0 ? gatya_price_tbl[3] : gatya_10_price_tbl[2];
+	}
+
+	// ＤＲＰが足りれば引いて結果 (selItm 5, genCnt 1) へ、足りなければ断って種類選びへ
+	void kakin_gatya_start(GameLib app)
+	{
+		int idx;
+		if (sint_get(app, app.kakin_hensu, 0) < kakin_gatya_price(app))
+		{
+			app.dialogFlg = 2;
+			dialog(app, "ＤＲＰが足りません｡");
+			kakin_gatya_top(app);
+			return;
+		}
+		app.gatya_rare = gatya_play(app, 2, out idx, false);
+		// 手に入れたもの (generate_data: [0] 組の数, [2 + k*2] アイテム, [3 + k*2] 個数)
+		for (int k = 0; k < app.generate_data[0] && k < app.code_put_work_str.Length; k++)
+		{
+			int no = app.generate_data[2 + k * 2];
+			app.code_put_work_str[k] = (no < item_nam_tbl.Length ? item_nam_tbl[no] : "") + "×" + app.generate_data[3 + k * 2];
+		}
+		app.selItm = 5;
+		app.genCnt = 1;
+	}
+
+	// うんだめしの種類選び (selItm 0) へ
+	void kakin_gatya_top(GameLib app)
+	{
+		app.selItm = 0;
+		app.genCnt = 0;
+		app.kakin_gatya_flg = 0;
+		sel_ctrl_sub_init(app, 2, app.selAsk, 4, 2, 1);
+	}
+
+	// うんだめし (selGrp 1): selItm 0 種類, 1 回数, 9 確認, 5 結果 (genCnt 1 表示, 2 続けるか)
+	void kakin_gatya_ctrl(GameLib app, long back)
+	{
+		long dec = app.joyTrg & _KEY_DIR_SELECT;
+		if (app.dialogFlg != 0)
+		{
+			return;
+		}
+		switch (app.selItm)
+		{
+		case 0:
+			if (back != 0L)
+			{
+				snd_req_sub(app, 15, 1);
+				app.kakin_gatya_mode = 0;
+				app.selSys = 0;
+				kakin_sel_ctrl_init(app, 1);
+			}
+			else if (dec != 0L)
+			{
+				snd_req_sub(app, 14, 1);
+				app.selOpt = app.selAsk;
+				app.kakin_gatya_flg = 2;
+				app.selItm = 1;
+				app.selEqu = 0;
+				sel_ctrl_init(app, 0, 0, 3);
+			}
+			else
+			{
+				app.selAsk = (short)sel_ctrl(app);
+			}
+			break;
+		case 1:
+			if (back != 0L || (dec != 0L && app.selEqu == 2))
+			{
+				snd_req_sub(app, 15, 1);
+				kakin_gatya_top(app);
+			}
+			else if (dec != 0L)
+			{
+				snd_req_sub(app, 14, 1);
+				app.gatya_renzoku_flg = (sbyte)app.selEqu;
+				if (sint_get(app, app.kakin_hensu, 0) < kakin_gatya_price(app))
+				{
+					kakin_gatya_start(app);
+					break;
+				}
+				// 確認は「いいえ」から (selEqu 1 が「は　い」)
+				app.selItm = 9;
+				app.selEqu = 0;
+				sel_ctrl_init(app, 0, 0, 2);
+			}
+			else
+			{
+				app.selEqu = (short)sel_ctrl(app);
+			}
+			break;
+		case 9:
+			if (back != 0L || (dec != 0L && app.selEqu == 0))
+			{
+				snd_req_sub(app, 15, 1);
+				app.selItm = 1;
+				app.selEqu = app.gatya_renzoku_flg;
+				sel_ctrl_init(app, 0, app.selEqu, 3);
+			}
+			else if (dec != 0L)
+			{
+				snd_req_sub(app, 14, 1);
+				kakin_gatya_start(app);
+			}
+			else if ((app.joyCnt & (1 + 8)) != 0)
+			{
+				snd_req_sub(app, KEY_DIR_SC_DN, 1);
+				app.selEqu = (short)((app.selEqu + 1) & 1);
+			}
+			break;
+		case 5:
+			if (app.genCnt == 1)
+			{
+				if ((app.joyTrg & (_KEY_DIR_SELECT | _KEY_DIR_SOFT1 | tap_key_get(14, 1))) != 0L)
+				{
+					snd_req_sub(app, 14, 1);
+					app.genCnt = 2;
+					app.selPos = 1;
+				}
+			}
+			else if (back != 0L || (dec != 0L && app.selPos != 0))
+			{
+				snd_req_sub(app, 15, 1);
+				kakin_gatya_top(app);
+			}
+			else if (dec != 0L)
+			{
+				snd_req_sub(app, 14, 1);
+				kakin_gatya_start(app);
+			}
+			else if ((app.joyCnt & (1 + 8)) != 0)
+			{
+				snd_req_sub(app, KEY_DIR_SC_DN, 1);
+				app.selPos = (sbyte)((app.selPos + 1) & 1);
+			}
+			break;
+		}
 	}
 
 	// Opens the screen of choice sel.
@@ -599,14 +765,17 @@ public partial class gameSystem
 		app.selItm = 0;
 		if (sel == 0)
 		{
-			// DRP item shop
-			shop_menu_make(app, 9, 0);
+			// DRP item shop: アイテム購入 / 買い物終了
 			app.selItm = 1;
 		}
 		else if (sel == 1)
 		{
+			// item うんだめし: the kind first (kakin_gatya_flg 0)
 			app.kakin_gatya_mode = 1;
-			app.kakin_gatya_flg = 2;
+			app.kakin_gatya_flg = 0;
+			app.selAsk = 0;
+			sel_ctrl_sub_init(app, 2, 0, 4, 2, 1);
+			return;
 		}
 		else if (sel == 4)
 		{
@@ -659,8 +828,12 @@ public partial class gameSystem
 			switch (app.selGrp)
 			{
 			case 0:
-				// アイテム購入
-				select_shop_item(app, 9);
+				// アイテム購入: 一覧 (selItm 2) は kakin_item_ctrl が動かす
+				shop_menu_make(app, 9, 0);
+				app.shop_sel_flg = 0;
+				app.menu_csr = 0;
+				app.menu_idx_start = 0;
+				app.selItm = 2;
 				return;
 			case 2:
 				// ＤＲＰ購入：セーブ後に課金プラグインへ

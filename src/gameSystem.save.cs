@@ -8,9 +8,10 @@ public partial class gameSystem
 	public long game_q_save_flg;
 	public int game_q_save_wait;
 	// sys_save slot of each option row (opt_dat_str index); -1: the row keeps no value and
-	// shows label 0. 4: touch/pad mode (sys_save[28]), 11: difficulty (sys_save[25]).
+	// shows label 0. 4: touch/pad mode (sys_save[28]), 8: vibration 使用しない/使用する
+	// (sys_save[3], set to 1 at first start; vib_time_set reads it), 11: difficulty (sys_save[25]).
 	public int[] sys_sav_tbl = {
-		-1, -1, -1, -1, 28, -1, -1, -1, -1, -1,
+		-1, -1, -1, -1, 28, -1, -1, -1, 3, -1,
 		-1, 25, -1, -1, -1, -1, -1, -1, -1, -1,
 		-1, -1, -1, -1, -1, -1, -1, -1, -1 };
 

@@ -197,14 +197,18 @@ namespace GameSystem.Tests
 		}
 
 		// The village man at cell (1,6) says "The ground shakes.%V10": ten frames of vibration,
-		// once for the message.
-		[Fact]
-		public void ScriptMessageVibratesForItsTime()
+		// once for the message; with the vibration option (sys_save[3]) on 使用しない, none.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ScriptMessageVibratesForItsTime(bool on)
 		{
 			ClearRecords();
 			Play play = new Play();
 			ToTitle(play, true);
 			gameSystem.GameLib app = NewGame(play);
+			Assert.Equal(1, app.sys_save[3]);	// on from the first start
+			if (!on) app.sys_save[3] = 0;
 			play.Player.Touch((1 * 64 + 32 - app.scr_x) * 960f / 720f, (6 * 64 + 32 - app.scr_y) * 640f / 480f);
 			play.Player.Wait(150);
 			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("The ground shakes."));
@@ -214,7 +218,30 @@ namespace GameSystem.Tests
 			}
 			Assert.True(said(), play.Screen);
 			play.Player.Wait(20);
-			Assert.Equal(10, Handheld.Vibrations);
+			Assert.Equal(on ? 10 : 0, Handheld.Vibrations);
+		}
+
+		// The menu's ショップ tile (behind the copy check: a genuine install) opens the DRP shop,
+		// which is reported as shown from the menu with consent; without consent nothing is sent.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ShopShownSentOnlyWithConsent(bool allow)
+		{
+			ClearRecords();
+			Play play = new Play();
+			ToTitle(play, allow);
+			NewGame(play);
+			object sd = typeof(gameSystem).GetField("shared_data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(play.Game);
+			sd.GetType().GetField("crack_flg").SetValue(sd, 0);
+			Analytics.Sent.Clear();
+			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
+			play.Player.Key(KeyCode.DownArrow); play.Player.Wait(3);
+			for (int i = 0; i < 4; i++) { play.Player.Key(KeyCode.RightArrow); play.Player.Wait(3); }
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// ショップ
+			play.WaitFor("ＤＲＰショップ", 10);
+			if (allow) Assert.Equal(new[] { Row(61, "menu", 1) }, Analytics.Sent);
+			else Assert.Empty(Analytics.Sent);
 		}
 
 		// A critical hit vibrates for the 3 frames vib_time_set is given. The random state is fixed
