@@ -39,6 +39,13 @@ public class GSYS
 		return hit < app.atrWlk[1] && (hit & 8192) == 0;
 	}
 
+	// ルート探索用：セルにキャラ（NPC・宝箱など）が立っていないか
+	bool cel_chr_chk(int mx, int my)
+	{
+		int c = gameSystem.USER_KEY_BUTTON_MAX;
+		return gs.chr_hit_chk(app, app.plyIdx, (short)(mx * c), (short)(my * c), 0) < 0;
+	}
+
 	// 主人公(x,y ドット)が(ax,ay)の向きへ KEY_DIR_18 ドット進めるか　1:進める 0:進めない
 	// タッチ移動は半マス(KEY_DIR_18)ずつ進むので、進んだ先で体(1マス)が掛かるセルを全部調べる
 	public int easy_map_chk(int x, int y, int ax, int ay)
@@ -93,7 +100,7 @@ public class GSYS
 	}
 
 	// (x,y)から(tx,ty)へのルートを探す（幅優先）
-	// 戻り値: 行き先（ドット）、タップ先に入れず隣へ行く時は符号反転、ルート無しは(-1,-1)
+	// 戻り値: 行き先（ドット）、タップ先に入れない時（話す相手）は符号反転、ルート無しは(-1,-1)
 	// hit: -1 歩くだけ、0- キャラ、1000+n ワープn、9999 乗り物で入れない所
 	public Point2D next_map_posi_get(int x, int y, int tx, int ty, int hit)
 	{
@@ -130,7 +137,7 @@ public class GSYS
 					head = tail;
 					break;
 				}
-				if (!cel_walk_chk(nx, ny)) {
+				if (!cel_walk_chk(nx, ny) || !cel_chr_chk(nx, ny)) {
 					continue;
 				}
 				bfs_from[ny * w + nx] = c;
@@ -156,13 +163,13 @@ public class GSYS
 			route_x[n] = c % w;
 			route_y[n] = c / w;
 		}
-		int ex = (end % w) * gameSystem.USER_KEY_BUTTON_MAX;
-		int ey = (end / w) * gameSystem.USER_KEY_BUTTON_MAX;
-		if (route_cnt == 0) {
-			// 既に隣にいる
-			return goal_in ? new Point2D(-1, -1) : new Point2D(-ex, -ey);
-		}
+		int ex = gx * gameSystem.USER_KEY_BUTTON_MAX;
+		int ey = gy * gameSystem.USER_KEY_BUTTON_MAX;
 		if (!goal_in) {
+			// 入れないゴール（話す相手）は最後にそちらへ一歩押して向きを変える
+			route_x[route_cnt] = gx;
+			route_y[route_cnt] = gy;
+			route_cnt++;
 			return new Point2D(-ex, -ey);
 		}
 		return new Point2D(ex, ey);

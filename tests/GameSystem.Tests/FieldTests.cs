@@ -153,6 +153,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return);
 			play.WaitFor("I am glad to hear that.");
 			Assert.Equal(0, app.scr_hensu[4]);
+			Assert.Equal(1, app.scr_flg[400]);	// his talk starts the first quest (the memo lists it)
 		}
 
 		[Fact]
@@ -214,6 +215,34 @@ namespace GameSystem.Tests
 			play.Player.Wait(60);
 			Assert.True(System.IO.File.Exists(file));
 			Assert.False(before.SequenceEqual(System.IO.File.ReadAllBytes(file)));
+		}
+
+
+		[Fact]
+		public void TapOnAnNpcWalksRoundTheOthersTurnsToItAndTalks()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			// the innkeeper stands at (3,7); the arena man at (6,7) is on the straight way there
+			TapCell(play, app, 3, 7);
+			System.Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("\"Rest at the inn for 10 GOLD."));
+			for (int i = 0; i < 120 && !said(); i++) play.Player.Frame();
+			Assert.True(said(), play.Screen);
+			Assert.Equal((4 * Cell, 7 * Cell), (X(app), Y(app)));
+			Assert.Equal(2, app.gchr_muki[app.plyIdx]);	// facing left, to the innkeeper
+		}
+
+		[Fact]
+		public void TapOnAnNpcNextToThePartyOnlyTurnsAndTalks()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			// stand right of the job-change man (10,7), facing away from him
+			StandAndFace(play, app, 11, 7, KeyCode.RightArrow);
+			TapCell(play, app, 10, 7);
+			play.WaitFor("Ｊｏｂ．へんこう", 60);	// the message hands over to the job change at once
+			Assert.Equal((11 * Cell, 7 * Cell), (X(app), Y(app)));
+			Assert.Equal(2, app.gchr_muki[app.plyIdx]);
 		}
 	}
 }

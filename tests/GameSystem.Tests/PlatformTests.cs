@@ -244,6 +244,42 @@ namespace GameSystem.Tests
 			else Assert.Empty(Analytics.Sent);
 		}
 
+		// Holds the key until the party walks onto cell (cx, cy).
+		static void HoldTo(Play play, KeyCode key, int cx, int cy)
+		{
+			gameSystem.GameLib app = play.App;
+			play.Player.Held.Add(key);
+			// let go during the last step, or the party takes one more
+			for (int i = 0; i < 120 && System.Math.Abs(app.gchr_x[app.plyIdx] - cx * 64) + System.Math.Abs(app.gchr_y[app.plyIdx] - cy * 64) >= 64; i++) play.Player.Frame();
+			play.Player.Held.Remove(key);
+			play.Player.Wait(10);
+			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+		}
+
+		// The village man at (1,6) sets the script trophy (variables 3996 = group 0, 3997 = no 5)
+		// each time he is talked to; the achievements service keeps it once.
+		[Fact]
+		public void ScriptTrophyIsReportedOnce()
+		{
+			ClearRecords();
+			Play play = new Play();
+			ToTitle(play, true);
+			gameSystem.GameLib app = NewGame(play);
+			// up two steps through the gap at (8,5), left until he blocks the way
+			HoldTo(play, KeyCode.UpArrow, 8, 6);
+			HoldTo(play, KeyCode.LeftArrow, 2, 6);
+			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("The ground shakes."));
+			for (int n = 0; n < 2; n++) {
+				play.Player.Key(KeyCode.Return);
+				for (int i = 0; i < 60 && !said(); i++) play.Player.Frame();
+				Assert.True(said(), play.Screen);
+				Assert.Equal(new[] { "0,5" }, GameCenter.achievements);
+				play.Player.Key(KeyCode.Return);
+				play.Player.Wait(30);
+				Assert.False(said());
+			}
+		}
+
 		// A critical hit vibrates for the 3 frames vib_time_set is given. The random state is fixed
 		// so that the first battle on the field has exactly one critical hit.
 		[Fact]

@@ -75,13 +75,30 @@ namespace GameSystem.Tests
 			Assert.Equal(19, again.App.scr_hensu[299]);
 		}
 
+		// Holds the key until the party walks onto cell (cx, cy).
+		static void HoldTo(Play play, KeyCode key, int cx, int cy)
+		{
+			gameSystem.GameLib app = play.App;
+			play.Player.Held.Add(key);
+			// let go during the last step, or the party takes one more
+			for (int i = 0; i < 120 && System.Math.Abs(app.gchr_x[app.plyIdx] - cx * 64) + System.Math.Abs(app.gchr_y[app.plyIdx] - cy * 64) >= 64; i++) play.Player.Frame();
+			play.Player.Held.Remove(key);
+			play.Player.Wait(10);
+			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+		}
+
 		[Fact]
 		public void EndingRunsTheCreditsAndMakesTheClearSave()
 		{
 			Play play = new Play();
 			play.NewGame();
-			// what the last event's script sets: the ending request
-			play.App.scr_hensu[6] = 10;
+			// the ending man of the village (1,9): down a step, left until he blocks the way, talk;
+			// his script sets the ending request
+			HoldTo(play, KeyCode.DownArrow, 8, 9);
+			HoldTo(play, KeyCode.LeftArrow, 2, 9);
+			play.Player.Key(KeyCode.Return);
+			for (int i = 0; i < 60 && play.App.scr_hensu[6] != 10; i++) play.Player.Frame();
+			Assert.Equal(10, play.App.scr_hensu[6]);
 			// the credits scroll (faster with Return held)
 			play.Player.Held.Add(KeyCode.Return);
 			for (int i = 0; i < 10000 && play.App.gamPha != 44; i++) play.Player.Frame();
