@@ -968,6 +968,12 @@ public partial class gameSystem
 			} else {
 				sint_add(app, app.kakin_hensu, 0, -app.shop_all_price);
 				data_idx_save_short(app, app.kakin_hensu, 6, 0, app.kakin_hensu.Length);
+				// 解析用: 行は kakin_item_para と同じ並び (analytics_item_send がセーブ後に送る)
+				if (analytics_item_cnt < analytics_item_req_idx.Length) {
+					analytics_item_req_idx[analytics_item_cnt] = analytics_item_send_idx_tbl[csr][2];
+					analytics_item_req_val[analytics_item_cnt] = app.shop_buy_num_list[csr];
+					analytics_item_cnt++;
+				}
 				kakin_point_update(app);
 				app.shop_sel_flg = KEY_DIR_14;
 			}

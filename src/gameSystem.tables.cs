@@ -184,6 +184,7 @@ public partial class gameSystem
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
+		new string[] { "１回", "%G回", "もどる" },	// [KEY_DIR_25] うんだめしの回数 (ＤＲＰ)
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
@@ -191,8 +192,7 @@ public partial class gameSystem
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
-		new string[] { "は　い", "いいえ" },
-		new string[] { "１回", "%G回", "もどる" },
+		new string[] { "挑戦する", "もどる" },	// [KEY_DIR_ASTER] うんだめし (ふくびきけん)
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },
 		new string[] { "は　い", "いいえ" },

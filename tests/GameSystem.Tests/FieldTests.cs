@@ -244,5 +244,141 @@ namespace GameSystem.Tests
 			Assert.Equal((11 * Cell, 7 * Cell), (X(app), Y(app)));
 			Assert.Equal(2, app.gchr_muki[app.plyIdx]);
 		}
+			// The hero's HP and MP (4001 + chr * 130: HP at +14/+15, MP at +18, max MP at +19/+54/+61).
+		static int Hp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 14];
+		static int Mp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 18];
+
+		// The hero hurt to 10 HP of 30 and, where asked, knowing the healing skill 19 (one of the
+		// heal button's skills, 27.cs kais_dat; heals 100% of his mind 6, costs 4% of his max MP).
+		static void Hurt(gameSystem game, gameSystem.GameLib app, bool healer)
+		{
+			int ofs = 4001 + app.scr_hensu[7901] * 130;
+			app.scr_hensu[ofs + 14] = 10;
+			if (healer) game.sint_bit_set(app, app.scr_hensu, ofs + 27, 21, 19 + 1, 1);
+		}
+
+		[Fact]
+		public void HealButtonHealsThePartyWithItsSkillAndSaysSo()
+		{
+			Play play = new Play();
+			gameSystem game = (gameSystem)play.Player.Game;
+			gameSystem.GameLib app = NewGame(play);
+			Hurt(game, app, true);
+			play.Player.Key(KeyCode.LeftShift);	// the heal button
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.Return);	// はい
+			play.WaitFor("ＨＰを回復しました。", 30);
+			Assert.Equal(30, Hp(app));	// 10 + 6 + 6 + 6 + 6, up to the max 30
+			Assert.Equal(10, Mp(app));	// 4% of max MP 10 costs nothing
+			// any key closes the message and the party walks on
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(5);
+			Assert.False(play.Shows("ＨＰを回復しました。"));
+			play.Player.Key(KeyCode.RightArrow);
+			play.Player.Wait(10);
+			Assert.Equal(9 * Cell, X(app));
+		}
+
+		[Fact]
+		public void HealButtonTappedAndAnsweredByTapHeals()
+		{
+			Play play = new Play();
+			gameSystem game = (gameSystem)play.Player.Game;
+			gameSystem.GameLib app = NewGame(play);
+			Hurt(game, app, true);
+			play.Player.Touch(674 * 4 / 3f, 164 * 4 / 3f);	// the button at (646,136), 56 dots
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Wait(10);
+			play.Player.Touch(480, 347);	// はい
+			play.WaitFor("ＨＰを回復しました。", 30);
+			Assert.Equal(30, Hp(app));
+		}
+
+		[Fact]
+		public void HealStopsWhenTheCasterCannotPayAnotherCast()
+		{
+			Play play = new Play();
+			gameSystem game = (gameSystem)play.Player.Game;
+			gameSystem.GameLib app = NewGame(play);
+			Hurt(game, app, true);
+			app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 19] = 100;	// max MP 100: a cast costs 4
+			play.Player.Key(KeyCode.LeftShift);
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("ＨＰを回復しました。", 30);
+			Assert.Equal(22, Hp(app));	// two casts of 6
+			Assert.Equal(2, Mp(app));	// 10 - 4 - 4, too little for a third
+		}
+
+		[Fact]
+		public void HealButtonSaysWhenNobodyIsHurtOrNobodyCanHeal()
+		{
+			Play play = new Play();
+			gameSystem game = (gameSystem)play.Player.Game;
+			gameSystem.GameLib app = NewGame(play);
+			play.Player.Key(KeyCode.LeftShift);
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("全員のＨＰはすでに最大値です！", 30);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(5);
+			Hurt(game, app, false);
+			play.Player.Key(KeyCode.LeftShift);
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("回復魔法スキルを使用できるキャラがいません！", 30);
+			Assert.Equal(10, Hp(app));
+		}
+
+		[Fact]
+		public void HealButtonAnsweredNoOrSwitchedOffHealsNobody()
+		{
+			Play play = new Play();
+			gameSystem game = (gameSystem)play.Player.Game;
+			gameSystem.GameLib app = NewGame(play);
+			Hurt(game, app, true);
+			play.Player.Key(KeyCode.LeftShift);
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.DownArrow);	// いいえ
+			play.Player.Wait(3);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(5);
+			Assert.False(play.Shows("自動回復しますか？"));
+			Assert.Equal(10, Hp(app));
+			// with the option off (sys_save[29]) the button does nothing
+			app.sys_save[29] = 0;
+			play.Player.Key(KeyCode.LeftShift);
+			play.Player.Wait(5);
+			Assert.False(play.Shows("自動回復しますか？"));
+			Assert.Equal(0, app.heal_auto_pha);
+		}
+			// 虹色のはね (item 38, effect 38 ルーラ in 11.cs): the item menu hands it to the common script
+		// (scr_hensu[3] = 37), which takes the party to the village start (8,8).
+		[Fact]
+		public void RainbowFeatherFromTheItemMenuTakesThePartyHome()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			play.Player.Wait(60);
+			// face up: the party arrives facing as it was and walks on a little (down would be the warp back)
+			play.Player.Key(KeyCode.UpArrow);
+			play.Player.Wait(15);
+			app.scr_flg[660 + 38] = 2;	// two in the bag
+			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// アイテム
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// どうぐ
+			play.WaitFor("虹色のはね", 10);
+			Assert.True(play.Shows("いちど行った町や村にしゅんかん移動できる。"));
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// the item: はい / いいえ
+			Assert.True(play.Shows("は　い"), play.Screen);
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// はい
+			Assert.Equal(1, app.scr_flg[660 + 38]);
+			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();
+			Assert.Equal(19, app.scr_hensu[299]);
+			play.Player.Wait(60);
+			Assert.Equal(8 * Cell, X(app));
+			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);	// (8,8), walked on up a little
+		}
 	}
 }

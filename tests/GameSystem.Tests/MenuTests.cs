@@ -80,6 +80,68 @@ namespace GameSystem.Tests
 			Assert.Equal(2, app.scr_flg[660]);
 		}
 
+		// メモ lists the quests the scripts have opened (scr_flg[400 + n]): the villager at (3,2)
+		// gives story quest 0 when talked to.
+		[Fact]
+		public void MemoListsTheStoryQuest()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			Tile(play, 4);
+			Assert.True(play.Shows("受けているクエストはありません"), play.Screen);
+			K(play, KeyCode.Escape, 10);
+			K(play, KeyCode.Y, 10);
+			Assert.Equal(0, app.mnuFlg);
+			// to (3,4) with a tap, then up to the villager and talk
+			play.Player.Touch((3 * 64 + 32 - app.scr_x) * 960f / 720f, (4 * 64 + 32 - app.scr_y) * 640f / 480f);
+			for (int i = 0; i < 150 && (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]) != (3 * 64, 4 * 64); i++) play.Player.Frame();
+			play.Player.Wait(10);
+			K(play, KeyCode.UpArrow, 10);
+			K(play, KeyCode.UpArrow, 10);
+			K(play, KeyCode.Return, 30);
+			Assert.Equal(1, app.scr_flg[400]);
+			for (int i = 0; i < 6 && (app.scr_msg_wait != 0 || app.scr_hensu[0] != 0); i++) K(play, KeyCode.Return, 20);	// through the talk
+			Tile(play, 4);
+			Assert.True(play.Shows(play.Game.quest_name_tbl[0]) && play.Shows("進行中"), play.Screen);
+		}
+
+		// A poison cure (item 31, effect 20) on a member who is not poisoned has nothing to cure:
+		// 使用できません！ and nothing is spent.
+		[Fact]
+		public void CureWithoutAilmentIsRefused()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_flg[660 + 31] = 1;
+			Tile(play, 0);
+			K(play, KeyCode.Return, 10);	// どうぐ
+			play.WaitFor(gameSystem.item_nam_tbl[31], 10);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("だれにつかいますか？", 10);
+			K(play, KeyCode.Return, 10);	// on エイブラム
+			Assert.True(play.Shows("使用できません！"), play.Screen);
+			Assert.Equal(1, app.scr_flg[660 + 31]);
+		}
+
+		// The field's heal prompt (自動回復, heal_auto_pha 1; its field button is not in the code):
+		// a member who knows a heal skill (19, SYS_DATA type 10) heals the hurt member.
+		[Fact]
+		public void HealSkillHealsAMemberOnTheField()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_hensu[4001 + 27 + 1] |= 1 << 3;	// skill 19 learnt (bit 20 from offset 27)
+			app.scr_hensu[Hp] = 5;
+			int sp = Para(play, 0, 7);
+			app.heal_auto_pha = 1;
+			app.selAsk = 0;
+			play.Player.Wait(5);
+			K(play, KeyCode.Return, 10);	// は　い
+			Assert.Equal(2, app.heal_auto_pha);	// ＨＰを回復しました。
+			Assert.Equal(Para(play, 0, 8), Para(play, 0, 6));
+			Assert.True(Para(play, 0, 7) <= sp);	// the cost is a percentage of max SP (4% of 10 rounds to 0)
+		}
+
 		[Fact]
 		public void EquipUnequipAndBestEquipmentChangeAttack()
 		{
@@ -109,6 +171,92 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 10);
 			Assert.Equal(115, app.scr_hensu[4001 + 68]);
 			Assert.True(Para(play, 0, 0) > bare);
+		}
+
+		// チーム: a hired member (not in a team) is put in team 1's first member slot; the roster
+		// (scr_hensu[7931 + team * 4 + i], which battles and the map read) and the member's team
+		// field change.
+		[Fact]
+		public void TeamScreenPutsAMemberInTheTeam()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			typeof(gameSystem).GetMethod("add_party", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(play.Game, new object[] { app, 3, -1 });
+			Assert.Equal(-1, app.scr_hensu[7932]);
+			Tile(play, 2);
+			K(play, KeyCode.Return, 10);	// チーム１
+			Assert.Equal(1, app.genFlg);
+			K(play, KeyCode.Return, 10);	// the first member slot
+			Assert.Equal(2, app.genFlg);
+			K(play, KeyCode.Return, 10);	// バーナード
+			Assert.Equal(0, app.scr_hensu[7931]);
+			Assert.Equal(3, app.scr_hensu[7932]);
+			Assert.Equal(1, app.scr_hensu[4001 + 3 * 130 + 20]);
+			// in the next battle the member fights in the second slot
+			for (int i = 0; i < 4 && app.mnuFlg != 0; i++) K(play, app.mnuFlg == 32 ? KeyCode.Y : KeyCode.Escape, 10);
+			Assert.Equal(0, app.mnuFlg);
+			app.worpMap = 20 << 2; app.worpFlg = 2; app.worpPosX = -1; app.scr_hensu[6] = 6;	// the field (as BattleTests)
+			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
+			app.ply_act_flg = -1;
+			play.Player.Wait(30);
+			for (int i = 0; i < 3000 && app.gamPha == 13; i++) play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);
+			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
+			Assert.Equal(34, app.gamPha);
+			Assert.Equal(2, app.btl_ply_max);
+			Assert.Equal(3, app.scr_hensu[7931 + app.btl_active_party * 4 + app.scr_hensu[270]]);
+		}
+
+		// さくせん: ぜんいん, then the fourth tactic (体力に気をつけろ！): every member of the team keeps it
+		// (4001 + chr * 130 + 0x6d, which btl_party_set hands to the auto battle).
+		[Fact]
+		public void TacticsChangeIsKeptForTheTeam()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			Tile(play, 3);
+			Assert.NotEqual(3, app.scr_hensu[4001 + 0x6d]);
+			K(play, KeyCode.Return, 10);	// ぜんいん
+			Assert.Equal(1, app.selGrp);
+			for (int i = 0; i < 3; i++) K(play, KeyCode.DownArrow, 5);
+			Assert.Equal(3, app.itemIdx);
+			K(play, KeyCode.Return, 10);
+			Assert.Equal(3, app.scr_hensu[4001 + 0x6d]);
+			Assert.Equal(0, app.selGrp);
+		}
+
+		// The armour slot (right of the weapon) takes a piece of armour: defence rises.
+		[Fact]
+		public void EquipArmourRaisesDefence()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			for (int i = 175; i < 185; i++) app.scr_flg[660 + i] = 1;
+			int bare = Para(play, 0, 1);
+			Tile(play, 5);
+			K(play, KeyCode.Return, 10);	// エイブラム
+			K(play, KeyCode.RightArrow, 3);	// the armour slot
+			Assert.Equal(1, app.selEqu);
+			K(play, KeyCode.Return, 10);
+			K(play, KeyCode.Return, 10);	// the first armour the member can wear
+			int amr = app.scr_hensu[4001 + 69];
+			Assert.InRange(amr, 175, 184);
+			Assert.Equal(0, app.scr_flg[660 + amr]);
+			Assert.True(Para(play, 0, 1) > bare);
+		}
+
+		// つよさ: the member's page, then its skill page (use_skill_list_set lists the learnt skills).
+		[Fact]
+		public void StatusShowsTheMembersSkillPage()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			Tile(play, 6);
+			K(play, KeyCode.Return, 10);	// エイブラム
+			Assert.Equal(1, app.genFlg);
+			K(play, KeyCode.Return, 10);	// スキル
+			Assert.Equal("スキル", app.menu_title);
+			Assert.True(app.have_item_list_max > 0);
+			Assert.True(play.Shows(gameSystem.skill_name_tbl[app.have_item_list[0]]), play.Screen);	// ファイア
 		}
 
 		[Theory]
@@ -158,6 +306,84 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 60);
 			Assert.Equal(7, play.App.gamPha);
 		}
+
+		// ロード (the second button) is shut while the title found no data (ttlDsp 0); a game begun
+		// with data on the disk reads data 1 back.
+		[Fact]
+		public void SystemLoadsTheSavedGame()
+		{
+			Play first = NewGame();
+			first.App.scr_hensu[308] = 300;
+			Tile(first, 8);
+			K(first, KeyCode.Return, 10);	// セーブ
+			play_wait(first, "データ．１：");
+			K(first, KeyCode.Return, 10);
+			K(first, KeyCode.UpArrow, 3);
+			K(first, KeyCode.Return, 30);
+			for (int i = 0; i < 3 && !first.Shows("操作したい項目を選択してください"); i++) K(first, KeyCode.Escape, 10);
+			K(first, KeyCode.RightArrow, 3);
+			K(first, KeyCode.Return, 10);	// ロード: refused
+			Assert.False(first.Shows("使用したいデータを選んでください"));
+
+			Play play = new Play(first.SaveDir);
+			gameSystem.GameLib app = play.App;
+			play.Player.Wait(150);	// a later start: no notice, straight to the press-to-start screen
+			play.Player.Key(KeyCode.Return);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("はじめから");
+			Assert.Equal(1, app.ttlDsp);
+			play.Player.Touch(480, 420);	// はじめから (game 360,315): a tap selects, a second tap decides
+			play.Player.Wait(5);
+			play.Player.Touch(480, 420);
+			play.WaitFor("難易度選択");
+			// after the taps the first key press only switches back to keys
+			for (int i = 0; i < 3 && play.Shows("難易度選択"); i++) K(play, KeyCode.Return, 10);	// ふつう
+			play.Player.Held.Add(KeyCode.Return);
+			for (int i = 0; i < 600 && app.gamPha == 43; i++) play.Player.Frame();
+			play.Player.Held.Remove(KeyCode.Return);
+			for (int i = 0; i < 300 && app.gamPha != 13; i++) play.Player.Frame();
+			play.Player.Wait(30);
+			Assert.NotEqual(300, app.scr_hensu[308]);
+			Tile(play, 8);
+			K(play, KeyCode.RightArrow, 3);
+			K(play, KeyCode.Return, 10);	// ロード
+			play.WaitFor("使用したいデータを選んでください", 10);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("データ．１をロードしますか？", 10);
+			K(play, KeyCode.UpArrow, 3);
+			K(play, KeyCode.Return, 10);
+			for (int i = 0; i < 300 && (app.gamPha != 13 || app.mnuFlg != 0); i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal(300, app.scr_hensu[308]);
+		}
+
+		static void play_wait(Play play, string text) => play.WaitFor(text, 10);
+
+		// りれき (the third button) shows the lines of the last talk.
+		[Fact(Skip = "no code hands a finished message page to the history (msg_rireki_set); asked of the lead for scr_msg_clr, 16.cs")]
+		public void SystemHistoryShowsTheLastTalk()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			// to the inn keeper (3,7): stand on (4,7), face left, talk
+			foreach (KeyCode k in new[] { KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.UpArrow }) {
+				int x = app.gchr_x[app.plyIdx], y = app.gchr_y[app.plyIdx];
+				for (int i = 0; i < 3 && (x, y) == (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]); i++) K(play, k, 12);
+			}
+			Assert.Equal((4 * 64, 7 * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+			K(play, KeyCode.LeftArrow, 10);
+			K(play, KeyCode.Return, 60);
+			K(play, KeyCode.Return, 30);	// closes the message
+			Tile(play, 8);
+			K(play, KeyCode.RightArrow, 3);
+			K(play, KeyCode.RightArrow, 3);
+			K(play, KeyCode.Return, 20);	// りれき (fades in)
+			Assert.Equal(1, app.rireki_disp_flg);
+			Assert.Contains("Rest at the inn", Text(play));
+		}
+
+		static string Text(Play play) => string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(play.Player.Screen(),
+			l => l.StartsWith("text ")), l => l.Substring(l.IndexOf('"') + 1).TrimEnd('"')));
 
 		// The ショップ tile: the copy check (crack_chk; the stand-in cannot vouch for the install)
 		// keeps it shut; behind the check it opens the DRP shop.

@@ -27,6 +27,25 @@ namespace GameSystem.Tests
 			play.Player.Wait(10);
 		}
 
+		// Walks from the start cell (8,8) one step a key (U/D/L/R) to (cx, cy), turns to the NPC and
+		// talks (Return).
+		static void Talk(Play play, string steps, int cx, int cy, KeyCode face)
+		{
+			gameSystem.GameLib app = play.App;
+			foreach (char c in steps) {
+				int x = app.gchr_x[app.plyIdx], y = app.gchr_y[app.plyIdx];
+				for (int i = 0; i < 3 && (x, y) == (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]); i++)
+					K(play, c == 'U' ? KeyCode.UpArrow : c == 'D' ? KeyCode.DownArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.RightArrow, 12);
+			}
+			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
+			K(play, face, 10);
+			K(play, KeyCode.Return, 10);
+		}
+
+		// the text on the screen, letters drawn one by one joined
+		static string Text(Play play) => string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(play.Player.Screen(),
+			l => l.StartsWith("text ")), l => l.Substring(l.IndexOf('"') + 1).TrimEnd('"')));
+
 		static int Gold(gameSystem.GameLib app) => (app.scr_hensu[308] & 0xFFFF) | (app.scr_hensu[309] << 16);
 
 		// Return on the list, Return on the count (1), Return on the question (は　い first).
@@ -44,7 +63,7 @@ namespace GameSystem.Tests
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
 			app.scr_hensu[308] = 100;
-			Service(play, 1, 1);	// 購入
+			Talk(play, "RRRRUUUUUL", 11, 3, KeyCode.UpArrow);	// the shop NPC at (11,2): \G(G=1,P=1) 購入
 			play.WaitFor("低級きずぐすり", 10);
 			K(play, KeyCode.Return, 5);
 			Assert.True(play.Shows("いくつ購入しますか？"));
@@ -55,10 +74,10 @@ namespace GameSystem.Tests
 			Assert.Equal(1, app.scr_flg[660]);
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(0, app.shop_sel_flg);
-			// leaving the shop hands back to the message
-			K(play, KeyCode.Escape, 5);
+			// leaving the shop hands back to the message, which ends the talk
+			K(play, KeyCode.Escape, 10);
 			Assert.Equal(0, app.scr_hensu[301]);
-			Assert.Equal(1, app.scr_hensu[276]);
+			Assert.False(play.Shows("低級きずぐすり"));
 
 			Play sell = NewGame();
 			sell.App.scr_flg[660] = 2;
@@ -113,6 +132,21 @@ namespace GameSystem.Tests
 		static void Call(Play play, string name, params object[] args) => typeof(gameSystem)
 			.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(play.Game, args);
 
+		// The inn NPC (4,7 facing left) runs %c(YAD=10): the party's HP is restored. (The village
+		// script neither asks nor takes the 10 GOLD yet; YAD itself never touches gold.)
+		[Fact]
+		public void InnHealsTheParty()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_hensu[4001 + 14] = 5;
+			Talk(play, "LLLLU", 4, 7, KeyCode.LeftArrow);
+			for (int i = 0; i < 60 && !Text(play).Contains("Rest at the inn for 10 GOLD."); i++) play.Player.Frame();
+			Assert.Contains("Rest at the inn for 10 GOLD.", Text(play));
+			K(play, KeyCode.Return, 20);
+			Assert.True(app.scr_hensu[4001 + 14] > 5);
+		}
+
 		// Ｊｏｂ．へんこう lists members 3 and up; jobs open in scr_hensu[170] other than the current one.
 		[Fact]
 		public void JobChangeChangesAMembersJob()
@@ -151,6 +185,85 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 10);	// the notice's ＯＫ
 			play.WaitFor("アイテムを購入する", 10);
 			return play;
+		}
+
+		static int Points(gameSystem.GameLib app) => (app.kakin_hensu[0] & 0xFFFF) | (app.kakin_hensu[1] << 16);
+
+		// アイテムを購入する: the question, then the DRP list (select_shop_item, shop mode 8); a
+		// purchase spends the points and adds the item; leaving the list returns to the question.
+		[Fact]
+		public void DrpItemIsBoughtWithPoints()
+		{
+			Play play = DrpShop();
+			gameSystem.GameLib app = play.App;
+			app.kakin_hensu[0] = 1000;
+			K(play, KeyCode.Return, 10);	// アイテムを購入する
+			play.WaitFor("アイテム購入", 10);
+			K(play, KeyCode.Return, 10);
+			Assert.Equal(8, app.shop_mode);
+			int item = app.shop_item_list[0], cost = app.shop_price_list[0];
+			int had = app.scr_flg[660 + item];
+			Deal(play);
+			Assert.Equal(1000 - cost * (app.scr_flg[660 + item] - had), Points(app));
+			Assert.True(app.scr_flg[660 + item] > had);
+			Assert.Equal(1, gameSystem.analytics_item_cnt);	// kept for analytics_item_send after the save
+			K(play, KeyCode.Escape, 10);
+			Assert.Equal(1, app.selItm);
+			play.WaitFor("買い物終了", 10);
+		}
+
+		// kakin_buy_item_chk: the first DRP item (4, 5 a purchase) stops at 95 held (kakin_item_para
+		// column 4); at 91 held the next 5 would pass it, so the purchase is refused.
+		[Fact]
+		public void DrpItemStopsAtItsPurchaseLimit()
+		{
+			Play play = DrpShop();
+			gameSystem.GameLib app = play.App;
+			app.kakin_hensu[0] = 1000;
+			app.scr_flg[660 + 4] = 91;
+			K(play, KeyCode.Return, 10);	// アイテムを購入する
+			K(play, KeyCode.Return, 10);	// アイテム購入
+			Assert.Equal(4, app.shop_item_list[0]);
+			K(play, KeyCode.Return, 5);
+			Assert.Equal(0, app.shop_sel_flg);
+			Assert.Equal(1000, Points(app));
+			Assert.Equal(91, app.scr_flg[660 + 4]);
+		}
+
+		// うんだめし に挑戦！: a kind, 1回, yes; the draw spends gatya_price_tbl[3] points and adds
+		// its items (gatya_play); with too few points it is refused and nothing is spent.
+		[Theory]
+		[InlineData(1000)]
+		[InlineData(5)]
+		public void GachaDrawsWithPointsOrIsRefused(int points)
+		{
+			Play play = DrpShop();
+			gameSystem.GameLib app = play.App;
+			app.kakin_hensu[0] = (short)points;
+			int[] had = new int[115];
+			for (int i = 0; i < had.Length; i++) had[i] = app.scr_flg[660 + i];
+			K(play, KeyCode.RightArrow, 5);
+			K(play, KeyCode.Return, 10);	// うんだめし に挑戦！
+			play.WaitFor(play.Game.gatya_seed_str_tbl[0], 10);
+			K(play, KeyCode.Return, 10);	// the first kind
+			play.WaitFor("ＤＲＰを消費して挑戦します。", 10);
+			K(play, KeyCode.Return, 10);	// １回
+			if (points < play.Game.gatya_price_tbl[3]) {
+				Assert.Equal(points, Points(app));
+				Assert.Equal(0, app.selItm);
+				return;
+			}
+			Assert.Equal(9, app.selItm);
+			K(play, KeyCode.UpArrow, 5);	// は　い
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("を手に入れました！", 10);
+			Assert.Equal(points - play.Game.gatya_price_tbl[3], Points(app));
+			int got = 0;
+			for (int i = 0; i < had.Length; i++) got += app.scr_flg[660 + i] - had[i];
+			Assert.True(got > 0);
+			K(play, KeyCode.Return, 10);	// 続けて、挑戦しますか？ いいえ
+			K(play, KeyCode.Return, 10);
+			Assert.Equal(0, app.selItm);
 		}
 
 		// Buying DRP saves first, then asks the billing plug-in; the stand-in answers unpaid.
