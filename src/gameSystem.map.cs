@@ -897,6 +897,14 @@ public partial class gameSystem
 		app.scr_msg_draw_cnt++;
 		msg_show_flg = 2;	// 出ている間は msg_skip_wait を戻さない（paint_sub）
 		if (app.scr_msg_put_cnt >= app.scr_msg_cnt_max) {
+			// 999: 出し終えたページを履歴へ（名前行＋3行、scr_go_sub の記録要求）
+			if (app.scr_msg_draw_chk == 999) {
+				app.save_now_scr_msg[0] = app.name_win_cod < chr_name_tbl.Length ? chr_name_tbl[app.name_win_cod] : string.Empty;
+				for (int i = 0; i < 3; i++) {
+					app.save_now_scr_msg[i + 1] = app.now_scr_msg[i] ?? string.Empty;
+				}
+				msg_rireki_set(app);
+			}
 			app.scr_msg_draw_chk = 0;
 		}
 	}

@@ -360,7 +360,7 @@ namespace GameSystem.Tests
 		static void play_wait(Play play, string text) => play.WaitFor(text, 10);
 
 		// りれき (the third button) shows the lines of the last talk.
-		[Fact(Skip = "no code hands a finished message page to the history (msg_rireki_set); asked of the lead for scr_msg_clr, 16.cs")]
+		[Fact]
 		public void SystemHistoryShowsTheLastTalk()
 		{
 			Play play = NewGame();
