@@ -821,11 +821,25 @@ public partial class gameSystem
 	{
 		world_map_show_cnt = 0;
 	}
-	// 全体地図：主人公位置を点滅表示
+	// 全体地図：いまのマップ全体を縮めて画面の中央に、主人公の位置を点滅表示
 	public void world_map_show(GameLib app)
 	{
 		world_map_show_cnt++;
-		draw_ptn_sub2(app, MAP_PTN_NO, 0, 0, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+		int w = Math.Max(1, (int)app.map_size_x), h = Math.Max(1, (int)app.map_size_y);
+		int cel = Math.Min((screen_width - KEY_DIR_26) / w, (screen_height - KEY_DIR_26 * 2) / h);
+		int ox = (screen_width - cel * w) / 2, oy = (screen_height - cel * h) / 2;
+		fillRectRGB(0, 0, screen_width, screen_height, unchecked((int)0xC0000000), -1, 1);
+		for (int y = 0; y < h; y++) {
+			for (int x = 0; x < w; x++) {
+				int p = map_ptn_no_get(app, x * USER_KEY_BUTTON_MAX, y * USER_KEY_BUTTON_MAX, 0);
+				draw_ptn_sub2(app, MAP_PTN_NO, ox + x * cel, oy + y * cel, cel * 100 / USER_KEY_BUTTON_MAX, cel * 100 / USER_KEY_BUTTON_MAX, 0, 100, 100,
+					(p % 16) * USER_KEY_BUTTON_MAX, (p / 16) * USER_KEY_BUTTON_MAX, 0, 0, 0, 0);
+			}
+		}
+		// 主人公（16フレームごとに点滅）
+		if ((world_map_show_cnt & 16) == 0) {
+			fillRectRGB(ox + app.gchr_x[app.plyIdx] / USER_KEY_BUTTON_MAX * cel, oy + app.gchr_y[app.plyIdx] / USER_KEY_BUTTON_MAX * cel, cel, cel, unchecked((int)0xFFFF0000), -1, 1);
+		}
 	}
 	public void worp_char_make_set(GameLib app)
 	{
@@ -889,6 +903,7 @@ public partial class gameSystem
 				// 履歴(now_scr_msg)はこの行に一度だけ足される。出し終えた行はまとめて描く
 				app.scr_keep_msg_idx2 = (short)i;
 				app.scr_keep_msg_line[i] = 0;
+				if (app.scr_msg_wait != 2) app.now_scr_msg[i] = string.Empty;	// 今のフレームに見えている分を集め直す
 				_code_drawString(app, app.scr_msg[i], 0, 0, KEY_DIR_ANA_ALL3 + 32, 324 + screen_ofy + 16 + i * 40, 0, put >= app.scr_msg_cnt[i] ? 0xffff : put);
 			}
 			put -= app.scr_msg_cnt[i];

@@ -380,5 +380,38 @@ namespace GameSystem.Tests
 			Assert.Equal(8 * Cell, X(app));
 			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);	// (8,8), walked on up a little
 		}
+
+		// The map key (joy 512; the iCade key pair O down / G up of its button, icade_key_code_tbl)
+		// with sys_save[56] on opens the world map view (phases 40/41): the whole map drawn small
+		// in the middle and the party's cell blinking; Escape goes back.
+		[Fact]
+		public void MapKeyShowsTheWholeMapWithThePartyBlinking()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			play.Player.Key(KeyCode.O);
+			play.Player.Key(KeyCode.G);
+			for (int i = 0; i < 60 && app.gamPha != 41; i++) play.Player.Frame();
+			Assert.Equal(41, app.gamPha);
+			play.Player.Wait(20);
+			// village 16x12 cells of 33 dots from (96,42) (game 720x480, 44 px on the 960x640 screen)
+			var cells = play.Player.Screen().Where(l => l.EndsWith(" map_019") && l.Contains(" 43.5")).ToList();
+			Assert.Equal(16 * 12, cells.Count);
+			Assert.Contains(cells, l => Near(l, 128, 56));
+			bool on = false, off = false;
+			for (int i = 0; i < 40; i++) {
+				play.Player.Frame();
+				if (play.Player.Screen().Exists(l => l.EndsWith(" fill") && Near(l, 128 + 8 * 44, 56 + 8 * 44))) on = true; else off = true;
+			}
+			Assert.True(on && off);
+			play.Player.Key(KeyCode.Escape);
+			for (int i = 0; i < 60 && app.gamPha != 13; i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal((8 * Cell, 8 * Cell), (X(app), Y(app)));
+			play.Player.Wait(30);	// the field fades back in
+			play.Player.Key(KeyCode.RightArrow);
+			play.Player.Wait(10);
+			Assert.Equal((9 * Cell, 8 * Cell), (X(app), Y(app)));
+		}
 	}
 }

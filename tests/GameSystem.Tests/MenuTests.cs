@@ -373,13 +373,15 @@ namespace GameSystem.Tests
 			Assert.Equal((4 * 64, 7 * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
 			K(play, KeyCode.LeftArrow, 10);
 			K(play, KeyCode.Return, 60);
+			K(play, KeyCode.Return, 30);	// yes to the inn's question
+			K(play, KeyCode.Return, 30);	// the answer: not enough gold
 			K(play, KeyCode.Return, 30);	// closes the message
 			Tile(play, 8);
 			K(play, KeyCode.RightArrow, 3);
 			K(play, KeyCode.RightArrow, 3);
 			K(play, KeyCode.Return, 20);	// りれき (fades in)
 			Assert.Equal(1, app.rireki_disp_flg);
-			Assert.Contains("Rest at the inn", Text(play));
+			Assert.Contains("You do not have enough gold.", Text(play));
 		}
 
 		static string Text(Play play) => string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(play.Player.Screen(),

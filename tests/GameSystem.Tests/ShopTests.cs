@@ -132,19 +132,42 @@ namespace GameSystem.Tests
 		static void Call(Play play, string name, params object[] args) => typeof(gameSystem)
 			.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(play.Game, args);
 
-		// The inn NPC (4,7 facing left) runs %c(YAD=10): the party's HP is restored. (The village
-		// script neither asks nor takes the 10 GOLD yet; YAD itself never touches gold.)
+		// The inn NPC (4,7 facing left) asks; Yes with the 10 GOLD pays (%y) and heals (%c(YAD=10)).
 		[Fact]
 		public void InnHealsTheParty()
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
+			app.scr_hensu[308] = 100;
 			app.scr_hensu[4001 + 14] = 5;
+			Inn(play, "Have a good rest.");
+			Assert.Equal(90, Gold(app));
+			Assert.True(app.scr_hensu[4001 + 14] > 5);
+		}
+
+		// Short of the price, Yes is refused: no gold taken, no healing.
+		[Fact]
+		public void InnRefusesWithoutTheGold()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_hensu[308] = 9;
+			app.scr_hensu[4001 + 14] = 5;
+			Inn(play, "You do not have enough gold.");
+			Assert.Equal(9, Gold(app));
+			Assert.Equal(5, app.scr_hensu[4001 + 14]);
+		}
+
+		// talks to the inn keeper, answers Yes (the first answer) and waits for the reply
+		static void Inn(Play play, string reply)
+		{
 			Talk(play, "LLLLU", 4, 7, KeyCode.LeftArrow);
 			for (int i = 0; i < 60 && !Text(play).Contains("Rest at the inn for 10 GOLD."); i++) play.Player.Frame();
 			Assert.Contains("Rest at the inn for 10 GOLD.", Text(play));
-			K(play, KeyCode.Return, 20);
-			Assert.True(app.scr_hensu[4001 + 14] > 5);
+			K(play, KeyCode.Return, 5);
+			for (int i = 0; i < 120 && !Text(play).Contains(reply); i++) play.Player.Frame();
+			Assert.Contains(reply, Text(play));
+			play.Player.Wait(30);	// the rest of the page (%c(YAD) follows the text)
 		}
 
 		// Ｊｏｂ．へんこう lists members 3 and up; jobs open in scr_hensu[170] other than the current one.
