@@ -27,7 +27,7 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl;
-	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl;
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
@@ -44,7 +44,7 @@ public partial class gameSystem
 	public int[][] map_dmg_ptn_tbl = { new int[] { -1 } };	// [画像群]{ダメージ床パターン 最初, 最後, 層}… -1:無し
 	public int[] map_escape_ex_idx_tbl;
 	public short[][] map_escape_ex_tbl;
-	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
+	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
 	public int[][] map_flo_max_tbl = map_rows(33, new int[] { 1 });	// [マップ]{フロアごとの数}
 	public short[][][] map_floor_num_sp_data;
 	public short[][] map_floor_num_sp_tbl;
@@ -86,7 +86,7 @@ public partial class gameSystem
 	public float view_y;
 	public int warp_chk_flg;
 	public int[,] world_ride_map_flg_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 } };	// [乗り物, 世界]乗っているフラグ番号 -1:無し
-	public int[,] world_ride_pos_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 }, { -1 } };	// [乗り物*2+x/y 0-5, 6+乗り物 フラグ, 世界] 変数番号 -1:無し
+	public int[,] world_ride_pos_idx_tbl = { { 253 }, { 254 }, { 93 }, { 94 }, { 95 }, { 96 }, { 39 }, { 40 }, { 31 } };	// [乗り物*2+x/y 0-5, 6+乗り物 向きのフラグ, 世界] 変数番号（船 253,254 向き39 / 飛空艇 93,94 向き40 / 3つ目 95,96 向き31）
 	public int[,] world_snow_area_tbl = new int[0, 4];	// {x0,y0,x1,y1} 雪の範囲（無し）
 	public int[] flg_eve_sys_set_cancel_tbl = { };	// フラグ230+nを立てないイベント番号
 	public int msg_show_flg;
@@ -265,6 +265,12 @@ public partial class gameSystem
 	public void gchr_Chara(GameLib app, int num, int x, int y, int img, int muki, int typ, int mov, int sx, int sy, int talk, int eve, int spd, int height, int spc, int flg, int think, int weight)
 	{
 		gchr_Reset(app, num);
+		// 世界(変数299 が0以下)ではキャラ1が船（38.cs・B_OFF が gchr_x[1] に置く）。降りて置いた後(フラグ61)はその場所と向き
+		if (app.scr_hensu[299] <= 0 && num == 1 && app.scr_flg[61] != 0) {
+			x = world_ride_pos_get(app, 0, 0) / USER_KEY_BUTTON_MAX;
+			y = world_ride_pos_get(app, 0, 1) / USER_KEY_BUTTON_MAX;
+			muki = world_ride_pos_get(app, 0, 2);
+		}
 		app.gchr_flg[num] = 1;
 		app.gchr_x[num] = app.gchr_object_x[num] = app.gchr_old_x[num] = app.gchr_make_x[num] = (short)(x * USER_KEY_BUTTON_MAX);
 		app.gchr_y[num] = app.gchr_object_y[num] = app.gchr_old_y[num] = app.gchr_make_y[num] = (short)(y * USER_KEY_BUTTON_MAX);
@@ -381,6 +387,7 @@ public partial class gameSystem
 		app.draw_chr_zoom = app.draw_chr_zoom_fall[0] = app.draw_chr_zoom_fall[1] = 100;
 		app.ply_act_flg = app.ply_act_num = -1;	// 動作（持ち上げ等）無し
 		app.worp_name_bk = -1;	// ワープ床の地名は使い終えた（-1:無し。0 だと次のワープで地名0に戻る）
+		app.worp_chr_idx = app.gchr_flg.Length - 1;	// ワープ床の当たりを受け持つキャラ枠（キャラ表の外の最後。0 のままだと主人公が書き換えられる: worp_hit_chk）
 		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
 		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
 		if (app.gchr_spd[p] == 0) {
@@ -616,11 +623,9 @@ public partial class gameSystem
 		}
 		gctrl_v2_scr_push(app, 0);
 	}
-	// 主人公の位置・向きを保存用にも写す
+	// 1歩進めた位置を主人公たちの固定小数点位置(ply_fmov)へ写す。行き先(object)はそのまま（歩きの途中で呼ばれる: gchr_move_add）
 	public void gctrl_play_pos_set(GameLib app, int num)
 	{
-		app.gchr_object_x[num] = app.gchr_old_x[num] = app.gchr_x[num];
-		app.gchr_object_y[num] = app.gchr_old_y[num] = app.gchr_y[num];
 		if (num < 2) {
 			app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
 			app.ply_fmov_y[num] = app.gchr_y[num] * 65536;

@@ -413,5 +413,54 @@ namespace GameSystem.Tests
 			play.Player.Wait(10);
 			Assert.Equal((9 * Cell, 8 * Cell), (X(app), Y(app)));
 		}
+	
+
+		// The field's warp tile (14,8) leads to the world map (map 0): land on the left, sea on the
+		// right, the ship on the sea at (6,4). Return facing the ship boards it (scr_flg[37] = 1:
+		// the ship character goes, the party stands on its cell, the sea is open and the land
+		// closed). Return facing a shore (ship_oriru_chk) steps ashore and leaves the ship there.
+		[Fact]
+		public void ShipIsBoardedFromTheShoreSailsAndIsLeftAtAnotherShore()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			play.Player.Wait(60);
+			StandAndFace(play, app, 13, 8, KeyCode.RightArrow);
+			WalkToMap(play, app, KeyCode.RightArrow, 0);
+			play.Player.Wait(30);	// the party walks on right from its place start (1,3)
+			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_000"));
+			Assert.Equal((6 * Cell, 4 * Cell), (app.gchr_x[1], app.gchr_y[1]));	// the ship
+			StandAndFace(play, app, 5, 4, KeyCode.RightArrow);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(30);
+			Assert.Equal(1, app.scr_flg[37]);
+			Assert.Equal((6 * Cell, 4 * Cell), (X(app), Y(app)));
+			Assert.Equal(0, app.gchr_flg[1]);
+			// on board: the land (6,3) is closed, the sea (7,4), (7,3) open
+			play.Player.Key(KeyCode.UpArrow); play.Player.Wait(15);
+			Assert.Equal((6 * Cell, 4 * Cell), (X(app), Y(app)));
+			play.Player.Key(KeyCode.RightArrow); play.Player.Wait(15);
+			play.Player.Key(KeyCode.UpArrow); play.Player.Wait(15);
+			Assert.Equal((7 * Cell, 3 * Cell), (X(app), Y(app)));
+			// facing the shore (6,3): Return steps ashore, the ship stays at (7,3)
+			play.Player.Key(KeyCode.LeftArrow); play.Player.Wait(15);
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(30);
+			Assert.Equal(0, app.scr_flg[37]);
+			Assert.Equal((6 * Cell, 3 * Cell), (X(app), Y(app)));
+			Assert.NotEqual(0, app.gchr_flg[1]);
+			Assert.Equal((7 * Cell, 3 * Cell), (app.gchr_x[1], app.gchr_y[1]));
+			// on foot again: walks the land, and boards the ship where it was left
+			play.Player.Key(KeyCode.UpArrow); play.Player.Wait(15);
+			Assert.Equal((6 * Cell, 2 * Cell), (X(app), Y(app)));
+			play.Player.Key(KeyCode.DownArrow); play.Player.Wait(15);
+			play.Player.Key(KeyCode.RightArrow); play.Player.Wait(15);
+			Assert.Equal((6 * Cell, 3 * Cell), (X(app), Y(app)));
+			play.Player.Key(KeyCode.Return);
+			play.Player.Wait(30);
+			Assert.Equal(1, app.scr_flg[37]);
+			Assert.Equal((7 * Cell, 3 * Cell), (X(app), Y(app)));
+		}
 	}
 }
