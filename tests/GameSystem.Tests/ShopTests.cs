@@ -373,5 +373,40 @@ namespace GameSystem.Tests
 				Assert.Equal(0, app.scr_flg[142]);
 			}
 		}
+
+		// Arena from the field: the NPC at (6,7) takes the entry (arena 0, rank 0), the script
+		// starts the battle (\G(G=0)); won with Return (attack), the win flag 120 + arena*3 + rank
+		// is kept (it opens rank 1) and the entry flag 142 is cleared.
+		[Fact]
+		public void ArenaEntryFightsAndKeepsTheWin()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_hensu[308] = 100;
+			Talk(play, "LL", 6, 8, KeyCode.UpArrow);
+			for (int i = 0; i < 100 && app.scr_hensu[277] != 5; i++) K(play, KeyCode.Return, 5);
+			K(play, KeyCode.Return, 5);	// arena 0
+			K(play, KeyCode.Return, 5);	// rank 0
+			K(play, KeyCode.DownArrow, 5);	// は　い
+			K(play, KeyCode.Return, 5);
+			Assert.Equal(0, Gold(app));
+			Assert.Equal(1, app.scr_flg[142]);
+			bool foe = false;	// the arena's group (tougijyou_emy_grp_name[arena*12 + rank*4 + round])
+			for (int i = 0; i < 600 && !(app.gamPha == 34 && app.btl_pha == 2); i++) {
+				if (Text(play).Contains("闘技場グループ1")) { foe = true; K(play, KeyCode.Return, 5); }
+				play.Player.Frame();
+			}
+			Assert.True(foe);
+			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
+			for (int i = 0; i < 3000 && app.gamPha == 34 && app.btl_pha != 53; i++) {
+				if (app.btl_pha == 2 || app.btl_pha == 7) play.Player.Key(KeyCode.Return, 1);
+				else play.Player.Frame();
+			}
+			play.WaitFor("戦闘に勝利した！", 100);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("You won the arena!", 300);
+			Assert.Equal(1, app.scr_flg[120]);
+			Assert.Equal(0, app.scr_flg[142]);
+		}
 	}
 }
