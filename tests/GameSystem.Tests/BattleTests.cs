@@ -283,17 +283,6 @@ namespace GameSystem.Tests
 			Assert.True(dead);
 		}
 
-		// Holds the key until the party walks onto cell (cx, cy).
-		static void HoldTo(Play play, KeyCode key, int cx, int cy)
-		{
-			gameSystem.GameLib app = play.App;
-			play.Player.Held.Add(key);
-			// let go during the last step, or the party takes one more
-			for (int i = 0; i < 120 && System.Math.Abs(app.gchr_x[app.plyIdx] - cx * 64) + System.Math.Abs(app.gchr_y[app.plyIdx] - cy * 64) >= 64; i++) play.Player.Frame();
-			play.Player.Held.Remove(key);
-			play.Player.Wait(10);
-			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
-		}
 
 		[Fact]
 		public void AnEventBattleRefusesEscapeAndLetsTheMessageGoOn()
@@ -303,8 +292,8 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = play.App;
 			// the village man at (14,9) says "A monster! Fight!\G(G=0)": a step down, right until
 			// he blocks the way, talk
-			HoldTo(play, KeyCode.DownArrow, 8, 9);
-			HoldTo(play, KeyCode.RightArrow, 13, 9);
+			play.HoldTo(KeyCode.DownArrow, 8, 9);
+			play.HoldTo(KeyCode.RightArrow, 13, 9);
 			Press(play, KeyCode.Return);
 			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
 			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));

@@ -8,23 +8,12 @@ namespace GameSystem.Tests
 	{
 		const int Cell = 64;	// one map cell in dots (USER_KEY_BUTTON_MAX)
 
-		// New game from the title to the first map (village, map 19): difficulty, prologue, map load.
+		// New game to the first map (village, map 19).
 		static gameSystem.GameLib NewGame(Play play)
 		{
-			play.ToTitle();
-			play.Player.Key(KeyCode.Return);	// はじめから
-			play.WaitFor("難易度選択");
-			play.Player.Key(KeyCode.Return);	// ふつう
-			gameSystem.GameLib app = ((gameSystem)play.Player.Game).gameLibWork;
-			// the prologue scrolls faster while Return is held
-			play.Player.Held.Add(KeyCode.Return);
-			for (int i = 0; i < 600 && app.gamPha == 43; i++) play.Player.Frame();
-			play.Player.Held.Remove(KeyCode.Return);
-			for (int i = 0; i < 300 && app.gamPha != 13; i++) play.Player.Frame();
-			Assert.Equal(13, app.gamPha);
-			Assert.Equal(19, app.scr_hensu[299]);
-			play.Player.Wait(30);	// the map fades in
-			return app;
+			play.NewGame();
+			Assert.Equal(19, play.App.scr_hensu[299]);
+			return play.App;
 		}
 
 		static int X(gameSystem.GameLib app) => app.gchr_x[app.plyIdx];

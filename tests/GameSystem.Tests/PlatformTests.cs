@@ -51,17 +51,8 @@ namespace GameSystem.Tests
 		// From the title: a new game on "ふつう" to the first map (a map load).
 		static gameSystem.GameLib NewGame(Play play)
 		{
-			gameSystem.GameLib app = play.App;
-			play.Player.Key(KeyCode.Return);	// はじめから
-			play.WaitFor("難易度選択");
-			play.Player.Key(KeyCode.Return);	// ふつう
-			play.Player.Held.Add(KeyCode.Return);
-			for (int i = 0; i < 600 && app.gamPha == 43; i++) play.Player.Frame();
-			play.Player.Held.Remove(KeyCode.Return);
-			for (int i = 0; i < 300 && app.gamPha != 13; i++) play.Player.Frame();
-			Assert.Equal(13, app.gamPha);
-			play.Player.Wait(30);
-			return app;
+			play.NewGameFromTitle();
+			return play.App;
 		}
 
 		static string Row(int idx, string label, long val) =>
@@ -244,17 +235,6 @@ namespace GameSystem.Tests
 			else Assert.Empty(Analytics.Sent);
 		}
 
-		// Holds the key until the party walks onto cell (cx, cy).
-		static void HoldTo(Play play, KeyCode key, int cx, int cy)
-		{
-			gameSystem.GameLib app = play.App;
-			play.Player.Held.Add(key);
-			// let go during the last step, or the party takes one more
-			for (int i = 0; i < 120 && System.Math.Abs(app.gchr_x[app.plyIdx] - cx * 64) + System.Math.Abs(app.gchr_y[app.plyIdx] - cy * 64) >= 64; i++) play.Player.Frame();
-			play.Player.Held.Remove(key);
-			play.Player.Wait(10);
-			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
-		}
 
 		// The village man at (1,6) sets the script trophy (variables 3996 = group 0, 3997 = no 5)
 		// each time he is talked to; the achievements service keeps it once.
@@ -266,8 +246,8 @@ namespace GameSystem.Tests
 			ToTitle(play, true);
 			gameSystem.GameLib app = NewGame(play);
 			// up two steps through the gap at (8,5), left until he blocks the way
-			HoldTo(play, KeyCode.UpArrow, 8, 6);
-			HoldTo(play, KeyCode.LeftArrow, 2, 6);
+			play.HoldTo(KeyCode.UpArrow, 8, 6);
+			play.HoldTo(KeyCode.LeftArrow, 2, 6);
 			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("The ground shakes."));
 			for (int n = 0; n < 2; n++) {
 				play.Player.Key(KeyCode.Return);

@@ -60,6 +60,12 @@ namespace GameSystem.Tests
 		public void NewGame()
 		{
 			ToTitle();
+			NewGameFromTitle();
+		}
+
+		// From the title: はじめから on ふつう, the prologue, the map load.
+		public void NewGameFromTitle()
+		{
 			Player.Key(KeyCode.Return);	// はじめから
 			WaitFor("難易度選択");
 			Player.Key(KeyCode.Return);	// ふつう
@@ -70,6 +76,30 @@ namespace GameSystem.Tests
 			for (int i = 0; i < 300 && App.gamPha != 13; i++) Player.Frame();
 			Assert.Equal(13, App.gamPha);
 			Player.Wait(30);	// the map fades in
+		}
+
+		// A later start of the same save folder: the consent is answered, so the logo and the
+		// press screen lead to the title.
+		public static Play Restart(string dir)
+		{
+			Play play = new Play(dir);
+			play.Player.Wait(150);
+			// the first key event of a start only switches the key reader on (icade_key_event_chk)
+			play.Player.Key(KeyCode.Return);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("はじめから");
+			return play;
+		}
+
+		// Holds the key until the party walks onto cell (cx, cy).
+		public void HoldTo(KeyCode key, int cx, int cy)
+		{
+			Player.Held.Add(key);
+			// let go during the last step, or the party takes one more
+			for (int i = 0; i < 120 && Math.Abs(App.gchr_x[App.plyIdx] - cx * 64) + Math.Abs(App.gchr_y[App.plyIdx] - cy * 64) >= 64; i++) Player.Frame();
+			Player.Held.Remove(key);
+			Player.Wait(10);
+			Assert.Equal((cx * 64, cy * 64), (App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx]));
 		}
 	}
 }

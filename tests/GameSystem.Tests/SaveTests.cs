@@ -15,17 +15,6 @@ namespace GameSystem.Tests
 			play.Player.Wait(30);
 		}
 
-		// A later start of the same save folder, to the title.
-		static Play Restart(string dir)
-		{
-			Play play = new Play(dir);
-			play.Player.Wait(150);
-			play.Player.Key(KeyCode.Return);
-			play.Player.Key(KeyCode.Return);
-			play.WaitFor("はじめから");
-			return play;
-		}
-
 		[Fact]
 		public void SaveToASlotAndLoadItFromTheTitle()
 		{
@@ -48,7 +37,7 @@ namespace GameSystem.Tests
 			Assert.Equal(18000, new FileInfo(Path.Combine(play.SaveDir, "savedata2")).Length);
 
 			// the title's load entry, slot 1, yes: back on the map where it was saved
-			Play again = Restart(play.SaveDir);
+			Play again = Play.Restart(play.SaveDir);
 			Choose(again, 760, 425);
 			again.WaitFor("ロードをする", 30);
 			again.Player.Key(KeyCode.Return);
@@ -68,24 +57,13 @@ namespace GameSystem.Tests
 			Play play = new Play();
 			play.NewGame();
 			Assert.True(File.Exists(Path.Combine(play.SaveDir, "savedata5")));
-			Play again = Restart(play.SaveDir);
+			Play again = Play.Restart(play.SaveDir);
 			Choose(again, 50, 425);
 			for (int i = 0; i < 300 && again.App.gamPha != 13; i++) again.Player.Frame();
 			Assert.Equal(13, again.App.gamPha);
 			Assert.Equal(19, again.App.scr_hensu[299]);
 		}
 
-		// Holds the key until the party walks onto cell (cx, cy).
-		static void HoldTo(Play play, KeyCode key, int cx, int cy)
-		{
-			gameSystem.GameLib app = play.App;
-			play.Player.Held.Add(key);
-			// let go during the last step, or the party takes one more
-			for (int i = 0; i < 120 && System.Math.Abs(app.gchr_x[app.plyIdx] - cx * 64) + System.Math.Abs(app.gchr_y[app.plyIdx] - cy * 64) >= 64; i++) play.Player.Frame();
-			play.Player.Held.Remove(key);
-			play.Player.Wait(10);
-			Assert.Equal((cx * 64, cy * 64), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
-		}
 
 		[Fact]
 		public void EndingRunsTheCreditsAndMakesTheClearSave()
@@ -94,8 +72,8 @@ namespace GameSystem.Tests
 			play.NewGame();
 			// the ending man of the village (1,9): down a step, left until he blocks the way, talk;
 			// his script sets the ending request
-			HoldTo(play, KeyCode.DownArrow, 8, 9);
-			HoldTo(play, KeyCode.LeftArrow, 2, 9);
+			play.HoldTo(KeyCode.DownArrow, 8, 9);
+			play.HoldTo(KeyCode.LeftArrow, 2, 9);
 			play.Player.Key(KeyCode.Return);
 			for (int i = 0; i < 60 && play.App.scr_hensu[6] != 10; i++) play.Player.Frame();
 			Assert.Equal(10, play.App.scr_hensu[6]);

@@ -26,17 +26,6 @@ namespace GameSystem.Tests
 			p.Player.Touch(x, y);
 			p.Player.Wait(30);
 		}
-		// A later start: the consent is answered, so the logo and the press screen lead to the title.
-		static Play Restart(string dir)
-		{
-			Play p = Start(dir);
-			p.Player.Wait(150);
-			// the first key event of a start only switches the key reader on (icade_key_event_chk)
-			p.Player.Key(KeyCode.Return);
-			p.Player.Key(KeyCode.Return);
-			p.WaitFor("はじめから");
-			return p;
-		}
 		// A key press and a few frames, as a player types.
 		static void Press(Play p, KeyCode k)
 		{
@@ -123,7 +112,7 @@ namespace GameSystem.Tests
 			bgm = App(p).sys_save[2];
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("はじめから", 120);
-			Play q = Restart(p.SaveDir);
+			Play q = Play.Restart(p.SaveDir);
 			Assert.Equal(bgm, App(q).sys_save[2]);
 		}
 
@@ -222,7 +211,7 @@ namespace GameSystem.Tests
 			Press(p, KeyCode.Escape);
 			p.WaitFor("はじめから", 60);
 			// the next start opens the screen with the pad where it was left
-			Play q = Restart(p.SaveDir);
+			Play q = Play.Restart(p.SaveDir);
 			Choose(q, 600, 530);
 			q.WaitFor("ＢＧＭ音量", 60);
 			for (int i = 0; i < 5; i++) Press(q, KeyCode.DownArrow);
