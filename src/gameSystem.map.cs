@@ -27,7 +27,7 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl;
-	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl;
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
@@ -44,7 +44,7 @@ public partial class gameSystem
 	public int[][] map_dmg_ptn_tbl = { new int[] { -1 } };	// [画像群]{ダメージ床パターン 最初, 最後, 層}… -1:無し
 	public int[] map_escape_ex_idx_tbl;
 	public short[][] map_escape_ex_tbl;
-	public short[][] map_escape_tbl = { new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 }, new short[] { 9999, 0, 0, 0 } };	// [地名]{特殊マップ 9999:無し, ...}
+	public short[][] map_escape_tbl = map_escape_make(16);	// [地名]{特殊マップ 9999:無し, ...}、洞窟(地名11-15)は{出口マップ, x, y, 地名}
 	public int[][] map_flo_max_tbl = map_rows(33, new int[] { 1 });	// [マップ]{フロアごとの数}
 	public short[][][] map_floor_num_sp_data;
 	public short[][] map_floor_num_sp_tbl;
@@ -53,7 +53,7 @@ public partial class gameSystem
 	public int[][] map_hit_tbl;
 	public int[][] map_jump_pos_tbl;
 	public int map_name_pos_y;
-	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20 } };	// 画像群ごとのマップ画像番号
+	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20, 21, 22, 23, 24, 25 } };	// 画像群ごとのマップ画像番号
 	public int[][] map_png_tbl;
 	public int[][] map_zoom_limit_tbl = map_rows(33, new int[0]);	// [マップ-1]{停止エリア, 拡大率}…
 	public int[][] mini_map_png_data_tbl;
@@ -145,6 +145,16 @@ public partial class gameSystem
 		return tbl;
 	}
 	// 敵が出るマップ：20（最初の村19の外の野原）
+	// 地名 0-10 は特殊マップ無し、洞窟 11-15 の出口は村（マップ19, 8,8, 地名0）
+	static short[][] map_escape_make(int n)
+	{
+		short[][] tbl = new short[n][];
+		for (int i = 0; i < n; i++) {
+			tbl[i] = i > 10 ? new short[] { 19, 8, 8, 0 } : new short[] { 9999, 0, 0, 0 };
+		}
+		return tbl;
+	}
+
 	static int[][] map_emy_make(int n)
 	{
 		int[][] tbl = new int[n][];

@@ -91,6 +91,23 @@ namespace GameSystem.Tests
 			return play;
 		}
 
+		// New game, then from the village start (8,8) along row 3 to the cave's warp in row 1:
+		// caves 21-25 at x 9, 10, 12, 13, 14; the party enters at (2,9) above the warp back (2,10) and walks on up a little.
+		public void NewGameToCave(int map)
+		{
+			NewGame();
+			HoldTo(KeyCode.UpArrow, 8, 3);
+			HoldTo(KeyCode.RightArrow, new[] { 9, 10, 12, 13, 14 }[map - 21], 3);
+			for (int i = 0; i < 6 && App.scr_hensu[299] != map; i++) {
+				Player.Key(KeyCode.UpArrow);
+				Player.Wait(15);
+			}
+			for (int i = 0; i < 200 && App.gamPha != 13; i++) Player.Frame();
+			Player.Wait(30);
+			Assert.Equal(map, App.scr_hensu[299]);
+			Assert.Equal(128, App.gchr_x[App.plyIdx]);
+		}
+
 		// Holds the key until the party walks onto cell (cx, cy).
 		public void HoldTo(KeyCode key, int cx, int cy)
 		{
