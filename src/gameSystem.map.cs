@@ -39,7 +39,7 @@ public partial class gameSystem
 	public int mag_trg_cnt;
 	public int mag_trg_flg;
 	public int[][][][] map_ani_ofs_tbl = { new int[][][] { new int[][] { new int[] { -1 } }, new int[][] { new int[] { -1 } } } };	// [画像群][層][行]{元,待ち,コマ...}
-	public int[][] map_bit_tbl;
+	public int[][] map_bit_tbl = { new int[] { 0, -1 }, new int[] { 1, -1 } };	// [町]{訪れたビット-1 (scr_hensu[312..] のビット番号-1), 2つ目} -1:無し。町0 はビット1（はじめから立つ）
 	public int[][] map_circle_tbl = map_rows(33, new int[] { -1 });	// [マップ-1]{円形表示の停止エリア… -1:無し}
 	public int[][] map_dmg_ptn_tbl = { new int[] { -1 } };	// [画像群]{ダメージ床パターン 最初, 最後, 層}… -1:無し
 	public int[] map_escape_ex_idx_tbl;
@@ -51,14 +51,14 @@ public partial class gameSystem
 	public short[][] map_floor_num_tbl;
 	public int[][] map_floor_tbl = map_rows(33, new int[] { 0 });	// [地名-1]{階表示 0:無し}
 	public int[][] map_hit_tbl;
-	public int[][] map_jump_pos_tbl;
+	public int[][] map_jump_pos_tbl = { new int[] { 1, 3 }, new int[] { 2, 6 } };	// [町]{世界マップでの x, y(セル)} 虹色のはねの行き先
 	public int map_name_pos_y;
 	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20, 21, 22, 23, 24, 25 } };	// 画像群ごとのマップ画像番号
 	public int[][] map_png_tbl;
 	public int[][] map_zoom_limit_tbl = map_rows(33, new int[0]);	// [マップ-1]{停止エリア, 拡大率}…
 	public int[][] mini_map_png_data_tbl;
 	public int[] mini_map_png_size_tbl;
-	public int[][] mini_map_town_point;
+	public int[][] mini_map_town_point = { new int[] { 0, 1 } };	// [世界]{町番号(mini_map_str)…}
 	// 移動先で調べる角（0左上 1右上 2左下 3右下）[向き 0右1上2左3下 4-7斜め]
 	public int[][] move_point_tbl = { new int[] { 1, 3 }, new int[] { 0, 1 }, new int[] { 0, 2 }, new int[] { 2, 3 }, new int[] { 1, 0, 3 }, new int[] { 0, 1, 2 }, new int[] { 2, 0, 3 }, new int[] { 3, 1, 2 } };
 	public int[][] move_point_tbl2 = { new int[] { 1, 3, 0, 2 }, new int[] { 0, 1, 2, 3 }, new int[] { 0, 2, 1, 3 }, new int[] { 2, 3, 0, 1 } };	// [向き]4角を前から
@@ -75,7 +75,7 @@ public partial class gameSystem
 	public int route_move;
 	public short[][] saikoro_ptn_chg_tbl;
 	public int search_fixpi;
-	public int[][] ship_jump_pos_tbl;
+	public int[][] ship_jump_pos_tbl = { new int[] { 7, 3 }, new int[] { 6, 6 } };	// [町]{船に乗ったまま虹色のはねで来た時の船の x, y(セル)}
 	public short[] sikake_pos = new short[2];
 	public int[] sikake_wit;
 	public int[][] top_half_area_tbl = { };	// {フラグ, マップ, 色, 濃さ, 合成, 停止エリア…}
@@ -854,6 +854,19 @@ public partial class gameSystem
 		// 主人公（16フレームごとに点滅）
 		if ((world_map_show_cnt & 16) == 0) {
 			fillRectRGB(ox + app.gchr_x[app.plyIdx] / USER_KEY_BUTTON_MAX * cel, oy + app.gchr_y[app.plyIdx] / USER_KEY_BUTTON_MAX * cel, cel, cel, unchecked((int)0xFFFF0000), -1, 1);
+		}
+		// 町の一覧（虹色のはね: mnuFlg bit 20、warp_list_init が作る）5行ずつ、選択中の行を明るく。genFlg 1 で問い
+		if ((app.mnuFlg & 1048576) != 0) {
+			window_draw(app, 16, 16, 240, 5 * 48 + 16, 4, 0, 100);
+			for (int i = 0; i < 5 && app.menu_idx_start + i < app.mnuMax; i++) {
+				if (app.menu_idx_start + i == app.selOpt) {
+					fillRectRGB(24, 24 + i * 48, 224, 44, unchecked((int)0x80FFFFFF), -1, 1);
+				}
+				drawString_sub(app, app.menu_one_page_data[app.menu_idx_start + i], 40, 34 + i * 48, 0);
+			}
+			if (app.genFlg == 1) {
+				sel_window_draw(app, 14, 128, new string[] { "移動しますか？", "" }, menu_sel_ans_str_tbl[2], 2, app.selAsk + 1 & 1, 15, 1);
+			}
 		}
 	}
 	public void worp_char_make_set(GameLib app)

@@ -451,5 +451,48 @@ namespace GameSystem.Tests
 			Assert.Equal(1, app.scr_flg[37]);
 			Assert.Equal((7 * Cell, 3 * Cell), (X(app), Y(app)));
 		}
+
+		// On the world map the map view (phase 41) with 虹色のはね in the bag: Return lists the
+		// world's towns whose visit bit is set (bit 1, the first town, is set by a new game; bit 2,
+		// the second, by a test here), Return on a town asks, and は　い spends the feather and
+		// takes the party to the town's cell on the world map.
+		[Fact]
+		public void FeatherOnTheWorldMapViewListsTheVisitedTownsAndWarpsThere()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			play.Player.Wait(60);
+			StandAndFace(play, app, 13, 8, KeyCode.RightArrow);
+			WalkToMap(play, app, KeyCode.RightArrow, 0);
+			play.Player.Wait(30);
+			app.scr_flg[660 + 38] = 1;
+			System.Action<bool> view = (second) => {
+				play.Player.Key(KeyCode.O);
+				play.Player.Key(KeyCode.G);
+				for (int i = 0; i < 60 && app.gamPha != 41; i++) play.Player.Frame();
+				play.Player.Wait(10);
+				play.Player.Key(KeyCode.Return);
+				play.Player.Wait(10);
+				Assert.True(play.Shows("ベージュの街"), play.Screen);
+				Assert.Equal(second, play.Shows("ロッソ村"));
+			};
+			view(false);
+			play.Player.Key(KeyCode.Escape); play.Player.Wait(10);	// the list closes
+			Assert.False(play.Shows("ベージュの街"));
+			play.Player.Key(KeyCode.Escape);
+			for (int i = 0; i < 60 && app.gamPha != 13; i++) play.Player.Frame();
+			Assert.Equal(13, app.gamPha);
+			app.scr_hensu[312] |= 2;	// the second town visited (bit 2: sint_bit_get counts from 1)
+			play.Player.Wait(30);
+			view(true);
+			play.Player.Key(KeyCode.DownArrow); play.Player.Wait(10);
+			play.Player.Key(KeyCode.Return); play.Player.Wait(10);
+			Assert.True(play.Shows("移動しますか？"));
+			play.Player.Key(KeyCode.Return);
+			for (int i = 0; i < 300 && !(app.gamPha == 13 && X(app) == 2 * Cell); i++) play.Player.Frame();
+			Assert.Equal((0, 2 * Cell, 6 * Cell), (app.scr_hensu[299], X(app), Y(app)));
+			Assert.Equal(0, app.scr_flg[660 + 38]);
+		}
 	}
 }
