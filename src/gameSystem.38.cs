@@ -290,9 +290,9 @@ public partial class gameSystem {
         // three at the player, then switches to state 3. In state 3 the wait ends once all three
         // have arrived, or at once when the scr_hensu slot indexed through scr_hensu[7943] is
         // negative.
-        if (app.mov_yuka_wait != 0) {
+        if (app.mov_yuka_wait != 0 && app.fairy_end_flg != 0) {
             if (app.fairy_end_flg != 0) {
-                // Once scr_flg[80] is 0, fairy_end_flg is dropped, but mov_yuka_wait stays set.
+                // Once scr_flg[80] is 0, fairy_end_flg is dropped, and with it the wait.
                 if (app.scr_flg[80] == 0) {
                     app.fairy_end_flg = 0;
                 } else if (app.fairy_end_flg == 1) {

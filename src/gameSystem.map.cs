@@ -7,8 +7,8 @@ public partial class gameSystem
 	public const int MAP_OFS = 64;
 	public const int MAX_PARTY_NUM = 30;
 	public const int MAX_USE_CHAR = MAX_PARTY_NUM;	// 仲間キャラIDの上限（CSET）
-	public int[][] KyukaTbl = { new int[] { -1, 0 } };	// [画像群]{氷床のパターン -1:無し, 層}
-	public int[][] MyukaTbl = { new int[] { -1, -1, 0 } };	// [画像群]{自動床パターン 最初, 最後 -1:無し, 層}
+	public int[][] KyukaTbl = { new int[] { 9, 0 } };	// [画像群]{氷床のパターン -1:無し, 層}（洞窟21の氷 9）
+	public int[][] MyukaTbl = { new int[] { 5, 8, 0 } };	// [画像群]{自動床パターン 最初, 最後 -1:無し, 層}（洞窟21: 5右 6上 7左 8下）
 	public int[][] air_ship_jump_pos_tbl;
 	public int[] b_chk_area = { 4, 5, 6, 7 };	// 敵選択の4行の戦闘エリア (btl_emy_make の並び)
 	public int[][] map_emy_tbl = map_emy_make(33);	// [マップ番号]{敵出現 0/1}
@@ -28,7 +28,7 @@ public partial class gameSystem
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl;
 	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
-	public int[][] jmp_chk_hosei_tbl;
+	public int[][] jmp_chk_hosei_tbl = { new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { -63, 0 }, new int[] { 63, 0 }, new int[] { 0, -63 }, new int[] { 0, -63 } };	// [向き]{x, y} 2つ目の角の1つ目の角からのずれ（move_point_tbl、64ドットのキャラ）
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
 	public short last_move_size;
@@ -229,10 +229,11 @@ public partial class gameSystem
 		app.v2_scr_y[idx] = app.scr_y;
 		app.map_rewrite_flg = 1;
 	}
-	public void chr_spd_set(GameLib app, int num, int muki, int spd)
+	// 角度 deg（sub_deg_get: 0右、90上）へ速さ spd の速度
+	public void chr_spd_set(GameLib app, int num, int deg, int spd)
 	{
-		app.gchr_spd_x[num] = (short)(muki_pos_get2(app, 0, 0, muki, spd));
-		app.gchr_spd_y[num] = (short)(muki_pos_get2(app, 1, 0, muki, spd));
+		app.gchr_spd_x[num] = (short)Math.Round(Math.Cos(deg * Math.PI / 180) * spd);
+		app.gchr_spd_y[num] = (short)Math.Round(-Math.Sin(deg * Math.PI / 180) * spd);
 	}
 	private COBWEB_TCB pos_cobweb_tcb_get(GameLib app, int x, int y)
 	{
@@ -398,6 +399,7 @@ public partial class gameSystem
 		app.ply_act_flg = app.ply_act_num = -1;	// 動作（持ち上げ等）無し
 		app.worp_name_bk = -1;	// ワープ床の地名は使い終えた（-1:無し。0 だと次のワープで地名0に戻る）
 		app.worp_chr_idx = app.gchr_flg.Length - 1;	// ワープ床の当たりを受け持つキャラ枠（キャラ表の外の最後。0 のままだと主人公が書き換えられる: worp_hit_chk）
+		app.gchr_char_type[app.worp_chr_idx] = 9;	// 踏むワープの種類（talk_chk が足元で拾う種類 2,9,11..）
 		app.gchr_atr_size_x[p] = USER_KEY_BUTTON_MAX;
 		app.gchr_atr_size_y[p] = USER_KEY_BUTTON_MAX;
 		if (app.gchr_spd[p] == 0) {
@@ -408,6 +410,7 @@ public partial class gameSystem
 		app.gchr_old_x[p] = x;
 		app.gchr_old_y[p] = y;
 		ply_next_pos_init(app);
+		fairy_init(app);	// お供も主人公の所から（chara_worp と同じ）
 	}
 	// マップ読込：高さ
 	public void gctrl_map_height_get(GameLib app, int map, int pla)

@@ -6,6 +6,9 @@ public partial class gameSystem
         short deg;
         int moveIdx;
         int ready = 1;
+        // The lifted or thrown character moves by ply_act_go and rides on the player, both in gctrl_gchr_think.
+        if (num == app.ply_act_num && num != app.plyIdx)
+            return gctrl_gchr_think(app, num, flg);
         moveIdx = move_chr_chk(app, num);
 
         // The position before this frame's step is kept in gchr_bef_x/y, so it must be saved

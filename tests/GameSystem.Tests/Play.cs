@@ -92,7 +92,7 @@ namespace GameSystem.Tests
 		}
 
 		// New game, then from the village start (8,8) along row 3 to the cave's warp in row 1:
-		// caves 21-25 at x 9, 10, 12, 13, 14; the party enters at (2,9) above the warp back (2,10) and walks on up a little.
+		// caves 21-25 at x 9, 10, 12, 13, 14; the party enters at (2,9), right of the warp back (1,9), and walks on up a little.
 		public void NewGameToCave(int map)
 		{
 			NewGame();
