@@ -81,6 +81,17 @@ namespace GameSystem.Tests
 			play.Player.Wait(30);
 		}
 
+		// Village → field → the field's warp (14,8) to the world map (map 0); the party walks on
+		// right from its place start (1,3).
+		static void WalkToWorld(Play play, gameSystem.GameLib app)
+		{
+			WalkToMap(play, app, KeyCode.DownArrow, 20);
+			play.Player.Wait(60);
+			StandAndFace(play, app, 13, 8, KeyCode.RightArrow);
+			WalkToMap(play, app, KeyCode.RightArrow, 0);
+			play.Player.Wait(30);
+		}
+
 		// "image x,y wxh name" drawn at (x, y) within a pixel
 		static bool Near(string line, float x, float y)
 		{
@@ -413,11 +424,7 @@ namespace GameSystem.Tests
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
-			WalkToMap(play, app, KeyCode.DownArrow, 20);
-			play.Player.Wait(60);
-			StandAndFace(play, app, 13, 8, KeyCode.RightArrow);
-			WalkToMap(play, app, KeyCode.RightArrow, 0);
-			play.Player.Wait(30);	// the party walks on right from its place start (1,3)
+			WalkToWorld(play, app);
 			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_000"));
 			Assert.Equal((6 * Cell, 4 * Cell), (app.gchr_x[1], app.gchr_y[1]));	// the ship
 			StandAndFace(play, app, 5, 4, KeyCode.RightArrow);
@@ -461,11 +468,7 @@ namespace GameSystem.Tests
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
-			WalkToMap(play, app, KeyCode.DownArrow, 20);
-			play.Player.Wait(60);
-			StandAndFace(play, app, 13, 8, KeyCode.RightArrow);
-			WalkToMap(play, app, KeyCode.RightArrow, 0);
-			play.Player.Wait(30);
+			WalkToWorld(play, app);
 			app.scr_flg[660 + 38] = 1;
 			System.Action<bool> view = (second) => {
 				play.Player.Key(KeyCode.O);
