@@ -26,7 +26,7 @@ public partial class gameSystem
 	public int fairy_rechk_distance;
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
-	public int[][] flo_thk_tbl;
+	public int[][] flo_thk_tbl = { new int[] { -1 } };	// {マップ<<2|地名内, マップ内の番号, 軸 0:x 1:y, 始めのセル, 終わりのセル, 端の待ち, 速さ/2, 動き出すフラグ 999:無条件}、-1 で終わり。行の無い床は固定床
 	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl = { new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { -63, 0 }, new int[] { 63, 0 }, new int[] { 0, -63 }, new int[] { 0, -63 } };	// [向き]{x, y} 2つ目の角の1つ目の角からのずれ（move_point_tbl、64ドットのキャラ）
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
@@ -299,6 +299,9 @@ public partial class gameSystem
 		app.gchr_think_dat[num] = (sbyte)think;
 		app.gchr_weight[num] = (sbyte)weight;
 		app.gchr_talk_flg[num] = (sbyte)muki;
+		if (mov == 5) {
+			mov_flor_init(app, num);	// 床: 動き表(flo_thk_tbl)に行が無ければ固定床
+		}
 	}
 	public void gchr_Reset(GameLib app, int num)
 	{
@@ -347,6 +350,8 @@ public partial class gameSystem
 		}
 		app.map_worp_make_flg = 0;
 		cobweb_ctrl_cnt = 0;
+		app.flo_idx_max = 0;	// 床はマップごとに数え直す（mov_flor_init）
+		kotei_flo_init(app);
 	}
 	public void gchr_ptn_ctrl_draw(GameLib app, int idx, int x, int y, int pri, int alpha, int zoom)
 	{
