@@ -432,6 +432,7 @@ public partial class gameSystem
 				app.map_dat_height[x][y] = buf[ofs++];
 			}
 		}
+		chr_height_set(app, app.plyIdx);	// 主人公は高さを読む前に置いたので、新しいマップの高さで
 	}
 	// マップチップ画像
 	public void gctrl_map_png_set(GameLib app, int map, int pla)
