@@ -1164,10 +1164,10 @@ public partial class gameSystem : MonoBehaviour
 											if(b >= 0)
 											{
 												l = 4001 + (b * 130);
-												app.scr_hensu[l+8] &= unchecked((sbyte)0x4000);
+												app.scr_hensu[l+13] &= unchecked((sbyte)0x4000);
 
 												sint_set2(app, app.scr_hensu, (l + 14), (l + 14 + 1), chr_para_get(app, b, 8));
-												app.scr_hensu[l+9] = (short)chr_para_get(app, b, 9);
+												app.scr_hensu[l+18] = (short)chr_para_get(app, b, 9);
 											}
 										}
 									}
@@ -1181,10 +1181,10 @@ public partial class gameSystem : MonoBehaviour
 												if((b >= 0) && (b == app.msg_num[o]))
 												{
 													l = 4001 + (b * 130);
-													app.scr_hensu[l+8] &= unchecked((sbyte)0x4000);
+													app.scr_hensu[l+13] &= unchecked((sbyte)0x4000);
 
 													sint_set2(app, app.scr_hensu, (l + 14), (l + 14 + 1), chr_para_get(app, b, 8));
-													app.scr_hensu[l+9] = (short)chr_para_get(app, b, 9);
+													app.scr_hensu[l+18] = (short)chr_para_get(app, b, 9);
 												}
 											}
 										}

@@ -132,7 +132,8 @@ namespace GameSystem.Tests
 		static void Call(Play play, string name, params object[] args) => typeof(gameSystem)
 			.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(play.Game, args);
 
-		// The inn NPC (4,7 facing left) asks; Yes with the 10 GOLD pays (%y) and heals (%c(YAD=10)).
+		// The inn NPC (4,7 facing left) asks; Yes with the 10 GOLD pays (%y) and heals (%c(YAD=10)):
+		// HP, and MP (record +18) back to the full value; the name (record +0..9) is kept.
 		[Fact]
 		public void InnHealsTheParty()
 		{
@@ -140,9 +141,15 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = play.App;
 			app.scr_hensu[308] = 100;
 			app.scr_hensu[4001 + 14] = 5;
+			short mp = app.scr_hensu[4001 + 18];
+			short[] name = app.scr_hensu[4001..4011];
+			app.scr_hensu[4001 + 18] = 0;
 			Inn(play, "Have a good rest.");
 			Assert.Equal(90, Gold(app));
 			Assert.True(app.scr_hensu[4001 + 14] > 5);
+			Assert.True(mp > 0);
+			Assert.Equal(mp, app.scr_hensu[4001 + 18]);
+			Assert.Equal(name, app.scr_hensu[4001..4011]);
 		}
 
 		// Short of the price, Yes is refused: no gold taken, no healing.
