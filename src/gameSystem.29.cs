@@ -50,7 +50,8 @@ public partial class gameSystem
         {
             return;
         }
-        if (num < 2 && app.scr_hensu[269 + num] < 0)
+        // 世界(変数299 が0以下)のキャラ1は船で、パーティの枠1ではない
+        if (num < 2 && app.scr_hensu[269 + num] < 0 && (num == 0 || app.scr_hensu[299] > 0))
         {
             return;
         }

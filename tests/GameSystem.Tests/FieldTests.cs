@@ -419,14 +419,18 @@ namespace GameSystem.Tests
 		// right, the ship on the sea at (6,4). Return facing the ship boards it (scr_flg[37] = 1:
 		// the ship character goes, the party stands on its cell, the sea is open and the land
 		// closed). Return facing a shore (ship_oriru_chk) steps ashore and leaves the ship there.
+		// The ship (character 1) is drawn on its cell with the party of one (party slot 1 empty).
 		[Fact]
 		public void ShipIsBoardedFromTheShoreSailsAndIsLeftAtAnotherShore()
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
 			WalkToWorld(play, app);
+			bool ShipDrawn(int cx, int cy) => play.Player.Screen().Any(l => l.EndsWith(" chr_f_001")
+				&& Near(l, (cx * Cell - app.scr_x) * 4 / 3f, (cy * Cell - app.scr_y) * 4 / 3f));
 			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_000"));
 			Assert.Equal((6 * Cell, 4 * Cell), (app.gchr_x[1], app.gchr_y[1]));	// the ship
+			Assert.True(ShipDrawn(6, 4), play.Screen);
 			StandAndFace(play, app, 5, 4, KeyCode.RightArrow);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
@@ -447,6 +451,7 @@ namespace GameSystem.Tests
 			Assert.Equal((6 * Cell, 3 * Cell), (X(app), Y(app)));
 			Assert.NotEqual(0, app.gchr_flg[1]);
 			Assert.Equal((7 * Cell, 3 * Cell), (app.gchr_x[1], app.gchr_y[1]));
+			Assert.True(ShipDrawn(7, 3), play.Screen);
 			// on foot again: walks the land, and boards the ship where it was left
 			play.Player.Key(KeyCode.UpArrow); play.Player.Wait(15);
 			Assert.Equal((6 * Cell, 2 * Cell), (X(app), Y(app)));
