@@ -145,8 +145,45 @@ public partial class gameSystem {
 		}
 	}
 
+	// 闘技場情報表示
 	void tougijyou_draw(GameLib app) {
+		int i;
+		int max = 3;
+		int[] ng = new int[4];	// 1:まだ開いていない
+		string[] str = new string[4];
 
+		draw_menu_back(app);
+		menu_title_draw(app, 254, 4);
+
+		if (app.selGrp == 0) {
+			// 闘技場の一覧（前の闘技場のランク３に勝つと開く）
+			if (app.scr_flg[128] != 0) {max = 4;}
+			for (i=0; i<max; i++) {
+				str[i] = "闘技場" + get_str_large_num(app, i + 1, 1);
+				if (i > 0 && app.scr_flg[122 + (i - 1) * 3] == 0) {ng[i] = 1;}
+			}
+			sel_window_draw_sub(app, 14, 70, new string[] { "参加する闘技場を選んでください" }, str, ng, max, app.selEqu, 14, 0, 1);
+		} else if (app.selGrp == 1) {
+			// ランクと参加費（前のランクに勝つと開く）
+			for (i=0; i<3; i++) {
+				str[i] = "ランク" + get_str_large_num(app, i + 1, 1) + "　" + get_str_large_num(app, tougijyou_info_tbl[app.selEqu*3+i,1], 1) + "ゴールド";
+				if (i > 0 && app.scr_flg[KEY_ALL_WORK_IDX + app.selEqu * 3 + i - 1] == 0) {ng[i] = 1;}
+			}
+			sel_window_draw_sub(app, 14, 70, new string[] { "闘技場" + get_str_large_num(app, app.selEqu + 1, 1), "ランクを選んでください" }, str, ng, 3, app.selMnu, 14, 0, 1);
+
+			// 選んでいるランクの対戦相手（４グループ）
+			draw_ptn(app, 2, 8, 356);
+			__setColor(app, 0xffffff);
+			for (i=0; i<2; i++) {
+				drawString_sub(app, tougijyou_emy_grp_name[app.selEqu*12 + app.selMnu*4 + i*2] + "　" + tougijyou_emy_grp_name[app.selEqu*12 + app.selMnu*4 + i*2 + 1], 360, 378 + i * 28, 9);
+			}
+		} else if (app.selGrp == 2) {
+			sel_window_draw(app, 14, 70, new string[] { "参加費" + get_str_large_num(app, tougijyou_info_tbl[app.selEqu*3+app.selMnu,1], 1) + "ゴールドを払って", "参加しますか？" }, menu_sel_ans_str_tbl[2], 2, (app.selAsk + 1) & 1, KEY_DIR_1, 1);
+		} else {
+			// 所持金が足りない（タッチでも閉じる）
+			sel_window_draw(app, 14, 70, new string[] { "ゴールドが足りません" }, menu_sel_ans_str_tbl[2], 0, 0, -1, 0);
+			sys_key_req(14, 14, 70, 696, 202, 1, 2);
+		}
 	}
 
 	// メッセージ履歴初期化

@@ -377,13 +377,15 @@ namespace GameSystem.Tests
 				Assert.Equal(1, app.scr_hensu[276]);
 			} else {
 				Assert.Equal(3, app.selGrp);	// not enough gold
+				Assert.True(play.Shows("ゴールドが足りません"), play.Screen);
 				Assert.Equal(0, app.scr_flg[142]);
 			}
 		}
 
 		// Arena from the field: the NPC at (6,7) takes the entry (arena 0, rank 0), the script
 		// starts the battle (\G(G=0)); won with Return (attack), the win flag 120 + arena*3 + rank
-		// is kept (it opens rank 1) and the entry flag 142 is cleared.
+		// is kept (it opens rank 1) and the entry flag 142 is cleared. The screen (tougijyou_draw)
+		// lists the arenas, then the ranks with their fees and the rank's four groups, then asks.
 		[Fact]
 		public void ArenaEntryFightsAndKeepsTheWin()
 		{
@@ -392,8 +394,12 @@ namespace GameSystem.Tests
 			app.scr_hensu[308] = 100;
 			Talk(play, "LL", 6, 8, KeyCode.UpArrow);
 			for (int i = 0; i < 100 && app.scr_hensu[277] != 5; i++) K(play, KeyCode.Return, 5);
+			Assert.True(play.Shows("闘技場１") && play.Shows("闘技場３"), play.Screen);
 			K(play, KeyCode.Return, 5);	// arena 0
+			Assert.True(play.Shows("ランク１　１００ゴールド") && play.Shows("ランク３　３００ゴールド"), play.Screen);
+			Assert.True(play.Shows("闘技場グループ3　闘技場グループ4"), play.Screen);
 			K(play, KeyCode.Return, 5);	// rank 0
+			Assert.True(play.Shows("参加費１００ゴールドを払って"), play.Screen);
 			K(play, KeyCode.DownArrow, 5);	// は　い
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(0, Gold(app));
