@@ -254,7 +254,7 @@ public partial class gameSystem
 	{
 		try {
 			Directory.CreateDirectory(mem_path);
-		} catch (IOException) {
+		} catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {
 			shared_data.err_code = 1;
 			return;
 		}

@@ -1,7 +1,8 @@
 // Stands in for the native platform plug-in "Binding" (storage paths, package and device names,
 // version string, and the point-billing service). Storage paths name a real writable folder of
 // this machine; billing answers unpaid: a buy ends cancelled with 0 points and nothing is owned.
-// Only a test's own call may set another answer (the public static fields below).
+// Only a test's own call may set another answer (the public static fields below). Each billing
+// request is written to standard error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,11 +45,12 @@ public class Binding {
 	// install, so the answer is always false.
 	public static bool install_chk() { return false; }
 
-	public static void priritec_plugin_init() { billing_open = true; }
-	public static void priritec_plugin_end() { billing_open = false; }
-	public static void priritec_point_max_set(int max) { point_max = max; }
-	public static void priritec_point_buy() { buy_cnt++; }
-	public static void priritec_point_chk() { chk_cnt++; }
+	static void req(string what) { Console.Error.WriteLine("billing: " + what); }
+	public static void priritec_plugin_init() { billing_open = true; req("open"); }
+	public static void priritec_plugin_end() { billing_open = false; req("close"); }
+	public static void priritec_point_max_set(int max) { point_max = max; req("point max " + max); }
+	public static void priritec_point_buy() { buy_cnt++; req("buy points (unpaid)"); }
+	public static void priritec_point_chk() { chk_cnt++; req("check points"); }
 	// -1 once the dialog has closed; the stand-in has no dialog to keep open
 	public static int priritec_point_dialog() { return dialog_result; }
 	// points added by the last buy or check
@@ -57,6 +59,6 @@ public class Binding {
 		point_add = 0;
 		return n;
 	}
-	public static void user_priritec_point_update(int point) { user_point = point; }
+	public static void user_priritec_point_update(int point) { user_point = point; req("points " + point); }
 	public static bool priritec_buy_item_chk(string item_id) { return owns_items; }
 }

@@ -331,7 +331,7 @@ namespace UnityEngine
 		// The player may set what the device's network reports; a new start is on a local network.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-		public static void OpenURL(string url) { OpenedURLs.Add(url); }
+		public static void OpenURL(string url) { OpenedURLs.Add(url); Console.Error.WriteLine("open url: " + url); }
 		public static void Quit() { QuitRequested = true; }
 		internal static void Reset()
 		{
@@ -355,9 +355,10 @@ namespace UnityEngine
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Movies.Add(path);
+			Console.Error.WriteLine("movie: " + path);
 			return true;
 		}
-		public static void Vibrate() { Vibrations++; }
+		public static void Vibrate() { Vibrations++; Console.Error.WriteLine("vibrate"); }
 	}
 
 	// Named by `using Random = UnityEngine.Random;`; nothing is called on it.

@@ -142,6 +142,7 @@ namespace UnityPlayer
 					case "key": Key(Enum.Parse<KeyCode>(w[1], true), Arg(2, 1)); return true;
 					case "touch": Touch(Arg(1, 0), Arg(2, 0), Arg(3, 1)); return true;
 					case "wait": Wait(Arg(1, 1)); return true;
+					case "pause": Pause(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
 					case "screen": foreach (string s in Screen()) output.WriteLine(s); return true;
 				}
 			}

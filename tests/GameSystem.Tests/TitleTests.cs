@@ -292,7 +292,7 @@ namespace GameSystem.Tests
 			Assert.NotEqual(0, a.joy);
 			// ten seconds away with the key held: the first frame back leaves out the pause and
 			// clears the keys
-			p.Player.Pause(10f);
+			Assert.True(p.Player.Command("pause 10", TextWriter.Null));
 			p.Player.Frame();
 			Assert.Equal(0, a.suspendTime);
 			Assert.InRange(a.startGameTime - start, 9900, 10200);
