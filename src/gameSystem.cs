@@ -280,6 +280,9 @@ public partial class gameSystem {
 			new short[]{ 0x22, 0, 0x1066, 0, 1 },
 			new short[]{ 0x22, 1, 0x1066, 1, 1 },
 
+			new short[]{ 0x23, 0, 6, 0, 1 },	// F1：ボタンＣ（フィールドアクション）
+			new short[]{ 0x23, 1, 6, 1, 1 },
+
 			new short[]{ (-1), 0, 0, 0, 0 },
 		};
 

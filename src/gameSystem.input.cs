@@ -177,16 +177,18 @@ public partial class gameSystem
 	public int icade_cur_snd_ok;
 	public sbyte[] icade_joy_act = new sbyte[12];
 	public sbyte[] icade_joy_act_chk = new sbyte[12];
-	public sbyte[] icade_joy_data_idx = new sbyte[12];
+	public sbyte[] icade_joy_data_idx = { 0, 0, 0, 0, 0, 0, 11, 0, 0, 0, 0, 0 };	// ボタンＣ（既定で役なし）はフィールドアクション
 	public long icade_joy_mem;
 	// icade_joy_data_idx rows: 0..3 the direction buttons (up, right, down, left), 4..10 the
-	// sys_save[102..108] roles. Column = action type (short/long press) for rows 7..10.
+	// sys_save[102..108] roles, 11 the field action (lift, throw: key index 26). Column = action
+	// type (short/long press) for rows 7..10.
 	// -2 is the escape (back) code and -3 the menu code (icade_joy_data_get).
 	public long[][] icade_joy_tbl = new long[][] {
 		new long[]{ 1L, 1L }, new long[]{ 64L, 64L }, new long[]{ 8L, 8L }, new long[]{ 128L, 128L },
 		new long[]{ _KEY_DIR_SELECT, _KEY_DIR_SELECT }, new long[]{ -2L, -3L }, new long[]{ -3L, -3L },
 		new long[]{ _KEY_DIR_SOFT1, _KEY_DIR_SOFT1 }, new long[]{ 512L, 512L },
 		new long[]{ _KEY_DIR_SC_UP, _KEY_DIR_SC_UP }, new long[]{ _KEY_DIR_SC_DN, _KEY_DIR_SC_DN },
+		new long[]{ 67108864L, 67108864L },
 	};
 	public static short[][] icade_key_code_tbl;
 	public int icade_not_flip_flg;

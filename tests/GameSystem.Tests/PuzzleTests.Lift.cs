@@ -13,15 +13,10 @@ namespace GameSystem.Tests
 		static (int, int) LiftPotAt(Play play) => (play.App.gchr_x[LiftPot], play.App.gchr_y[LiftPot]);
 		static bool LiftCarrying(Play play) => (play.App.scr_hensu[3700] & 8) != 0;
 
-		// The action button (joyTrg 67108864: a tap, 38.cs:615) has no key or touch area in the
-		// port yet, so Return stands in for it for one press: the decide role's bits (icade_joy_tbl
-		// row 4) are swapped for the action bit meanwhile.
+		// The field action (joyTrg 67108864, a tap: 38.cs:615) is F1.
 		static void LiftPressAction(Play play)
 		{
-			long[] decide = play.Game.icade_joy_tbl[4];
-			play.Game.icade_joy_tbl[4] = new long[] { 67108864L, 67108864L };
-			play.Player.Key(KeyCode.Return, 3);
-			play.Game.icade_joy_tbl[4] = decide;
+			play.Player.Key(KeyCode.F1, 3);
 			play.Player.Wait(20);
 		}
 
@@ -85,10 +80,10 @@ namespace GameSystem.Tests
 			Play play = LiftToThePot();
 			LiftPressAction(play);
 			Assert.True(LiftCarrying(play));
-			// with the pot overhead, right along row 5 to (12,5); 3 cells on is the wall (15,5)
+			// with the pot overhead, right along row 5 to (12,5); 3 cells on is the wall (15,5); the
+			// action key throws as Return does
 			play.HoldTo(KeyCode.RightArrow, 12, 5);
-			play.Player.Key(KeyCode.Return);
-			play.Player.Wait(15);
+			LiftPressAction(play);
 			Assert.False(LiftCarrying(play));
 			Assert.Equal((14 * 64, 5 * 64), LiftPotAt(play));
 		}
