@@ -1336,6 +1336,13 @@ public partial class gameSystem {
                             if (moveRes == 0) {
                                 if (app.gchr_x[app.plyIdx] == mx && app.gchr_y[app.plyIdx] == my) {
                                     spc_key_set(app, 0L, 0, 4);
+                                    // 段差に押し続けるとジャンプ：着地点は ply_jump_chk が書き、自分を投げる動き（5）で跳ぶ
+                                    if (app.ply_jmp_cnt < 8) {
+                                        app.ply_jmp_cnt++;
+                                    } else if (ply_jump_chk(app, muki_pos_get(app, 0, app.gchr_object_x[app.plyIdx], (sbyte)muki, ix), muki_pos_get(app, 1, app.gchr_object_y[app.plyIdx], (sbyte)muki, ix), (sbyte)muki) > 0) {
+                                        app.scr_hensu[3700] |= 0x10;	// プレイヤー落とし
+                                        ply_act_init(app, app.plyIdx, 5);
+                                    }
                                 }
                                 if (app.gchr_x[app.plyIdx] != mx) {
                                     // Stored as direction plus 1, so 0 stays free for no
