@@ -60,7 +60,7 @@ public partial class gameSystem
 	public string[] name_input_str3_tbl = { "＜", "＞", "もどる", "けす" };	// 記号ページのボタン
 	public static int[] num_keta_tbl;
 	public static int[][] opt_chg_chk_tbl;
-	public int[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 9, 11 };	// せってい画面の行 → opt_dat_str の番号
+	public int[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 26, 11, 8, 20, 12, 24, 6, 13, 15, 21, 22, 14, 17, 9 };	// せってい画面の行 (4行で1ページ) → opt_dat_str の番号
 	public int[] party_soubi_idx_tbl = new int[4];
 	public int party_soubi_idx_tbl_idx;
 	public short[] quest_narabi_tbl = new_order_tbl(100);
@@ -689,24 +689,22 @@ public partial class gameSystem
 			if (n > 100) n = 100;
 			app.sys_save[vol_idx[opt]] = (sbyte)n;
 		} else if (sys_sav_tbl[no] >= 0 && opt_dat_str[no].Length > 1) {
-			n = (app.sys_save[sys_sav_tbl[no]] + add + opt_dat_str[no].Length) % opt_dat_str[no].Length;
+			int cnt = opt_dat_str[no].Length - (opt_dat_str[no][opt_dat_str[no].Length - 1] == "" ? 1 : 0);	// 終わりの空は選べない
+			n = (app.sys_save[sys_sav_tbl[no]] + add + cnt) % cnt;
 			app.sys_save[sys_sav_tbl[no]] = (sbyte)n;
 		}
 		snd_req_sub(app, KEY_DIR_SC_DN, 1);
 	}
 
-	// 確認ウインドウで「はい」: 3 は音量の初期化, それ以外は選択肢の初期化
+	// 確認ウインドウで「はい」: 3 は音量, 9 は１～４ページ (難易度を除く) を最初の値に戻す
 	void option_reset(GameLib app)
 	{
 		int no;
-		if (app.selOpt == 3) {
-			app.sys_save[2] = app.sys_save[26] = app.sys_save[27] = 100;
-			return;
-		}
-		for (int i = 3; i < opt_dat_idx.Length; i++) {
+		app.sys_save[2] = app.sys_save[26] = app.sys_save[27] = KEY_DIR_ANA_ALL;
+		for (int i = 3; i < 16 && opt_dat_idx[app.selOpt] == 9; i++) {
 			no = opt_dat_idx[i];
-			if (i != 7 && sys_sav_tbl[no] >= 0 && opt_dat_str[no].Length > 1) {
-				app.sys_save[sys_sav_tbl[no]] = 0;
+			if (i != 7 && sys_sav_tbl[no] >= 0) {
+				app.sys_save[sys_sav_tbl[no]] = (sbyte)sys_sav_def_tbl[no];
 			}
 		}
 	}
@@ -745,7 +743,7 @@ public partial class gameSystem
 						snd_req_sub(app, 14, 1);
 						if (no == 5) {
 							menu_setting_init(app);
-						} else if (app.selOpt == 3 || app.selOpt == 6) {
+						} else if (no == 3 || no == 9) {
 							app.selSubMnu = 1;
 							app.selAsk = 0;
 						} else if (app.selOpt >= 3) {

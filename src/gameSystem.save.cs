@@ -7,13 +7,19 @@ public partial class gameSystem
 	public long game_q_save_data;
 	public long game_q_save_flg;
 	public int game_q_save_wait;
-	// sys_save slot of each option row (opt_dat_str index); -1: the row keeps no value and
-	// shows label 0. 4: touch/pad mode (sys_save[28]), 8: vibration 使用しない/使用する
-	// (sys_save[3], set to 1 at first start; vib_time_set reads it), 11: difficulty (sys_save[25]).
+	// せってい (opt_dat_str の番号ごと) の sys_save の番号; -1 は値を持たない行 (ラベル 0 を表示)
+	// 4 操作方法, 6 戦闘エフェクト, 8 振動, 11 難易度, 12 キャラの読み込み (def_chr_obj_num), 13 全回復ボタン,
+	// 14 高速移動, 15 オートボタン, 17 データ送信, 20 エンカウント, 21 新着ボタン, 22 ツイートボタン,
+	// 24 ウインドウの透過, 26 ミニマップ
 	public int[] sys_sav_tbl = {
-		-1, -1, -1, -1, 28, -1, -1, -1, 3, -1,
-		-1, 25, -1, -1, -1, -1, -1, -1, -1, -1,
-		-1, -1, -1, -1, -1, -1, -1, -1, -1 };
+		-1, -1, -1, -1, 28, -1, 22, -1, 3, -1,
+		-1, 25, 43, 29, 9, 55, -1, 48, -1, -1,
+		54, 56, 72, -1, 63, -1, 65, -1, -1 };
+	// 設定の初期化で戻す値 (最初の起動で入る値と同じ)
+	public int[] sys_sav_def_tbl = {
+		0, 0, 0, 0, 0, 0, 1, 0, 1, 0,
+		0, 1, 0, 1, 0, 1, 0, 0, 0, 0,
+		2, 1, 1, 0, 0, 0, 1, 0, 0 };
 
 	//-----------------------------------------------------------------
 	// セーブファイル（savedata{idx}）への書き込み・読み込み

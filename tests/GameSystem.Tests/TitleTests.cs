@@ -97,23 +97,39 @@ namespace GameSystem.Tests
 			Assert.Equal(7, (int)a.gamPha);
 		}
 
+		// Every row of the settings (20 rows, 4 a page) changes with Right and is kept after a
+		// restart; the difficulty row is locked on the title; 設定の初期化 (は　い) brings pages 1-4 back.
 		[Fact]
 		public void SettingsAreKept()
 		{
 			Play p = Title();
 			Choose(p, 600, 530);
 			p.WaitFor("ＢＧＭ音量", 60);
-			sbyte bgm = App(p).sys_save[2];
-			p.Player.Key(KeyCode.RightArrow);
-			p.Player.Wait(3);
-			p.Player.Key(KeyCode.RightArrow);
-			p.Player.Wait(3);
-			Assert.NotEqual(bgm, App(p).sys_save[2]);
-			bgm = App(p).sys_save[2];
+			gameSystem g = Game(p);
+			sbyte[] old = (sbyte[])App(p).sys_save.Clone();
+			for (int i = 0; i < g.opt_dat_idx.Length; i++) {
+				Assert.NotEqual("", g.opt_idx_str[g.opt_dat_idx[i]]);
+				if (i % 4 == 0) Assert.True(p.Shows((i / 4 + 1).ToString()) && p.Shows("5"));
+				Press(p, KeyCode.RightArrow);
+				Press(p, KeyCode.DownArrow);
+			}
+			int[] words = { 2, 26, 27, 28, 65, 3, 54, 43, 63, 22, 29, 55, 56, 72, 9, 48 };
+			sbyte[] set = (sbyte[])App(p).sys_save.Clone();
+			foreach (int w in words) Assert.NotEqual(old[w], set[w]);
+			Assert.Equal(old[25], set[25]);
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("はじめから", 120);
 			Play q = Play.Restart(p.SaveDir);
-			Assert.Equal(bgm, App(q).sys_save[2]);
+			foreach (int w in words) Assert.Equal(set[w], App(q).sys_save[w]);
+			Choose(q, 600, 530);
+			q.WaitFor("ＢＧＭ音量", 60);
+			Press(q, KeyCode.UpArrow);	// the last row
+			Press(q, KeyCode.Return);
+			q.WaitFor("設定を初期化しますか？", 10);
+			Press(q, KeyCode.UpArrow);	// は　い
+			Press(q, KeyCode.Return);
+			foreach (int w in words.Take(13)) Assert.Equal(old[w], App(q).sys_save[w]);
+			Assert.Equal(set[72], App(q).sys_save[72]);
 		}
 
 		[Fact]
