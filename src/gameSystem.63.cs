@@ -869,6 +869,7 @@ public partial class gameSystem
 	}
 	
 	
+	int end_bk_sel_num;	// ダイアログを開く前の selNum
 	/// <summary>
 	/// game_end_flg steps through states. 2 is the first frame: it resets the cursor to 1 and
 	/// becomes 3 on the same call, so drawing starts next frame. 3 and 4 show the dialog, and 5
@@ -887,10 +888,14 @@ public partial class gameSystem
 			news_window_release();
 			gameLibWork.end_idx = 1;
 			icade_key_csr_init();
+			end_bk_sel_num = app.selNum;
 		}
-		// 4 (いいえ, back, or the title effect done) closes the dialog
+		// 4 (いいえ, back, or the title effect done) closes the dialog; the cursor keys of the
+		// dialog moved selNum, so the one from before it comes back
 		if (gameLibWork.game_end_flg == 4) {
 			gameLibWork.game_end_flg = 0;
+			app.selNum = end_bk_sel_num;
+			if (app.gamPha == 7) icade_key_csr_set(app.selNum);
 			return;
 		}
 

@@ -189,13 +189,21 @@ namespace GameSystem.Tests
 		public void EscapeOnTheTitleAsksAndYesQuits()
 		{
 			Play p = Title();
+			Press(p, KeyCode.RightArrow);
+			Press(p, KeyCode.DownArrow);	// せってい
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("ゲームを終了しますか？", 20);
-			// いいえ closes the dialog and returns to the title
+			// いいえ closes the dialog and returns to the title, the cursor still on せってい
 			p.Player.Key(KeyCode.Return);
 			p.Player.Wait(10);
 			Assert.Equal(0, (int)App(p).game_end_flg);
 			Assert.True(p.Shows("はじめから"));
+			Assert.Equal(3, (int)App(p).selNum);
+			Press(p, KeyCode.Return);
+			p.WaitFor("ＢＧＭ音量", 60);
+			p.Player.Key(KeyCode.Escape);
+			p.WaitFor("はじめから", 120);
+			p.Player.Wait(10);
 			p.Player.Key(KeyCode.Escape);
 			p.WaitFor("ゲームを終了しますか？", 20);
 			p.Player.Key(KeyCode.UpArrow);
