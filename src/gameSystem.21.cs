@@ -368,7 +368,7 @@
 	              menu_ckpt_item_draw(app, 5/* E_MENU_CKPT_MNSTR_INFO */, KEY_DIR_4 - screen_ofx, 7 - screen_ofy, 3, 0, 9);
 	            } else if (app.c_menu_return[1] == 6) {
 	              menu_ckpt_item_draw(app, 7, 685, KEY_DIR_4, 3, 0, 9);
-	            } else if (app.c_menu_return[1] == KEY_DIR_2) {
+	            } else if (app.c_menu_return[1] == KEY_DIR_2 || app.c_menu_return[1] == 22) { // 22 捨てる
 	              menu_ckpt_item_draw(app, 0, 685, KEY_DIR_4, 3, 0, 9);
 	            }
 	          }

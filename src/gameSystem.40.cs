@@ -1204,7 +1204,14 @@ public partial class gameSystem
 	{
 	}
 
+	// 捨てる: mode 0 は一覧の list_idx 番目を袋から消す, mode 1 で一覧を作り直す
 	private void del_have_wep_item_list(GameLib app, int list_idx, int mode)
 	{
+		if (mode == 0) {
+			app.scr_flg[660 + app.have_item_list[list_idx]] = 0;
+		} else {
+			have_item_list_reset(app);
+			item_list_make(app, item_grp_tbl[app.selGrp]);
+		}
 	}
 }

@@ -255,6 +255,7 @@ private void menu_item_ctrl(GameLib app)
 			app.itemIdx = 0;
 			app.itemIdxSta = 0;
 			item_list_make(app, item_grp_tbl[app.selGrp]);
+			Array.Clear(app.shop_price_list, 0, app.shop_price_list.Length);	// 捨てる印 (お店の値段と共用)
 		}
 		else
 		{
@@ -307,32 +308,13 @@ private void menu_item_ctrl(GameLib app)
 						{
 							if (app.shop_price_list[idx] != 0)
 							{
-								del_have_wep_item_list(app, app.shop_item_list[idx], 0);
+								del_have_wep_item_list(app, idx, 0);
 							}
 						}
 						del_have_wep_item_list(app, -1, 1);
 
-						app.have_item_list_max = 0;
-
-						// The list is rebuilt from the 150 stored slots, where -1 means an empty
-						// slot.
-						for (idx = 0; idx < 150; idx++)
-						{
-							if (app.scr_hensu[1700 + idx] != -1)
-							{
-								app.shop_item_list[app.have_item_list_max++] = (short)idx;
-							}
-						}
-
-						wep_sort_list(app, app.shop_item_list, 0, app.have_item_list_max);
-
-
 						for (idx = 0; idx < app.have_item_list_max; idx++)
 						{
-							// The rebuilt list stores the slot's low byte plus 115, so every entry
-							// lands in the id range from 115 that the attack and defence lookups
-							// below index as id - 115.
-							app.have_item_list[idx] = (short)((app.scr_hensu[1700 + app.shop_item_list[idx]] & 0xff) + 115);
 							app.shop_price_list[idx] = 0;
 						}
 
@@ -396,6 +378,18 @@ private void menu_item_ctrl(GameLib app)
 		{
 			if ((app.mnuFlg & 268435584) == 0 && app.item_chg_flg == 0)
 			{
+				// ぶき: 印を付けたものがあれば 捨てる のキーで確認へ
+				idx = app.selGrp == 1 ? Array.FindIndex(app.shop_price_list, 0, app.have_item_list_max, p => p != 0) : -1;
+				app.sftKeyChg2 = idx >= 0 ? 22 : 0;
+				if (idx >= 0 && (app.joyTrg & 512) != 0)
+				{
+					snd_req_sub(app, 14, 1);
+					app.mnuFlg |= 0x08000000;
+					app.selAsk = 0;
+					app.genCnt = 0;
+					app.sftKeyChg2 = 0;
+					return;
+				}
 				if ((app.joyCnt & 1225) == 0 && app.menu_pos_add_x == 0 && (app.joyTrg & 133693440) != 0)
 				{
 					// Touch keys for list rows start at 5, so the key index minus 5 plus the page
@@ -887,6 +881,26 @@ private void menu_item_draw(GameLib app)
 				draw_kazu(app, app.itemIdxSta / scr_max + 1, 1, 638, 260);
 				draw_ptn(app, 105, 655, 262);
 				draw_kazu(app, (app.have_item_list_max + scr_max - 1) / scr_max, 1, 680, 260);
+			}
+		}
+		// ぶきの 捨てる 印、確認と結果
+		for (i = app.itemIdxSta; app.selGrp == 1 && i < app.itemIdxSta + scr_max && i < app.have_item_list_max; i++)
+		{
+			if (app.shop_price_list[i] != 0)
+			{
+				__setColor(app, 0xff7676);
+				drawString_sub(app, "捨", x + 220 + (i - app.itemIdxSta) % 2 * w, KEY_DIR_MAX + KEY_DIR_6 + (i - app.itemIdxSta) / 2 * mode, 8);
+			}
+		}
+		if ((app.mnuFlg & 0x08000000) != 0)
+		{
+			if (app.genCnt == 0)
+			{
+				sel_window_draw(app, 14, 70, new string[] { "印を付けたぶきを捨てますか？", "" }, ask_str, 2, app.selAsk, 14, 0);
+			}
+			else
+			{
+				sel_window_draw(app, 14, 70, new string[] { "ぶきを捨てました。", "" }, new string[] { "ＯＫ" }, 1, 0, 14, 0);
 			}
 		}
 	}

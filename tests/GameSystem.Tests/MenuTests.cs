@@ -142,6 +142,39 @@ namespace GameSystem.Tests
 			Assert.True(Para(play, 0, 7) <= sp);	// the cost is a percentage of max SP (4% of 10 rounds to 0)
 		}
 
+		// ぶき: Return marks a weapon (捨); the 捨てる soft key (top right, key 9) asks,
+		// いいえ keeps it, は　い throws the marked one away and the list loses it.
+		[Fact]
+		public void DiscardAsksAndRemovesTheMarkedWeapon()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			app.scr_flg[660 + 115] = 2;	// 木製の剣 ×2
+			app.scr_flg[660 + 116] = 1;
+			Tile(play, 0);
+			K(play, KeyCode.RightArrow, 3);	// ぶき
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("木製の剣", 10);
+			Assert.False(play.Shows("捨"));
+			K(play, KeyCode.Return, 10);
+			Assert.True(play.Shows("捨"));
+			Assert.Equal("捨てる", app.soft_label[1]);
+			for (int yes = 0; yes < 2; yes++) {
+				play.Player.Touch(940, 60);
+				play.Player.Wait(5);
+				play.WaitFor("印を付けたぶきを捨てますか？", 10);
+				if (yes == 1) K(play, KeyCode.RightArrow, 3);	// は　い
+				K(play, KeyCode.Return, 10);
+				Assert.Equal(2 * (1 - yes), app.scr_flg[660 + 115]);
+			}
+			play.WaitFor("ぶきを捨てました。", 10);
+			K(play, KeyCode.Return, 10);
+			Assert.Equal(1, app.have_item_list_max);
+			Assert.Equal(116, app.have_item_list[0]);
+			Assert.Equal(1, app.scr_flg[660 + 116]);
+			Assert.False(play.Shows("捨"));
+		}
+
 		[Fact]
 		public void EquipUnequipAndBestEquipmentChangeAttack()
 		{
