@@ -282,6 +282,7 @@ public partial class gameSystem {
             app.sub_cock_draw_cancel_flg = 0;
             app.menu_title = "さくせん";
             app.selMnu = 3;
+            this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);	// メインメニューのカーソルに戻す
             kill_menu();
         }
     }

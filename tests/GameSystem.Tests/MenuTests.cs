@@ -240,7 +240,8 @@ namespace GameSystem.Tests
 		}
 
 		// さくせん: ぜんいん, then the fourth tactic (体力に気をつけろ！): every member of the team keeps it
-		// (4001 + chr * 130 + 0x6d, which btl_party_set hands to the auto battle).
+		// (4001 + chr * 130 + 0x6d, which btl_party_set hands to the auto battle); back in the menu
+		// the arrows move on to メモ.
 		[Fact]
 		public void TacticsChangeIsKeptForTheTeam()
 		{
@@ -255,6 +256,14 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 10);
 			Assert.Equal(3, app.scr_hensu[4001 + 0x6d]);
 			Assert.Equal(0, app.selGrp);
+			// the member's row shows the member's tactic; Escape leaves, and the menu's arrows work
+			K(play, KeyCode.DownArrow, 5);
+			Assert.Equal(3, app.itemIdx);
+			K(play, KeyCode.Escape, 10);
+			Assert.Equal(32, app.mnuFlg);
+			K(play, KeyCode.RightArrow, 3);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("メモ", 10);
 		}
 
 		// The armour slot (right of the weapon) takes a piece of armour: defence rises.
