@@ -72,6 +72,25 @@ namespace GameSystem.Tests
 			Assert.Contains(play.Player.Screen(), l => l.Contains("ＨＰ30／30"));
 		}
 
+		// The encounter row of the settings (sys_save[54]): エンカウントしない meets nothing even at
+		// the last step, １歩ごと counts one step, 通常の半分 twice as many.
+		[Fact]
+		public void EncounterOptionSetsTheSteps()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			app.sys_save[54] = 0;
+			play.Game.encount_step = 1;
+			for (int i = 0; i < 80; i++) play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);
+			Assert.Equal((13, 1), ((int)app.gamPha, play.Game.encount_step));
+			app.sys_save[54] = 4;
+			play.Game.encounter_init(app);
+			Assert.Equal(1, play.Game.encount_step);
+			app.sys_save[54] = 1;
+			play.Game.encounter_init(app);
+			Assert.InRange(play.Game.encount_step, 16, 62);
+		}
+
 		[Fact]
 		public void AttacksWinTheBattleGiveExpGoldLevelAndGoBackToTheMap()
 		{
