@@ -307,7 +307,7 @@ namespace GameSystem.Tests
 			Press(play, KeyCode.Return);
 			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
 			Assert.Equal(13, app.gamPha);
-			Assert.Equal(1, (int)app.scr_hensu[276]);	// 1: the waiting message (scr_msg_wait 5) goes on
+			play.WalkAndOpenMenu(KeyCode.LeftArrow, 12, 9);	// the message went on to its end
 		}
 
 		[Fact]

@@ -108,6 +108,15 @@ namespace GameSystem.Tests
 			Assert.Equal(128, App.gchr_x[App.plyIdx]);
 		}
 
+		// After a talk: the party walks to the next cell (cx, cy) and Y opens the menu.
+		public void WalkAndOpenMenu(KeyCode key, int cx, int cy)
+		{
+			HoldTo(key, cx, cy);
+			Player.Key(KeyCode.Y);
+			Player.Wait(10);
+			Assert.Equal(32, App.mnuFlg);
+		}
+
 		// Holds the key until the party walks onto cell (cx, cy).
 		public void HoldTo(KeyCode key, int cx, int cy)
 		{

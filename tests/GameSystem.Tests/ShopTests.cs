@@ -78,6 +78,7 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Escape, 10);
 			Assert.Equal(0, app.scr_hensu[301]);
 			Assert.False(play.Shows("低級きずぐすり"));
+			play.WalkAndOpenMenu(KeyCode.RightArrow, 12, 3);
 
 			Play sell = NewGame();
 			sell.App.scr_flg[660] = 2;
@@ -321,8 +322,8 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			Service(play, 4, 0);	// member 0, エイブラム
-			play.WaitFor("決定", 10);
+			Talk(play, "RRRRR", 13, 8, KeyCode.UpArrow);	// the man at (13,7): \G(G=4,P=0), member 0, エイブラム
+			play.WaitFor("決定", 100);
 			for (int i = 0; i < 3; i++) K(play, KeyCode.DownArrow, 3);
 			for (int i = 0; i < 5; i++) K(play, KeyCode.Return, 5);	// 削除 x5
 			Assert.Equal(0, app.name_input_idx);
@@ -344,6 +345,7 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(67, app.scr_hensu[4001]);
 			Assert.Equal(-1, app.scr_hensu[4001 + 2]);
+			play.WalkAndOpenMenu(KeyCode.LeftArrow, 12, 8);
 		}
 
 		// Arena: arena, rank, yes; the fee (tougijyou_info_tbl) is paid and the entry is handed
