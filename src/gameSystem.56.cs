@@ -524,17 +524,12 @@ public partial class gameSystem {
                 msg[0] = "メンバー全員が倒れました。";
                 msg[1] = string.Empty;
                 btnOff[0] = 0;
-                // The first choice is disabled when every party is down.
-                if (app.btl_death_party_count == app.btl_party_max)
-                {
-                    btnOff[0] = 1;
-                }
                 btnOff[1] = 0;
-                // The second choice needs at least 100 of stored currency plus btl_shouhi_agp_num.
-                // The same sum is printed below.
+                // The first choice, the revive of q_select, needs at least 100 of stored currency plus
+                // btl_shouhi_agp_num. The same sum is printed below.
                 if (sint_get(app, app.kakin_hensu, 0) + app.btl_shouhi_agp_num < 100)
                 {
-                    btnOff[1] = 1;
+                    btnOff[0] = 1;
                 }
                 btnOff[2] = 0;
                 btnOff[3] = 0;

@@ -76,8 +76,8 @@ SYS_DATA.skill_362,SYS_DATA.skill_363,SYS_DATA.skill_364,SYS_DATA.skill_365,SYS_
 	};
 
 	string[] retry_str = new string[] {
-		"戦闘を継続する",
 		"戦闘を継続(ダイヤ%s個)",
+		"戦闘を継続する",
 		"タイトルへ戻る",
 	};
 	
@@ -862,7 +862,7 @@ ItemList.stan_e,ItemList.stan_f,ItemList.stan_g,ItemList.stan_h,ItemList.stan_i,
 
 				sys_key_req(14 + sel, 80, pos_y - 9, 800, KEY_DIR_MOVE, 1, 2);
 				app.sys_key_req_hosei_flg=1;
-				drawString_sub(app,retry_str[sel], 480, 252 + sel * 62,tag);
+				drawString_sub(app,retry_str[sel].Replace("%s", "100"), 480, 252 + sel * 62,tag);
 			}
 			setFont(0,KEY_DIR_6);
 		}

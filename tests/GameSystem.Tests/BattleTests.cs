@@ -57,7 +57,7 @@ namespace GameSystem.Tests
 			play.Player.Wait(4);
 		}
 
-		static int Gold(gameSystem.GameLib app) => app.scr_hensu[1] & 0xffff | app.scr_hensu[2] << 16;
+		static int Gold(gameSystem.GameLib app) => app.scr_hensu[308] & 0xffff | app.scr_hensu[309] << 16;
 
 		[Fact]
 		public void WalkingOnTheFieldMeetsEnemiesAndShowsTheCommands()
@@ -80,7 +80,7 @@ namespace GameSystem.Tests
 			WalkToBattle(play, app);
 			int x = app.gchr_x[app.plyIdx], y = app.gchr_y[app.plyIdx];
 			int chr = app.scr_hensu[7931 + app.scr_hensu[7943] * 4];
-			int lv = app.scr_hensu[4001 + chr * 130 + 12], gold = Gold(app);
+			int lv = app.scr_hensu[4001 + chr * 130 + 12], gold = Gold(app), var1 = app.scr_hensu[1];
 			FightWithReturn(play, app);
 			play.WaitFor("戦闘に勝利した！", 100);
 			Assert.True(play.Shows("経験値　26"), play.Screen);
@@ -91,7 +91,8 @@ namespace GameSystem.Tests
 			Assert.Equal(13, app.gamPha);
 			Assert.Equal(20, app.scr_hensu[299]);
 			Assert.Equal((x, y), (app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
-			Assert.Equal(gold + 9, Gold(app));
+			Assert.Equal(gold + 9, Gold(app));	// the purse
+			Assert.Equal(var1, app.scr_hensu[1]);	// a script variable
 			Assert.Equal(lv + 1, app.scr_hensu[4001 + chr * 130 + 12]);
 			// the next battle: the raised level gives a higher maximum HP
 			int hpmax = app.btl_chr_hp_max[0];
@@ -152,6 +153,7 @@ namespace GameSystem.Tests
 			LoseBattle(play, app);
 			Assert.True(play.Shows("メンバー全員が倒れました。"), play.Screen);
 			Assert.True(play.Shows("現在の所持ＤＲＰ：0"), play.Screen);
+			Assert.True(play.Shows("戦闘を継続(ダイヤ100個)") && play.Shows("戦闘を継続する") && play.Shows("タイトルへ戻る"), play.Screen);
 			// row 0, the paid revive, needs 100 points: refused
 			Assert.Equal(0, app.selAsk);
 			Press(play, KeyCode.Return);
@@ -162,20 +164,29 @@ namespace GameSystem.Tests
 			Press(play, KeyCode.Return);
 			play.Player.Wait(2);
 			Assert.Equal(54, app.btl_pha);
-			Assert.True(play.Shows("は　い"), play.Screen);
+			Assert.True(play.Shows("戦闘を継続しますか？") && play.Shows("は　い"), play.Screen);
 			Press(play, KeyCode.Return);
 			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
 			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
 			Assert.Equal(30, app.btl_chr_hp[0]);
 			Assert.Equal(3, app.btl_chr_max - app.btl_ply_max);
 			Assert.True(play.Shows("スライム"), play.Screen);
-			// lose again; row 2: quit to the title
+			// lose again with 100 points: row 0 asks to use them (いいえ), row 2: quit to the title
+			app.kakin_hensu[0] = 100;
 			LoseBattle(play, app);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(2);
+			Assert.True(play.Shows("ＤＲＰを使いますか？"), play.Screen);
+			Press(play, KeyCode.DownArrow);
+			Press(play, KeyCode.Return);
+			play.Player.Wait(2);
+			Assert.Equal((53, 0), (app.btl_pha, (int)app.q_active2));
 			Press(play, KeyCode.DownArrow);
 			Press(play, KeyCode.DownArrow);
 			Press(play, KeyCode.Return);
 			play.Player.Wait(2);
 			Assert.Equal(54, app.btl_pha);
+			Assert.True(play.Shows("タイトルへ戻りますか？"), play.Screen);
 			Press(play, KeyCode.Return);
 			for (int i = 0; i < 300 && app.gamPha != 7; i++) play.Player.Frame();
 			play.Player.Wait(200);
