@@ -8,7 +8,7 @@ public static class SYS_DATA
 {
 	public static short[] skill_001 = { 0,3,32767,1,0,10,0,1,100,0,0,0,0,0,0 };	// 基本攻撃: 単体, 威力100
 	public static short[] skill_003 = { 0,0,0,0,0,10,0,0,0,0,0,0,0,0,0 };
-	public static short[] skill_005 = { 0,0,0,0,0,10,0,0,0,0,0,0,0,0,0 };
+	public static short[] skill_005 = { 0,0,0,13,0,10,0,1,50,0,0,0,0,9,1 };	// ドクアーダ (敵): 単体, 威力50, どく
 	public static short[] skill_007 = { 0,0,0,0,0,10,0,0,0,0,0,0,0,0,0 };
 	public static short[] skill_010 = { 0,0,0,0,0,10,0,0,0,0,0,0,0,0,0 };
 	public static short[] skill_011 = { 0,0,0,0,0,10,0,0,0,0,0,0,0,0,0 };

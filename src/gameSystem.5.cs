@@ -243,7 +243,7 @@ public partial class gameSystem {
 		app.sys_save[KEY_DIR_11] = app.scr_flg[140];
 		data_idx_save( app, app.sys_save, 0, 0, (int)SYS_KEY_BUTTON_ON );
 		
-		app.scr_hensu[260] = 0;
+		app.scr_hensu[260] = 1;	// 最初の村（地名1 ベージュの街）
 		app.scr_hensu[1114] = app.scr_hensu[260];
 		sint_bit_set( app, app.scr_hensu, 312, 3, 1, 1 );
 		// Entries 269 to 274 are set to -1, and then the first one is set to 0.

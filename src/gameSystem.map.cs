@@ -11,7 +11,7 @@ public partial class gameSystem
 	public int[][] MyukaTbl = { new int[] { 5, 8, 0 } };	// [画像群]{自動床パターン 最初, 最後 -1:無し, 層}（洞窟21: 5右 6上 7左 8下）
 	public int[][] air_ship_jump_pos_tbl;
 	public int[] b_chk_area = { 4, 5, 6, 7 };	// 敵選択の4行の戦闘エリア (btl_emy_make の並び)
-	public int[][] map_emy_tbl = map_emy_make(33);	// [マップ番号]{敵出現 0/1}
+	public int[][] map_emy_tbl = map_emy_make(33);	// [マップ番号]{敵出現 0/1, グループ1の始まる列}
 	public static short cel_move_cnt;
 	public int chr_draw_scale_half_flg;
 	// [キャラ画像(image_ptn と同じ165)]{chr_ptn_tbl行 (0x8000|コマ:固定), パターン基準}　1:主人公 2:村人 3:宝箱(閉) 4:宝箱(開)
@@ -27,7 +27,7 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl = { new int[] { -1 } };	// {マップ<<2|地名内, マップ内の番号, 軸 0:x 1:y, 始めのセル, 終わりのセル, 端の待ち, 速さ/2, 動き出すフラグ 999:無条件}、-1 で終わり。行の無い床は固定床
-	public int[][] home_map_pos_tbl = { new int[] { 0, 8, 8 }, new int[] { 1, 7, 2 }, new int[] { 2, 1, 3 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 1, 8, 8 }, new int[] { 0, 7, 2 }, new int[] { 2, 3, 5 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl = { new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { -63, 0 }, new int[] { 63, 0 }, new int[] { 0, -63 }, new int[] { 0, -63 } };	// [向き]{x, y} 2つ目の角の1つ目の角からのずれ（move_point_tbl、64ドットのキャラ）
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
@@ -51,9 +51,9 @@ public partial class gameSystem
 	public short[][] map_floor_num_tbl;
 	public int[][] map_floor_tbl = map_rows(33, new int[] { 0 });	// [地名-1]{階表示 0:無し}
 	public int[][] map_hit_tbl;
-	public int[][] map_jump_pos_tbl = { new int[] { 1, 3 }, new int[] { 2, 6 } };	// [町]{世界マップでの x, y(セル)} 虹色のはねの行き先
+	public int[][] map_jump_pos_tbl = { new int[] { 1, 3 }, new int[] { 3, 2 } };	// [町]{世界マップでの x, y(セル)} 虹色のはねの行き先
 	public int map_name_pos_y;
-	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20, 21, 22, 23, 24, 25 } };	// 画像群ごとのマップ画像番号
+	public int[][] map_png_name_tbl = { new int[] { 0, 19, 20, 21, 22, 23, 24, 25, 26 } };	// 画像群ごとのマップ画像番号
 	public int[][] map_png_tbl;
 	public int[][] map_zoom_limit_tbl = map_rows(33, new int[0]);	// [マップ-1]{停止エリア, 拡大率}…
 	public int[][] mini_map_png_data_tbl;
@@ -144,13 +144,13 @@ public partial class gameSystem
 		}
 		return tbl;
 	}
-	// 敵が出るマップ：20（最初の村19の外の野原）
-	// 地名 0-10 は特殊マップ無し、洞窟 11-15 の出口は村（マップ19, 8,8, 地名0）
+	// 敵が出るマップ：20（最初の村19の外の野原）、列11から東はグループ1
+	// 地名 0-10 は特殊マップ無し、洞窟 11-15 の出口は村（マップ19, 8,8, 地名1）
 	static short[][] map_escape_make(int n)
 	{
 		short[][] tbl = new short[n][];
 		for (int i = 0; i < n; i++) {
-			tbl[i] = i > 10 ? new short[] { 19, 8, 8, 0 } : new short[] { 9999, 0, 0, 0 };
+			tbl[i] = i > 10 ? new short[] { 19, 8, 8, 1 } : new short[] { 9999, 0, 0, 0 };
 		}
 		return tbl;
 	}
@@ -159,7 +159,7 @@ public partial class gameSystem
 	{
 		int[][] tbl = new int[n][];
 		for (int i = 0; i < n; i++) {
-			tbl[i] = new int[] { i == 20 ? 1 : 0 };
+			tbl[i] = i == 20 ? new int[] { 1, 11 } : new int[] { 0 };
 		}
 		return tbl;
 	}
@@ -683,6 +683,13 @@ public partial class gameSystem
 	public void map_emy_tbl_get(GameLib app, int map, int pla)
 	{
 		app.map_emy_flg = (short)(map >= 0 && map < map_emy_tbl.Length ? map_emy_tbl[map][0] : 0);
+		// セルごとの敵グループ（monster_group_get が読む）: 列 map_emy_tbl[map][1] から東はグループ1
+		int col = app.map_emy_flg != 0 && map_emy_tbl[map].Length > 1 ? map_emy_tbl[map][1] : 999;
+		for (int x = 0; x < app.map_emy_data.Length; x++) {
+			for (int y = 0; y < app.map_emy_data[x].Length; y++) {
+				app.map_emy_data[x][y] = (sbyte)(x >= col ? 1 : 0);
+			}
+		}
 	}
 	// マップ読込：追加層
 	public void map_ex_ptn_tbl_get(GameLib app, int map, int pla)

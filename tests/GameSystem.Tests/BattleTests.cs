@@ -7,20 +7,12 @@ namespace GameSystem.Tests
 	// Battles on the field (map 20): encounter, the turn, victory, defeat menu, escape.
 	public class BattleTests
 	{
-		// New game, then the field through the warp request the scripts' warp command makes.
+		// New game, then the field (Play.WalkToField).
 		static gameSystem.GameLib ToField(Play play)
 		{
 			play.NewGame();
-			gameSystem.GameLib app = play.App;
-			app.worpMap = 20 << 2;
-			app.worpFlg = 2;
-			app.worpPosX = -1;
-			app.scr_hensu[6] = 6;
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
-			Assert.Equal(20, app.scr_hensu[299]);
-			app.ply_act_flg = -1;	// no action running (the player init leaves 0)
-			play.Player.Wait(30);
-			return app;
+			play.WalkToField();
+			return play.App;
 		}
 
 		// Walks up and down the field until a battle starts and asks for the first command.

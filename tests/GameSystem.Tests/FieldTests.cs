@@ -59,7 +59,7 @@ namespace GameSystem.Tests
 		}
 
 		// Walks to the cell with a tap, then turns with a key press (a blocked step only turns).
-		static void StandAndFace(Play play, gameSystem.GameLib app, int cx, int cy, KeyCode face)
+		internal static void StandAndFace(Play play, gameSystem.GameLib app, int cx, int cy, KeyCode face)
 		{
 			TapCell(play, app, cx, cy);
 			for (int i = 0; i < 120 && (X(app), Y(app)) != (cx * Cell, cy * Cell); i++) play.Player.Frame();
@@ -82,7 +82,7 @@ namespace GameSystem.Tests
 		}
 
 		// Village → field → the field's warp (14,8) to the world map (map 0); the party walks on
-		// right from its place start (1,3).
+		// down from where it lands (1,1).
 		static void WalkToWorld(Play play, gameSystem.GameLib app)
 		{
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
@@ -110,7 +110,7 @@ namespace GameSystem.Tests
 			// the party's sprite sits on its cell: (8,8) minus the scroll, game 720x480 on 960x640
 			float px = (8 * Cell - app.scr_x) * 4 / 3f, py = (8 * Cell - app.scr_y) * 4 / 3f;
 			Assert.Contains(screen, l => l.EndsWith(" chr_d_001") && Near(l, px, py));
-			Assert.True(play.Shows("フィールド"), play.Screen);
+			Assert.True(play.Shows("ベージュの街"), play.Screen);
 		}
 
 		[Fact]
@@ -122,20 +122,20 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Do you like this village?");
-			Assert.True(play.Shows("Yes") && play.Shows("No"));
+			play.WaitFor("この村は　すきかい？");
+			Assert.True(play.Shows("はい") && play.Shows("いいえ"));
 			Assert.Equal(0, app.sel_idx);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.DownArrow);
 			play.Player.Wait(5);
 			Assert.Equal(1, app.sel_idx);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("That is a pity.");
+			play.WaitFor("それは　ざんねんだ。");
 			Assert.Equal(1, app.scr_hensu[4]);
 			// Return closes the message and ends the event
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
-			Assert.False(play.Shows("That is a pity."));
+			Assert.False(play.Shows("それは　ざんねんだ。"));
 			Assert.Equal(0, app.scr_hensu[0]);
 		}
 
@@ -148,10 +148,10 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Do you like this village?");
+			play.WaitFor("この村は　すきかい？");
 			play.Player.Wait(5);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("I am glad to hear that.");
+			play.WaitFor("それは　よかった。");
 			Assert.Equal(0, app.scr_hensu[4]);
 			Assert.Equal(1, app.scr_flg[400]);	// his talk starts the first quest (the memo lists it)
 		}
@@ -164,7 +164,7 @@ namespace GameSystem.Tests
 			StandAndFace(play, app, 3, 4, KeyCode.LeftArrow);	// the chest is at (2,4)
 			Assert.Equal(0, app.scr_hensu[308]);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Found 50 GOLD in the chest.");
+			play.WaitFor("たからばこに　５０ゴールド　はいっていた。");
 			Assert.Equal(50, app.scr_hensu[308]);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
@@ -173,7 +173,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(60);
 			Assert.Equal(50, app.scr_hensu[308]);
-			Assert.False(play.Shows("Found 50 GOLD in the chest."));
+			Assert.False(play.Shows("たからばこに　５０ゴールド　はいっていた。"));
 			// out to the field and back: still open
 			StandAndFace(play, app, 8, 8, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
@@ -225,7 +225,7 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = NewGame(play);
 			// the innkeeper stands at (3,7); the arena man at (6,7) is on the straight way there
 			TapCell(play, app, 3, 7);
-			System.Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("\"Rest at the inn for 10 GOLD."));
+			System.Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("\"やどは　１０ゴールドだよ。"));
 			for (int i = 0; i < 120 && !said(); i++) play.Player.Frame();
 			Assert.True(said(), play.Screen);
 			Assert.Equal((4 * Cell, 7 * Cell), (X(app), Y(app)));
@@ -461,7 +461,7 @@ namespace GameSystem.Tests
 
 		// On the world map the map view (phase 41) with 虹色のはね in the bag: Return lists the
 		// world's towns whose visit bit is set (bit 1, the first town, is set by a new game; bit 2,
-		// the second, by a test here), Return on a town asks, and は　い spends the feather and
+		// the second, by its gate), Return on a town asks, and は　い spends the feather and
 		// takes the party to the town's cell on the world map.
 		[Fact]
 		public void FeatherOnTheWorldMapViewListsTheVisitedTownsAndWarpsThere()
@@ -486,15 +486,20 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Escape);
 			for (int i = 0; i < 60 && app.gamPha != 13; i++) play.Player.Frame();
 			Assert.Equal(13, app.gamPha);
-			app.scr_hensu[312] |= 2;	// the second town visited (bit 2: sint_bit_get counts from 1)
+			// the second town's gate (3,1) sets its visit bit; the town (map 26) shows its name
 			play.Player.Wait(30);
+			StandAndFace(play, app, 3, 2, KeyCode.UpArrow);
+			WalkToMap(play, app, KeyCode.UpArrow, 26);
+			Assert.True(play.Shows("ロッソ村"), play.Screen);
+			WalkToMap(play, app, KeyCode.DownArrow, 0);
+			play.Player.Wait(60);
 			view(true);
 			play.Player.Key(KeyCode.DownArrow); play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);
 			Assert.True(play.Shows("移動しますか？"));
 			play.Player.Key(KeyCode.Return);
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && X(app) == 2 * Cell); i++) play.Player.Frame();
-			Assert.Equal((0, 2 * Cell, 6 * Cell), (app.scr_hensu[299], X(app), Y(app)));
+			for (int i = 0; i < 300 && !(app.gamPha == 13 && Y(app) == 2 * Cell); i++) play.Player.Frame();
+			Assert.Equal((0, 3 * Cell, 2 * Cell), (app.scr_hensu[299], X(app), Y(app)));
 			Assert.Equal(0, app.scr_flg[660 + 38]);
 		}
 	}

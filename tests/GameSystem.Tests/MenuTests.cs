@@ -381,7 +381,7 @@ namespace GameSystem.Tests
 			K(play, KeyCode.RightArrow, 3);
 			K(play, KeyCode.Return, 20);	// りれき (fades in)
 			Assert.Equal(1, app.rireki_disp_flg);
-			Assert.Contains("You do not have enough gold.", Text(play));
+			Assert.Contains("ゴールドが　たりないよ。", Text(play));
 		}
 
 		static string Text(Play play) => string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(play.Player.Screen(),

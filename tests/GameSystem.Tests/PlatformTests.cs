@@ -116,14 +116,8 @@ namespace GameSystem.Tests
 			ToTitle(play, true);
 			play.App.sys_save[70] = 1;
 			gameSystem.GameLib app = NewGame(play);
-			app.worpMap = 20 << 2;	// to the field, as the west warp does
-			app.worpFlg = 2;
-			app.worpPosX = -1;
-			app.scr_hensu[6] = 6;
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
+			play.WalkToField();
 			Assert.Equal(2, ChartboostMain.interstitial_show_cnt);	// one a map load
-			app.ply_act_flg = -1;
-			play.Player.Wait(30);
 			ChartboostMain.requests.Clear();
 			for (int i = 0; i < 3000 && app.gamPha == 13; i++)
 				play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);
@@ -202,7 +196,7 @@ namespace GameSystem.Tests
 			if (!on) app.sys_save[3] = 0;
 			play.Player.Touch((1 * 64 + 32 - app.scr_x) * 960f / 720f, (6 * 64 + 32 - app.scr_y) * 640f / 480f);
 			play.Player.Wait(150);
-			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("The ground shakes."));
+			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("じめんが　ゆれた。"));
 			for (int i = 0; i < 3 && !said(); i++) {
 				play.Player.Key(KeyCode.Return);
 				play.Player.Wait(40);
@@ -248,7 +242,7 @@ namespace GameSystem.Tests
 			// up two steps through the gap at (8,5), left until he blocks the way
 			play.HoldTo(KeyCode.UpArrow, 8, 6);
 			play.HoldTo(KeyCode.LeftArrow, 2, 6);
-			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("The ground shakes."));
+			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("じめんが　ゆれた。"));
 			for (int n = 0; n < 2; n++) {
 				play.Player.Key(KeyCode.Return);
 				for (int i = 0; i < 60 && !said(); i++) play.Player.Frame();
@@ -269,13 +263,7 @@ namespace GameSystem.Tests
 			Play play = new Play();
 			ToTitle(play, true);
 			gameSystem.GameLib app = NewGame(play);
-			app.worpMap = 20 << 2;	// to the field, as the west warp does
-			app.worpFlg = 2;
-			app.worpPosX = -1;
-			app.scr_hensu[6] = 6;
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
-			app.ply_act_flg = -1;
-			play.Player.Wait(30);
+			play.WalkToField();
 			app.srnd_x[0] = 246913578; app.srnd_y[0] = 362436069; app.srnd_z[0] = 521288629; app.srnd_w[0] = 88675123;
 			for (int i = 0; i < 3000 && app.gamPha == 13; i++)
 				play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);

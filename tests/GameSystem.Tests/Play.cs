@@ -108,6 +108,17 @@ namespace GameSystem.Tests
 			Assert.Equal(128, App.gchr_x[App.plyIdx]);
 		}
 
+		// From the village start down through its exit (8,10) to the field, and left to column 5
+		// (the field's west meets group 0; column 7 leads back up to the village).
+		public void WalkToField()
+		{
+			HoldTo(KeyCode.DownArrow, 8, 10);
+			for (int i = 0; i < 300 && !(App.gamPha == 13 && App.scr_hensu[299] == 20); i++) Player.Frame();
+			Assert.Equal(20, App.scr_hensu[299]);
+			Player.Wait(60);
+			HoldTo(KeyCode.LeftArrow, 5, 6);
+		}
+
 		// Holds the key until the party walks onto cell (cx, cy).
 		public void HoldTo(KeyCode key, int cx, int cy)
 		{

@@ -33,7 +33,7 @@ namespace GameSystem.Tests
 			play.HoldTo(KeyCode.RightArrow, 3, 5);
 			Assert.Equal(0, play.App.scr_flg[80]);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("I will come along.");
+			play.WaitFor("いっしょに　いくよ。");
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
 			return play;
@@ -91,7 +91,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.LeftArrow);	// the one at (1,5) blocks the step: the party turns
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Come out, friend!");
+			play.WaitFor("でておいで！");
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
 			Assert.Equal(0, app.scr_flg[80]);

@@ -57,35 +57,78 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 5);	// the result
 		}
 
+		// The chest at (2,4): 50 gold.
+		internal static void Chest(Play play)
+		{
+			FieldTests.StandAndFace(play, play.App, 3, 4, KeyCode.LeftArrow);
+			K(play, KeyCode.Return, 60);
+			K(play, KeyCode.Return, 30);
+		}
+
+		// The shop keeper (11,2) asks どうぐ (0) or ぶきと　ぼうぐ (1, %H(303,1) and a page before
+		// \G(G=1,P=1)), then the list opens.
+		internal static void Shop(Play play, int line)
+		{
+			FieldTests.StandAndFace(play, play.App, 11, 3, KeyCode.UpArrow);
+			K(play, KeyCode.Return, 30);
+			if (line > 0) K(play, KeyCode.DownArrow, 10);
+			K(play, KeyCode.Return, 30);
+			for (int i = 0; i < 3 && play.App.scr_hensu[301] == 0; i++) K(play, KeyCode.Return, 30);
+		}
+
+		// The cursor to the item, then one of it bought.
+		internal static void Buy(Play play, int item)
+		{
+			for (int i = 0; i < 30 && play.App.shop_item_list[play.App.menu_csr] != item; i++) K(play, KeyCode.RightArrow, 3);
+			Deal(play);
+		}
+
 		[Fact]
-		public void ShopBuysSellsAndLeaves()
+		public void ShopBuysAndLeaves()
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_hensu[308] = 100;
-			Talk(play, "RRRRUUUUUL", 11, 3, KeyCode.UpArrow);	// the shop NPC at (11,2): \G(G=1,P=1) 購入
-			play.WaitFor("低級きずぐすり", 10);
-			K(play, KeyCode.Return, 5);
-			Assert.True(play.Shows("いくつ購入しますか？"));
-			K(play, KeyCode.Return, 5);
-			Assert.True(play.Shows("購入しますか？"));
-			K(play, KeyCode.Return, 5);
-			Assert.Equal(90, Gold(app));
-			Assert.Equal(1, app.scr_flg[660]);
-			K(play, KeyCode.Return, 5);
+			Chest(play);
+			Assert.Equal(50, Gold(app));
+			Shop(play, 1);
+			play.WaitFor("木製の剣", 10);
+			Assert.Contains((short)175, app.shop_item_list);	// an armour beside the weapons
+			Buy(play, 115);
+			Assert.Equal(20, Gold(app));
+			Assert.Equal(1, app.scr_flg[660 + 115]);
 			Assert.Equal(0, app.shop_sel_flg);
 			// leaving the shop hands back to the message, which ends the talk
 			K(play, KeyCode.Escape, 10);
-			Assert.Equal(0, app.scr_hensu[301]);
-			Assert.False(play.Shows("低級きずぐすり"));
+			Assert.Equal((0, 0), (app.scr_hensu[301], app.scr_hensu[303]));
+			Assert.False(play.Shows("木製の剣"));
+		}
 
-			Play sell = NewGame();
-			sell.App.scr_flg[660] = 2;
-			Service(sell, 1, 2);	// 売却: half the price, 10 -> 5
-			sell.WaitFor("売却", 10);
-			Deal(sell);
-			Assert.Equal(5, Gold(sell.App));
-			Assert.Equal(1, sell.App.scr_flg[660]);
+		// The villager at (5,2) asks うる (\G(G=1,P=2)) or メダルと　こうかん (\G(G=1,P=7)); the chest
+		// at (6,1) holds 5 medals (%K(5)).
+		internal static void Villager(Play play, int line)
+		{
+			FieldTests.StandAndFace(play, play.App, 5, 3, KeyCode.UpArrow);
+			K(play, KeyCode.Return, 30);
+			if (line > 0) K(play, KeyCode.DownArrow, 10);
+			K(play, KeyCode.Return, 30);
+		}
+
+		[Fact]
+		public void ExchangeSpendsMedalsFoundInTheChest()
+		{
+			Play play = NewGame();
+			gameSystem.GameLib app = play.App;
+			FieldTests.StandAndFace(play, app, 6, 4, KeyCode.UpArrow);
+			play.HoldTo(KeyCode.UpArrow, 6, 2);
+			K(play, KeyCode.Return, 60);
+			K(play, KeyCode.Return, 30);
+			Assert.Equal(5, app.scr_hensu[255]);
+			Villager(play, 1);
+			play.WaitFor("交換", 10);
+			int item = app.shop_item_list[0];	// the first entry costs 5
+			Deal(play);
+			Assert.Equal(0, app.scr_hensu[255]);
+			Assert.Equal(1, app.scr_flg[660 + item]);
 		}
 
 		[Fact]
@@ -99,20 +142,6 @@ namespace GameSystem.Tests
 			Assert.Equal(0, app.shop_sel_flg);
 			Assert.Equal(9, Gold(app));
 			Assert.Equal(0, app.scr_flg[660]);
-		}
-
-		[Fact]
-		public void ExchangeSpendsMedals()
-		{
-			Play play = NewGame();
-			gameSystem.GameLib app = play.App;
-			app.scr_hensu[255] = 12;	// medals; the first entry costs 5
-			Service(play, 1, 7);
-			play.WaitFor("交換", 10);
-			int item = app.shop_item_list[0];
-			Deal(play);
-			Assert.Equal(7, app.scr_hensu[255]);
-			Assert.Equal(1, app.scr_flg[660 + item]);
 		}
 
 		// the gold cap: a sale never lifts gold above 99999999
@@ -140,7 +169,7 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = play.App;
 			app.scr_hensu[308] = 100;
 			app.scr_hensu[4001 + 14] = 5;
-			Inn(play, "Have a good rest.");
+			Inn(play, "ゆっくり　やすんでね。");
 			Assert.Equal(90, Gold(app));
 			Assert.True(app.scr_hensu[4001 + 14] > 5);
 		}
@@ -153,7 +182,7 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = play.App;
 			app.scr_hensu[308] = 9;
 			app.scr_hensu[4001 + 14] = 5;
-			Inn(play, "You do not have enough gold.");
+			Inn(play, "ゴールドが　たりないよ。");
 			Assert.Equal(9, Gold(app));
 			Assert.Equal(5, app.scr_hensu[4001 + 14]);
 		}
@@ -162,8 +191,8 @@ namespace GameSystem.Tests
 		static void Inn(Play play, string reply)
 		{
 			Talk(play, "LLLLU", 4, 7, KeyCode.LeftArrow);
-			for (int i = 0; i < 60 && !Text(play).Contains("Rest at the inn for 10 GOLD."); i++) play.Player.Frame();
-			Assert.Contains("Rest at the inn for 10 GOLD.", Text(play));
+			for (int i = 0; i < 60 && !Text(play).Contains("やどは　１０ゴールドだよ。"); i++) play.Player.Frame();
+			Assert.Contains("やどは　１０ゴールドだよ。", Text(play));
 			K(play, KeyCode.Return, 5);
 			for (int i = 0; i < 120 && !Text(play).Contains(reply); i++) play.Player.Frame();
 			Assert.Contains(reply, Text(play));
@@ -404,7 +433,7 @@ namespace GameSystem.Tests
 			}
 			play.WaitFor("戦闘に勝利した！", 100);
 			K(play, KeyCode.Return, 10);
-			play.WaitFor("You won the arena!", 300);
+			play.WaitFor("とうぎじょうで　かった！", 300);
 			Assert.Equal(1, app.scr_flg[120]);
 			Assert.Equal(0, app.scr_flg[142]);
 		}
