@@ -417,8 +417,10 @@ namespace GameSystem.Tests
 		public void SwapBringsInTheOtherTeam()
 		{
 			Play play = new Play();
-			gameSystem.GameLib app = ToField(play);
-			app.scr_hensu[7935] = 1;	// team 2: character 1
+			play.NewGame();
+			play.Member1Joins();	// team 2
+			play.WalkToField();
+			gameSystem.GameLib app = play.App;
 			WalkToBattle(play, app);
 			Assert.Equal(2, (int)app.btl_party_max);
 			Press(play, KeyCode.DownArrow);

@@ -244,32 +244,30 @@ namespace GameSystem.Tests
 			Assert.Equal((11 * Cell, 7 * Cell), (X(app), Y(app)));
 			Assert.Equal(2, app.gchr_muki[app.plyIdx]);
 		}
-			// The hero's HP and MP (4001 + chr * 130: HP at +14/+15, MP at +18, max MP at +19/+54/+61).
+			// The hero's HP (4001 + chr * 130: HP at +14/+15, MP at +18, max MP at +19/+54/+61).
 		static int Hp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 14];
-		static int Mp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 18];
 
-		// The hero hurt to 10 HP of 30 and, where asked, knowing the healing skill 19 (one of the
-		// heal button's skills, 27.cs kais_dat; heals 100% of his mind 6, costs 4% of his max MP).
-		static void Hurt(gameSystem game, gameSystem.GameLib app, bool healer)
+		// The hero hurt to 10 HP of 30 and, where asked, member 1 joined first: she knows the
+		// healing skill 19 (one of the heal button's skills, 27.cs kais_dat; heals 100% of her
+		// mind 6, costs 4% of her max MP).
+		static void Hurt(Play play, bool healer)
 		{
-			int ofs = 4001 + app.scr_hensu[7901] * 130;
-			app.scr_hensu[ofs + 14] = 10;
-			if (healer) game.sint_bit_set(app, app.scr_hensu, ofs + 27, 21, 19 + 1, 1);
+			if (healer) play.Member1Joins();
+			play.App.scr_hensu[4001 + play.App.scr_hensu[7901] * 130 + 14] = 10;
 		}
 
 		[Fact]
 		public void HealButtonHealsThePartyWithItsSkillAndSaysSo()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Key(KeyCode.LeftShift);	// the heal button
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);	// はい
 			play.WaitFor("ＨＰを回復しました。", 30);
 			Assert.Equal(30, Hp(app));	// 10 + 6 + 6 + 6 + 6, up to the max 30
-			Assert.Equal(10, Mp(app));	// 4% of max MP 10 costs nothing
+			Assert.Equal(10, app.scr_hensu[4001 + 130 + 18]);	// 4% of her max MP 10 costs nothing
 			// any key closes the message and the party walks on
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(5);
@@ -283,9 +281,8 @@ namespace GameSystem.Tests
 		public void HealButtonTappedAndAnsweredByTapHeals()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Touch(674 * 4 / 3f, 164 * 4 / 3f);	// the button at (646,136), 56 dots
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Wait(10);
@@ -298,23 +295,21 @@ namespace GameSystem.Tests
 		public void HealStopsWhenTheCasterCannotPayAnotherCast()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
-			app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 19] = 100;	// max MP 100: a cast costs 4
+			Hurt(play, true);
+			app.scr_hensu[4001 + 130 + 19] = 100;	// her max MP 100: a cast costs 4
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);
 			play.WaitFor("ＨＰを回復しました。", 30);
 			Assert.Equal(22, Hp(app));	// two casts of 6
-			Assert.Equal(2, Mp(app));	// 10 - 4 - 4, too little for a third
+			Assert.Equal(2, app.scr_hensu[4001 + 130 + 18]);	// 10 - 4 - 4, too little for a third
 		}
 
 		[Fact]
 		public void HealButtonSaysWhenNobodyIsHurtOrNobodyCanHeal()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
@@ -322,7 +317,7 @@ namespace GameSystem.Tests
 			play.WaitFor("全員のＨＰはすでに最大値です！", 30);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(5);
-			Hurt(game, app, false);
+			Hurt(play, false);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);
@@ -334,9 +329,8 @@ namespace GameSystem.Tests
 		public void HealButtonAnsweredNoOrSwitchedOffHealsNobody()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.DownArrow);	// いいえ

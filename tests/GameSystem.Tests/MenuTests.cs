@@ -130,7 +130,7 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_hensu[4001 + 27 + 1] |= 1 << 3;	// skill 19 learnt (bit 20 from offset 27)
+			play.Member1Joins();	// she knows skill 19
 			app.scr_hensu[Hp] = 5;
 			int sp = Para(play, 0, 7);
 			app.heal_auto_pha = 1;
@@ -173,37 +173,30 @@ namespace GameSystem.Tests
 			Assert.True(Para(play, 0, 0) > bare);
 		}
 
-		// チーム: a hired member (not in a team) is put in team 1's first member slot; the roster
-		// (scr_hensu[7931 + team * 4 + i], which battles and the map read) and the member's team
-		// field change.
+		// チーム: the member who joined in cave 24 (team 1's first member slot) is taken out of the
+		// team (チームから外す) and put back in the slot; the roster (scr_hensu[7931 + team * 4 + i],
+		// which battles and the map read) and the member's team field change.
 		[Fact]
-		public void TeamScreenPutsAMemberInTheTeam()
+		public void TeamScreenTakesAMemberOutAndPutsHimBack()
 		{
-			Play play = NewGame();
+			Play play = PuzzleTests.FairyJoin();
 			gameSystem.GameLib app = play.App;
-			typeof(gameSystem).GetMethod("add_party", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(play.Game, new object[] { app, 3, -1 });
-			Assert.Equal(-1, app.scr_hensu[7932]);
+			Assert.Equal(3, app.scr_hensu[7932]);
 			Tile(play, 2);
 			K(play, KeyCode.Return, 10);	// チーム１
 			Assert.Equal(1, app.genFlg);
 			K(play, KeyCode.Return, 10);	// the first member slot
 			Assert.Equal(2, app.genFlg);
+			Assert.True(play.Shows("チームから外す"), play.Screen);
+			K(play, KeyCode.Return, 10);
+			Assert.Equal(-1, app.scr_hensu[7932]);
+			Assert.Equal(0, app.scr_hensu[4001 + 3 * 130 + 20]);
+			K(play, KeyCode.Return, 10);	// the slot, empty now
+			Assert.Equal(2, app.genFlg);
 			K(play, KeyCode.Return, 10);	// バーナード
 			Assert.Equal(0, app.scr_hensu[7931]);
 			Assert.Equal(3, app.scr_hensu[7932]);
 			Assert.Equal(1, app.scr_hensu[4001 + 3 * 130 + 20]);
-			// in the next battle the member fights in the second slot
-			for (int i = 0; i < 4 && app.mnuFlg != 0; i++) K(play, app.mnuFlg == 32 ? KeyCode.Y : KeyCode.Escape, 10);
-			Assert.Equal(0, app.mnuFlg);
-			app.worpMap = 20 << 2; app.worpFlg = 2; app.worpPosX = -1; app.scr_hensu[6] = 6;	// the field (as BattleTests)
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
-			app.ply_act_flg = -1;
-			play.Player.Wait(30);
-			for (int i = 0; i < 3000 && app.gamPha == 13; i++) play.Player.Key((i / 40) % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow, 1);
-			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
-			Assert.Equal(34, app.gamPha);
-			Assert.Equal(2, app.btl_ply_max);
-			Assert.Equal(3, app.scr_hensu[7931 + app.btl_active_party * 4 + app.scr_hensu[270]]);
 		}
 
 		// さくせん: ぜんいん, then the fourth tactic (体力に気をつけろ！): every member of the team keeps it

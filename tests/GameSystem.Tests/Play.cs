@@ -119,6 +119,25 @@ namespace GameSystem.Tests
 			HoldTo(KeyCode.LeftArrow, 5, 6);
 		}
 
+		// From the village start to (1,3) under the member at (1,2), who joins on talk
+		// (%c(CON_PARTY=1), team 2), and back to the start (8,8).
+		public void Member1Joins()
+		{
+			HoldTo(KeyCode.LeftArrow, 4, 8);
+			HoldTo(KeyCode.UpArrow, 4, 3);
+			HoldTo(KeyCode.LeftArrow, 1, 3);
+			Player.Key(KeyCode.UpArrow);
+			Player.Wait(10);
+			Player.Key(KeyCode.Return);
+			WaitFor("メーティスが　なかまに　くわわった！");
+			Player.Key(KeyCode.Return);
+			Player.Wait(30);
+			Assert.Equal(1, App.scr_hensu[7935]);
+			HoldTo(KeyCode.RightArrow, 4, 3);
+			HoldTo(KeyCode.DownArrow, 4, 8);
+			HoldTo(KeyCode.RightArrow, 8, 8);
+		}
+
 		// Holds the key until the party walks onto cell (cx, cy).
 		public void HoldTo(KeyCode key, int cx, int cy)
 		{

@@ -26,7 +26,7 @@ namespace GameSystem.Tests
 		static bool FairyDrawnOn(Play play, int cx, int cy) => FairyDrawsOn(play, cx, cy) > 0;
 
 		// Into the cave, to (3,5) facing the one at (4,5), talk: the companion joins.
-		static Play FairyJoin()
+		internal static Play FairyJoin()
 		{
 			Play play = new Play();
 			play.NewGameToCave(24);

@@ -158,9 +158,6 @@ namespace GameSystem.Tests
 			Assert.Equal(99999999, Gold(app));
 		}
 
-		static void Call(Play play, string name, params object[] args) => typeof(gameSystem)
-			.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(play.Game, args);
-
 		// The inn NPC (4,7 facing left) asks; Yes with the 10 GOLD pays (%y) and heals (%c(YAD=10)).
 		[Fact]
 		public void InnHealsTheParty()
@@ -203,14 +200,20 @@ namespace GameSystem.Tests
 		[Fact]
 		public void JobChangeChangesAMembersJob()
 		{
-			Play play = NewGame();
+			Play play = PuzzleTests.FairyJoin();	// the one in cave 24 joins: member 3
 			gameSystem.GameLib app = play.App;
-			Call(play, "add_party", app, 3, 0);	// a hired member joins (the script's party command)
 			app.scr_hensu[170] = 0x7;	// jobs 0..2 open
 			int job = 4001 + 3 * 130 + 21;
 			Assert.Equal(0, app.scr_hensu[job]);
-			Service(play, 11, 0);
-			play.WaitFor("バーナード", 10);
+			// out of the cave (its exit (1,9)) and to the job-change man (10,7)
+			play.HoldTo(KeyCode.DownArrow, 3, 9);
+			play.HoldTo(KeyCode.LeftArrow, 2, 9);
+			for (int i = 0; i < 6 && app.scr_hensu[299] != 19; i++) K(play, KeyCode.LeftArrow, 15);
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			play.Player.Wait(60);
+			FieldTests.StandAndFace(play, app, 11, 7, KeyCode.LeftArrow);
+			K(play, KeyCode.Return, 10);
+			play.WaitFor("バーナード", 60);
 			K(play, KeyCode.Return, 5);	// the member
 			play.WaitFor(play.Game.zoku_name_tbl[1], 10);
 			K(play, KeyCode.Return, 5);	// the first open job
@@ -219,7 +222,7 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(1, app.scr_hensu[job]);
 			Assert.Equal(1, app.scr_hensu[169]);
-			Assert.Equal(1, app.scr_hensu[276]);	// back to the message
+			Assert.Equal(0, app.scr_hensu[276]);	// handed back (1) to the message, which goes on
 		}
 
 		// The DRP shop is the menu's ショップ tile; the copy check (crack_chk: the stand-in cannot
