@@ -413,6 +413,45 @@ namespace GameSystem.Tests
 			Assert.Equal(0, app.btl_chr_stat[0] & 2048);
 		}
 
+		// スライム (in every battle of group 0) drops 低級ハーブ at 50% (monster_tbl columns 11, 12):
+		// the bag holds one within a few won battles, and the result says so.
+		[Fact]
+		public void TheSlimeDropsAHerbWithinAFewBattles()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			bool said = false;
+			for (int n = 0; n < 5 && app.scr_flg[660 + 5] == 0; n++) {
+				WalkToBattle(play, app);
+				FightWithReturn(play, app);
+				play.WaitFor("戦闘に勝利した！", 100);
+				said = play.Shows("アイテムを手に入れた");
+				Press(play, KeyCode.Return);
+				for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			}
+			Assert.Equal(1, app.scr_flg[660 + 5]);
+			Assert.True(said);
+		}
+
+		// The field's east (columns 11 and up) meets group 1: ポイズンスライム acts with its skill
+		// ドクアーダ (monster_tbl column 15, the enemy skill command), which poisons at 50%.
+		[Fact]
+		public void TheFieldsEastMeetsTheSlimeWhoseSkillPoisons()
+		{
+			Play play = new Play();
+			play.NewGame();
+			play.WalkToField(12);
+			gameSystem.GameLib app = play.App;
+			WalkToBattle(play, app);
+			Assert.True(play.Shows("ポイズンスライム"), play.Screen);
+			for (int i = 0; i < 3000 && app.gamPha == 34 && (app.btl_chr_stat[0] & 512) == 0; i++) {
+				if (app.btl_pha == 2 || app.btl_pha == 7) play.Player.Key(KeyCode.Return, 1);
+				else play.Player.Frame();
+			}
+			Assert.NotEqual(0, app.btl_chr_stat[0] & 512);
+			Assert.True(play.Shows("ポイズンスライムのドクアーダ！"), play.Screen);
+		}
+
 		[Fact]
 		public void SwapBringsInTheOtherTeam()
 		{

@@ -108,15 +108,16 @@ namespace GameSystem.Tests
 			Assert.Equal(128, App.gchr_x[App.plyIdx]);
 		}
 
-		// From the village start down through its exit (8,10) to the field, and left to column 5
-		// (the field's west meets group 0; column 7 leads back up to the village).
-		public void WalkToField()
+		// From the village start down through its exit (8,10) to the field, where the party
+		// walks on to (7,6), and along row 6 to column cx: the west meets group 0, columns 11 and
+		// up group 1 (column 7 leads back up to the village).
+		public void WalkToField(int cx = 5)
 		{
 			HoldTo(KeyCode.DownArrow, 8, 10);
 			for (int i = 0; i < 300 && !(App.gamPha == 13 && App.scr_hensu[299] == 20); i++) Player.Frame();
 			Assert.Equal(20, App.scr_hensu[299]);
 			Player.Wait(60);
-			HoldTo(KeyCode.LeftArrow, 5, 6);
+			HoldTo(cx < 7 ? KeyCode.LeftArrow : KeyCode.RightArrow, cx, 6);
 		}
 
 		// From the village start to (1,3) under the member at (1,2), who joins on talk
