@@ -353,8 +353,8 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			Service(play, 4, 0);	// member 0, エイブラム
-			play.WaitFor("決定", 10);
+			Talk(play, "RRRRR", 13, 8, KeyCode.UpArrow);	// the NPC at (13,7): \G(G=4,P=0), member 0, エイブラム
+			play.WaitFor("決定", 60);
 			for (int i = 0; i < 3; i++) K(play, KeyCode.DownArrow, 3);
 			for (int i = 0; i < 5; i++) K(play, KeyCode.Return, 5);	// 削除 x5
 			Assert.Equal(0, app.name_input_idx);
