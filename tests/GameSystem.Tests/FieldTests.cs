@@ -353,12 +353,13 @@ namespace GameSystem.Tests
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
+			ShopTests.BuyAtTheShop(play, 0, 38);
+			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
 			play.Player.Wait(60);
 			// face up: the party arrives facing as it was and walks on a little (down would be the warp back)
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(15);
-			app.scr_flg[660 + 38] = 2;	// two in the bag
 			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// アイテム
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// どうぐ
@@ -367,7 +368,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// the item: はい / いいえ
 			Assert.True(play.Shows("は　い"), play.Screen);
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// はい
-			Assert.Equal(1, app.scr_flg[660 + 38]);
+			Assert.Equal(0, app.scr_flg[660 + 38]);
 			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();
 			Assert.Equal(19, app.scr_hensu[299]);
 			play.Player.Wait(60);
@@ -462,8 +463,9 @@ namespace GameSystem.Tests
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
+			ShopTests.BuyAtTheShop(play, 0, 38);
+			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToWorld(play, app);
-			app.scr_flg[660 + 38] = 1;
 			System.Action<bool> view = (second) => {
 				play.Player.Key(KeyCode.O);
 				play.Player.Key(KeyCode.G);

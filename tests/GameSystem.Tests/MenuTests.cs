@@ -147,7 +147,7 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_flg[660 + 115] = 1;	// 木製の剣
+			ShopTests.BuyAtTheShop(play, 1, 115);	// 木製の剣
 			int bare = Para(play, 0, 0);
 			Tile(play, 5);
 			K(play, KeyCode.Return, 10);	// エイブラム
@@ -223,7 +223,7 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			for (int i = 175; i < 185; i++) app.scr_flg[660 + i] = 1;
+			ShopTests.BuyAtTheShop(play, 1, 175);
 			int bare = Para(play, 0, 1);
 			Tile(play, 5);
 			K(play, KeyCode.Return, 10);	// エイブラム

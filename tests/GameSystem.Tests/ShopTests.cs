@@ -83,6 +83,16 @@ namespace GameSystem.Tests
 			Deal(play);
 		}
 
+		// The chest's 50 gold, one of the item at the shop, and out of the shop and the talk.
+		internal static void BuyAtTheShop(Play play, int line, int item)
+		{
+			Chest(play);
+			Shop(play, line);
+			Buy(play, item);
+			Assert.Equal(1, play.App.scr_flg[660 + item]);
+			K(play, KeyCode.Escape, 30);
+		}
+
 		[Fact]
 		public void ShopBuysAndLeaves()
 		{
@@ -114,7 +124,7 @@ namespace GameSystem.Tests
 		}
 
 		[Fact]
-		public void ExchangeSpendsMedalsFoundInTheChest()
+		public void ExchangeAndSellThroughTheVillager()
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
@@ -129,6 +139,13 @@ namespace GameSystem.Tests
 			Deal(play);
 			Assert.Equal(0, app.scr_hensu[255]);
 			Assert.Equal(1, app.scr_flg[660 + item]);
+			// out of the exchange, then うる: half its price
+			K(play, KeyCode.Escape, 30);
+			Villager(play, 0);
+			play.WaitFor("売却", 10);
+			Deal(play);
+			Assert.Equal(0, app.scr_flg[660 + item]);
+			Assert.Equal(play.Game.item_price_tbl[item] / 2, Gold(app));
 		}
 
 		[Fact]
