@@ -181,10 +181,10 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_hensu[308] = 100;
+			Chest(play);	// 50 gold
 			app.scr_hensu[4001 + 14] = 5;
 			Inn(play, "ゆっくり　やすんでね。");
-			Assert.Equal(90, Gold(app));
+			Assert.Equal(40, Gold(app));
 			Assert.True(app.scr_hensu[4001 + 14] > 5);
 		}
 
@@ -204,7 +204,8 @@ namespace GameSystem.Tests
 		// talks to the inn keeper, answers Yes (the first answer) and waits for the reply
 		static void Inn(Play play, string reply)
 		{
-			Talk(play, "LLLLU", 4, 7, KeyCode.LeftArrow);
+			FieldTests.StandAndFace(play, play.App, 4, 7, KeyCode.LeftArrow);
+			K(play, KeyCode.Return, 10);
 			for (int i = 0; i < 60 && !Text(play).Contains("やどは　１０ゴールドだよ。"); i++) play.Player.Frame();
 			Assert.Contains("やどは　１０ゴールドだよ。", Text(play));
 			K(play, KeyCode.Return, 5);
