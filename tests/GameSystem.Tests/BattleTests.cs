@@ -7,20 +7,12 @@ namespace GameSystem.Tests
 	// Battles on the field (map 20): encounter, the turn, victory, defeat menu, escape.
 	public class BattleTests
 	{
-		// New game, then the field through the warp request the scripts' warp command makes.
+		// New game, then the field (Play.WalkToField).
 		static gameSystem.GameLib ToField(Play play)
 		{
 			play.NewGame();
-			gameSystem.GameLib app = play.App;
-			app.worpMap = 20 << 2;
-			app.worpFlg = 2;
-			app.worpPosX = -1;
-			app.scr_hensu[6] = 6;
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && app.scr_hensu[299] == 20); i++) play.Player.Frame();
-			Assert.Equal(20, app.scr_hensu[299]);
-			app.ply_act_flg = -1;	// no action running (the player init leaves 0)
-			play.Player.Wait(30);
-			return app;
+			play.WalkToField();
+			return play.App;
 		}
 
 		// Walks up and down the field until a battle starts and asks for the first command.
@@ -451,12 +443,53 @@ namespace GameSystem.Tests
 			Assert.Equal(0, app.btl_chr_stat[0] & 2048);
 		}
 
+		// スライム (in every battle of group 0) drops 低級ハーブ at 50% (monster_tbl columns 11, 12):
+		// the bag holds one within a few won battles, and the result says so.
+		[Fact]
+		public void TheSlimeDropsAHerbWithinAFewBattles()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = ToField(play);
+			bool said = false;
+			for (int n = 0; n < 5 && app.scr_flg[660 + 5] == 0; n++) {
+				WalkToBattle(play, app);
+				FightWithReturn(play, app);
+				play.WaitFor("戦闘に勝利した！", 100);
+				said = play.Shows("アイテムを手に入れた");
+				Press(play, KeyCode.Return);
+				for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			}
+			Assert.Equal(1, app.scr_flg[660 + 5]);
+			Assert.True(said);
+		}
+
+		// The field's east (columns 11 and up) meets group 1: ポイズンスライム acts with its skill
+		// ドクアーダ (monster_tbl column 15, the enemy skill command), which poisons at 50%.
+		[Fact]
+		public void TheFieldsEastMeetsTheSlimeWhoseSkillPoisons()
+		{
+			Play play = new Play();
+			play.NewGame();
+			play.WalkToField(12);
+			gameSystem.GameLib app = play.App;
+			WalkToBattle(play, app);
+			Assert.True(play.Shows("ポイズンスライム"), play.Screen);
+			for (int i = 0; i < 3000 && app.gamPha == 34 && (app.btl_chr_stat[0] & 512) == 0; i++) {
+				if (app.btl_pha == 2 || app.btl_pha == 7) play.Player.Key(KeyCode.Return, 1);
+				else play.Player.Frame();
+			}
+			Assert.NotEqual(0, app.btl_chr_stat[0] & 512);
+			Assert.True(play.Shows("ポイズンスライムのドクアーダ！"), play.Screen);
+		}
+
 		[Fact]
 		public void SwapBringsInTheOtherTeam()
 		{
 			Play play = new Play();
-			gameSystem.GameLib app = ToField(play);
-			app.scr_hensu[7935] = 1;	// team 2: character 1
+			play.NewGame();
+			play.Member1Joins();	// team 2
+			play.WalkToField();
+			gameSystem.GameLib app = play.App;
 			WalkToBattle(play, app);
 			Assert.Equal(2, (int)app.btl_party_max);
 			Press(play, KeyCode.DownArrow);

@@ -59,7 +59,7 @@ namespace GameSystem.Tests
 		}
 
 		// Walks to the cell with a tap, then turns with a key press (a blocked step only turns).
-		static void StandAndFace(Play play, gameSystem.GameLib app, int cx, int cy, KeyCode face)
+		internal static void StandAndFace(Play play, gameSystem.GameLib app, int cx, int cy, KeyCode face)
 		{
 			TapCell(play, app, cx, cy);
 			for (int i = 0; i < 120 && (X(app), Y(app)) != (cx * Cell, cy * Cell); i++) play.Player.Frame();
@@ -82,7 +82,7 @@ namespace GameSystem.Tests
 		}
 
 		// Village → field → the field's warp (14,8) to the world map (map 0); the party walks on
-		// right from its place start (1,3).
+		// down from where it lands (1,1).
 		static void WalkToWorld(Play play, gameSystem.GameLib app)
 		{
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
@@ -110,7 +110,7 @@ namespace GameSystem.Tests
 			// the party's sprite sits on its cell: (8,8) minus the scroll, game 720x480 on 960x640
 			float px = (8 * Cell - app.scr_x) * 4 / 3f, py = (8 * Cell - app.scr_y) * 4 / 3f;
 			Assert.Contains(screen, l => l.EndsWith(" chr_d_001") && Near(l, px, py));
-			Assert.True(play.Shows("フィールド"), play.Screen);
+			Assert.True(play.Shows("ベージュの街"), play.Screen);
 		}
 
 		[Fact]
@@ -122,20 +122,20 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Do you like this village?");
-			Assert.True(play.Shows("Yes") && play.Shows("No"));
+			play.WaitFor("この村は　すきかい？");
+			Assert.True(play.Shows("はい") && play.Shows("いいえ"));
 			Assert.Equal(0, app.sel_idx);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.DownArrow);
 			play.Player.Wait(5);
 			Assert.Equal(1, app.sel_idx);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("That is a pity.");
+			play.WaitFor("それは　ざんねんだ。");
 			Assert.Equal(1, app.scr_hensu[4]);
 			// Return closes the message and ends the event
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
-			Assert.False(play.Shows("That is a pity."));
+			Assert.False(play.Shows("それは　ざんねんだ。"));
 			Assert.Equal(0, app.scr_hensu[0]);
 		}
 
@@ -148,10 +148,10 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Do you like this village?");
+			play.WaitFor("この村は　すきかい？");
 			play.Player.Wait(5);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("I am glad to hear that.");
+			play.WaitFor("それは　よかった。");
 			Assert.Equal(0, app.scr_hensu[4]);
 			Assert.Equal(1, app.scr_flg[400]);	// his talk starts the first quest (the memo lists it)
 		}
@@ -164,7 +164,7 @@ namespace GameSystem.Tests
 			StandAndFace(play, app, 3, 4, KeyCode.LeftArrow);	// the chest is at (2,4)
 			Assert.Equal(0, app.scr_hensu[308]);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Found 50 GOLD in the chest.");
+			play.WaitFor("たからばこに　５０ゴールド　はいっていた。");
 			Assert.Equal(50, app.scr_hensu[308]);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
@@ -173,7 +173,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(60);
 			Assert.Equal(50, app.scr_hensu[308]);
-			Assert.False(play.Shows("Found 50 GOLD in the chest."));
+			Assert.False(play.Shows("たからばこに　５０ゴールド　はいっていた。"));
 			// out to the field and back: still open
 			StandAndFace(play, app, 8, 8, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
@@ -225,7 +225,7 @@ namespace GameSystem.Tests
 			gameSystem.GameLib app = NewGame(play);
 			// the innkeeper stands at (3,7); the arena man at (6,7) is on the straight way there
 			TapCell(play, app, 3, 7);
-			System.Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("\"Rest at the inn for 10 GOLD."));
+			System.Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("\"やどは　１０ゴールドだよ。"));
 			for (int i = 0; i < 120 && !said(); i++) play.Player.Frame();
 			Assert.True(said(), play.Screen);
 			Assert.Equal((4 * Cell, 7 * Cell), (X(app), Y(app)));
@@ -244,32 +244,30 @@ namespace GameSystem.Tests
 			Assert.Equal((11 * Cell, 7 * Cell), (X(app), Y(app)));
 			Assert.Equal(2, app.gchr_muki[app.plyIdx]);
 		}
-			// The hero's HP and MP (4001 + chr * 130: HP at +14/+15, MP at +18, max MP at +19/+54/+61).
+			// The hero's HP (4001 + chr * 130: HP at +14/+15, MP at +18, max MP at +19/+54/+61).
 		static int Hp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 14];
-		static int Mp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 18];
 
-		// The hero hurt to 10 HP of 30 and, where asked, knowing the healing skill 19 (one of the
-		// heal button's skills, 27.cs kais_dat; heals 100% of his mind 6, costs 4% of his max MP).
-		static void Hurt(gameSystem game, gameSystem.GameLib app, bool healer)
+		// The hero hurt to 10 HP of 30 and, where asked, member 1 joined first: she knows the
+		// healing skill 19 (one of the heal button's skills, 27.cs kais_dat; heals 100% of her
+		// mind 6, costs 4% of her max MP).
+		static void Hurt(Play play, bool healer)
 		{
-			int ofs = 4001 + app.scr_hensu[7901] * 130;
-			app.scr_hensu[ofs + 14] = 10;
-			if (healer) game.sint_bit_set(app, app.scr_hensu, ofs + 27, 21, 19 + 1, 1);
+			if (healer) play.Member1Joins();
+			play.App.scr_hensu[4001 + play.App.scr_hensu[7901] * 130 + 14] = 10;
 		}
 
 		[Fact]
 		public void HealButtonHealsThePartyWithItsSkillAndSaysSo()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Key(KeyCode.LeftShift);	// the heal button
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);	// はい
 			play.WaitFor("ＨＰを回復しました。", 30);
 			Assert.Equal(30, Hp(app));	// 10 + 6 + 6 + 6 + 6, up to the max 30
-			Assert.Equal(10, Mp(app));	// 4% of max MP 10 costs nothing
+			Assert.Equal(10, app.scr_hensu[4001 + 130 + 18]);	// 4% of her max MP 10 costs nothing
 			// any key closes the message and the party walks on
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(5);
@@ -283,9 +281,8 @@ namespace GameSystem.Tests
 		public void HealButtonTappedAndAnsweredByTapHeals()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Touch(674 * 4 / 3f, 164 * 4 / 3f);	// the button at (646,136), 56 dots
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Wait(10);
@@ -298,23 +295,21 @@ namespace GameSystem.Tests
 		public void HealStopsWhenTheCasterCannotPayAnotherCast()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
-			app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 19] = 100;	// max MP 100: a cast costs 4
+			Hurt(play, true);
+			app.scr_hensu[4001 + 130 + 19] = 100;	// her max MP 100: a cast costs 4
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);
 			play.WaitFor("ＨＰを回復しました。", 30);
 			Assert.Equal(22, Hp(app));	// two casts of 6
-			Assert.Equal(2, Mp(app));	// 10 - 4 - 4, too little for a third
+			Assert.Equal(2, app.scr_hensu[4001 + 130 + 18]);	// 10 - 4 - 4, too little for a third
 		}
 
 		[Fact]
 		public void HealButtonSaysWhenNobodyIsHurtOrNobodyCanHeal()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
@@ -322,7 +317,7 @@ namespace GameSystem.Tests
 			play.WaitFor("全員のＨＰはすでに最大値です！", 30);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(5);
-			Hurt(game, app, false);
+			Hurt(play, false);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.Return);
@@ -334,9 +329,8 @@ namespace GameSystem.Tests
 		public void HealButtonAnsweredNoOrSwitchedOffHealsNobody()
 		{
 			Play play = new Play();
-			gameSystem game = (gameSystem)play.Player.Game;
 			gameSystem.GameLib app = NewGame(play);
-			Hurt(game, app, true);
+			Hurt(play, true);
 			play.Player.Key(KeyCode.LeftShift);
 			play.WaitFor("自動回復しますか？", 30);
 			play.Player.Key(KeyCode.DownArrow);	// いいえ
@@ -359,12 +353,13 @@ namespace GameSystem.Tests
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
+			ShopTests.BuyAtTheShop(play, 0, 38);
+			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
 			play.Player.Wait(60);
 			// face up: the party arrives facing as it was and walks on a little (down would be the warp back)
 			play.Player.Key(KeyCode.UpArrow);
 			play.Player.Wait(15);
-			app.scr_flg[660 + 38] = 2;	// two in the bag
 			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// アイテム
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// どうぐ
@@ -373,7 +368,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// the item: はい / いいえ
 			Assert.True(play.Shows("は　い"), play.Screen);
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// はい
-			Assert.Equal(1, app.scr_flg[660 + 38]);
+			Assert.Equal(0, app.scr_flg[660 + 38]);
 			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();
 			Assert.Equal(19, app.scr_hensu[299]);
 			play.Player.Wait(60);
@@ -466,15 +461,16 @@ namespace GameSystem.Tests
 
 		// On the world map the map view (phase 41) with 虹色のはね in the bag: Return lists the
 		// world's towns whose visit bit is set (bit 1, the first town, is set by a new game; bit 2,
-		// the second, by a test here), Return on a town asks, and は　い spends the feather and
+		// the second, by its gate), Return on a town asks, and は　い spends the feather and
 		// takes the party to the town's cell on the world map.
 		[Fact]
 		public void FeatherOnTheWorldMapViewListsTheVisitedTownsAndWarpsThere()
 		{
 			Play play = new Play();
 			gameSystem.GameLib app = NewGame(play);
+			ShopTests.BuyAtTheShop(play, 0, 38);
+			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToWorld(play, app);
-			app.scr_flg[660 + 38] = 1;
 			System.Action<bool> view = (second) => {
 				play.Player.Key(KeyCode.O);
 				play.Player.Key(KeyCode.G);
@@ -491,15 +487,20 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Escape);
 			for (int i = 0; i < 60 && app.gamPha != 13; i++) play.Player.Frame();
 			Assert.Equal(13, app.gamPha);
-			app.scr_hensu[312] |= 2;	// the second town visited (bit 2: sint_bit_get counts from 1)
+			// the second town's gate (3,1) sets its visit bit; the town (map 26) shows its name
 			play.Player.Wait(30);
+			StandAndFace(play, app, 3, 2, KeyCode.UpArrow);
+			WalkToMap(play, app, KeyCode.UpArrow, 26);
+			Assert.True(play.Shows("ロッソ村"), play.Screen);
+			WalkToMap(play, app, KeyCode.DownArrow, 0);
+			play.Player.Wait(60);
 			view(true);
 			play.Player.Key(KeyCode.DownArrow); play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);
 			Assert.True(play.Shows("移動しますか？"));
 			play.Player.Key(KeyCode.Return);
-			for (int i = 0; i < 300 && !(app.gamPha == 13 && X(app) == 2 * Cell); i++) play.Player.Frame();
-			Assert.Equal((0, 2 * Cell, 6 * Cell), (app.scr_hensu[299], X(app), Y(app)));
+			for (int i = 0; i < 300 && !(app.gamPha == 13 && Y(app) == 2 * Cell); i++) play.Player.Frame();
+			Assert.Equal((0, 3 * Cell, 2 * Cell), (app.scr_hensu[299], X(app), Y(app)));
 			Assert.Equal(0, app.scr_flg[660 + 38]);
 		}
 	}

@@ -117,6 +117,37 @@ namespace GameSystem.Tests
 			Assert.Equal(32, App.mnuFlg);
 		}
 
+		// From the village start down through its exit (8,10) to the field, where the party
+		// walks on to (7,6), and along row 6 to column cx: the west meets group 0, columns 11 and
+		// up group 1 (column 7 leads back up to the village).
+		public void WalkToField(int cx = 5)
+		{
+			HoldTo(KeyCode.DownArrow, 8, 10);
+			for (int i = 0; i < 300 && !(App.gamPha == 13 && App.scr_hensu[299] == 20); i++) Player.Frame();
+			Assert.Equal(20, App.scr_hensu[299]);
+			Player.Wait(60);
+			HoldTo(cx < 7 ? KeyCode.LeftArrow : KeyCode.RightArrow, cx, 6);
+		}
+
+		// From the village start to (1,3) under the member at (1,2), who joins on talk
+		// (%c(CON_PARTY=1), team 2), and back to the start (8,8).
+		public void Member1Joins()
+		{
+			HoldTo(KeyCode.LeftArrow, 4, 8);
+			HoldTo(KeyCode.UpArrow, 4, 3);
+			HoldTo(KeyCode.LeftArrow, 1, 3);
+			Player.Key(KeyCode.UpArrow);
+			Player.Wait(10);
+			Player.Key(KeyCode.Return);
+			WaitFor("メーティスが　なかまに　くわわった！");
+			Player.Key(KeyCode.Return);
+			Player.Wait(30);
+			Assert.Equal(1, App.scr_hensu[7935]);
+			HoldTo(KeyCode.RightArrow, 4, 3);
+			HoldTo(KeyCode.DownArrow, 4, 8);
+			HoldTo(KeyCode.RightArrow, 8, 8);
+		}
+
 		// Holds the key until the party walks onto cell (cx, cy).
 		public void HoldTo(KeyCode key, int cx, int cy)
 		{

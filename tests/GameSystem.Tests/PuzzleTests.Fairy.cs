@@ -26,14 +26,14 @@ namespace GameSystem.Tests
 		static bool FairyDrawnOn(Play play, int cx, int cy) => FairyDrawsOn(play, cx, cy) > 0;
 
 		// Into the cave, to (3,5) facing the one at (4,5), talk: the companion joins.
-		static Play FairyJoin()
+		internal static Play FairyJoin()
 		{
 			Play play = new Play();
 			play.NewGameToCave(24);
 			play.HoldTo(KeyCode.RightArrow, 3, 5);
 			Assert.Equal(0, play.App.scr_flg[80]);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("I will come along.");
+			play.WaitFor("いっしょに　いくよ。");
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
 			return play;
@@ -91,7 +91,7 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.LeftArrow);	// the one at (1,5) blocks the step: the party turns
 			play.Player.Wait(10);
 			play.Player.Key(KeyCode.Return);
-			play.WaitFor("Come out, friend!");
+			play.WaitFor("でておいで！");
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(30);
 			Assert.Equal(0, app.scr_flg[80]);
