@@ -209,9 +209,20 @@ namespace GameSystem.Tests
 		public void AnItemHealsTheHeroAndLeavesTheBag()
 		{
 			Play play = new Play();
-			gameSystem.GameLib app = ToField(play);
+			play.NewGame();
+			gameSystem.GameLib app = play.App;
+			ShopTests.Chest(play);
+			ShopTests.Shop(play, 0);
+			ShopTests.Buy(play, 0);	// two of item 0 (HP +100) in the bag
+			ShopTests.Buy(play, 0);
+			play.Player.Key(KeyCode.Escape);
+			play.Player.Wait(30);
+			play.HoldTo(KeyCode.DownArrow, 11, 4);	// through the gap (12,5) and round the start cell (8,8)
+			play.HoldTo(KeyCode.RightArrow, 12, 4);
+			play.HoldTo(KeyCode.DownArrow, 12, 9);
+			play.HoldTo(KeyCode.LeftArrow, 8, 9);
+			play.WalkToField();
 			WalkToBattle(play, app);
-			app.scr_flg[660 + 0] = 2;	// two of item 0 (HP +100) in the bag
 			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 10;
 			Press(play, KeyCode.DownArrow);	// アイテム (below こうげき)
 			Press(play, KeyCode.Return);

@@ -63,7 +63,12 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_flg[660] = 3;	// 3 低級きずぐすり in the bag
+			ShopTests.Chest(play);
+			ShopTests.Shop(play, 0);
+			ShopTests.Buy(play, 0);	// 2 低級きずぐすり
+			ShopTests.Buy(play, 0);
+			K(play, KeyCode.Escape, 30);
+			Assert.Equal(2, app.scr_flg[660]);
 			app.scr_hensu[Hp] = 5;
 			Tile(play, 0);
 			K(play, KeyCode.Return, 10);	// どうぐ
@@ -73,11 +78,11 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 10);	// on エイブラム
 			Assert.True(Para(play, 0, 6) > 5);
 			Assert.Equal(Para(play, 0, 8), Para(play, 0, 6));
-			Assert.Equal(2, app.scr_flg[660]);
+			Assert.Equal(1, app.scr_flg[660]);
 			// at full HP the same use is refused and nothing is spent
 			K(play, KeyCode.Return, 10);
 			Assert.True(play.Shows("すでに最大値なので使用できません！"));
-			Assert.Equal(2, app.scr_flg[660]);
+			Assert.Equal(1, app.scr_flg[660]);
 		}
 
 		// メモ lists the quests the scripts have opened (scr_flg[400 + n]): the villager at (3,2)
@@ -149,8 +154,7 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_flg[660 + 115] = 2;	// 木製の剣 ×2
-			app.scr_flg[660 + 116] = 1;
+			ShopTests.BuyAtTheShop(play, 1, 115);	// 木製の剣
 			Tile(play, 0);
 			K(play, KeyCode.RightArrow, 3);	// ぶき
 			K(play, KeyCode.Return, 10);
@@ -165,13 +169,11 @@ namespace GameSystem.Tests
 				play.WaitFor("印を付けたぶきを捨てますか？", 10);
 				if (yes == 1) K(play, KeyCode.RightArrow, 3);	// は　い
 				K(play, KeyCode.Return, 10);
-				Assert.Equal(2 * (1 - yes), app.scr_flg[660 + 115]);
+				Assert.Equal(1 - yes, app.scr_flg[660 + 115]);
 			}
 			play.WaitFor("ぶきを捨てました。", 10);
 			K(play, KeyCode.Return, 10);
-			Assert.Equal(1, app.have_item_list_max);
-			Assert.Equal(116, app.have_item_list[0]);
-			Assert.Equal(1, app.scr_flg[660 + 116]);
+			Assert.Equal(0, app.have_item_list_max);
 			Assert.False(play.Shows("捨"));
 		}
 

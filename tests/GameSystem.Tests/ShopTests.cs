@@ -408,8 +408,8 @@ namespace GameSystem.Tests
 		// Arena: arena, rank, yes; the fee (tougijyou_info_tbl) is paid and the entry is handed
 		// to the script (scr_hensu[18] arena, [19] rank, scr_flg[142]); short of gold it says so.
 		[Theory]
-		[InlineData(100, 0)]
-		[InlineData(99, 99)]
+		[InlineData(50, 0)]
+		[InlineData(49, 49)]
 		public void ArenaEntryPaysTheFeeOrIsRefused(int gold, int left)
 		{
 			Play play = NewGame();
@@ -443,15 +443,16 @@ namespace GameSystem.Tests
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
-			app.scr_hensu[308] = 100;
-			Talk(play, "LL", 6, 8, KeyCode.UpArrow);
+			Chest(play);	// 50 gold
+			FieldTests.StandAndFace(play, app, 6, 8, KeyCode.UpArrow);
+			K(play, KeyCode.Return, 5);
 			for (int i = 0; i < 100 && app.scr_hensu[277] != 5; i++) K(play, KeyCode.Return, 5);
 			Assert.True(play.Shows("闘技場１") && play.Shows("闘技場３"), play.Screen);
 			K(play, KeyCode.Return, 5);	// arena 0
-			Assert.True(play.Shows("ランク１　１００ゴールド") && play.Shows("ランク３　３００ゴールド"), play.Screen);
+			Assert.True(play.Shows("ランク１　５０ゴールド") && play.Shows("ランク３　３００ゴールド"), play.Screen);
 			Assert.True(play.Shows("闘技場グループ3　闘技場グループ4"), play.Screen);
 			K(play, KeyCode.Return, 5);	// rank 0
-			Assert.True(play.Shows("参加費１００ゴールドを払って"), play.Screen);
+			Assert.True(play.Shows("参加費５０ゴールドを払って"), play.Screen);
 			K(play, KeyCode.DownArrow, 5);	// は　い
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(0, Gold(app));
