@@ -222,13 +222,13 @@ namespace GameSystem.Tests
 			play.Player.Wait(30);	// the rest of the page (%c(YAD) follows the text)
 		}
 
-		// Ｊｏｂ．へんこう lists members 3 and up; jobs open in scr_hensu[170] other than the current one.
+		// Ｊｏｂ．へんこう lists members 3 and up; jobs open in scr_hensu[170] (the job-change man's
+		// script opens 0..2) other than the current one.
 		[Fact]
 		public void JobChangeChangesAMembersJob()
 		{
 			Play play = PuzzleTests.FairyJoin();	// the one in cave 24 joins: member 3
 			gameSystem.GameLib app = play.App;
-			app.scr_hensu[170] = 0x7;	// jobs 0..2 open
 			int job = 4001 + 3 * 130 + 21;
 			Assert.Equal(0, app.scr_hensu[job]);
 			// out of the cave (its exit (1,9)) and to the job-change man (10,7)
@@ -238,7 +238,8 @@ namespace GameSystem.Tests
 			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
 			play.Player.Wait(60);
 			FieldTests.StandAndFace(play, app, 11, 7, KeyCode.LeftArrow);
-			K(play, KeyCode.Return, 10);
+			K(play, KeyCode.Return, 30);
+			K(play, KeyCode.Return, 10);	// the page's end (%H(170,7)%: jobs 0..2 open), then the list
 			play.WaitFor("バーナード", 60);
 			K(play, KeyCode.Return, 5);	// the member
 			play.WaitFor(play.Game.zoku_name_tbl[1], 10);
