@@ -240,7 +240,7 @@ namespace GameSystem.Tests
 			// stand right of the job-change man (10,7), facing away from him
 			StandAndFace(play, app, 11, 7, KeyCode.RightArrow);
 			TapCell(play, app, 10, 7);
-			play.WaitFor("Ｊｏｂ．へんこう", 60);	// the message hands over to the job change at once
+			play.WaitFor("ジョブを　かえるかい？", 60);	// he talks at once
 			Assert.Equal((11 * Cell, 7 * Cell), (X(app), Y(app)));
 			Assert.Equal(2, app.gchr_muki[app.plyIdx]);
 		}
