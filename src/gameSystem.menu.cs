@@ -701,7 +701,10 @@ public partial class gameSystem
 	{
 		int no;
 		app.sys_save[2] = app.sys_save[26] = app.sys_save[27] = KEY_DIR_ANA_ALL;
-		for (int i = 3; i < 16 && opt_dat_idx[app.selOpt] == 9; i++) {
+		if (opt_dat_idx[app.selOpt] != 9) {
+			return;
+		}
+		for (int i = 3; i < 16; i++) {
 			no = opt_dat_idx[i];
 			if (i != 7 && sys_sav_tbl[no] >= 0) {
 				app.sys_save[sys_sav_tbl[no]] = (sbyte)sys_sav_def_tbl[no];
