@@ -196,7 +196,7 @@ namespace GameSystem.Tests
 			if (!on) app.sys_save[3] = 0;
 			play.Player.Touch((1 * 64 + 32 - app.scr_x) * 960f / 720f, (6 * 64 + 32 - app.scr_y) * 640f / 480f);
 			play.Player.Wait(150);
-			Func<bool> said = () => play.Player.Screen().Exists(l => l.Contains("じめんが　ゆれた。"));
+			Func<bool> said = () => play.Player.Screen().Exists(l => l.EndsWith("\"じめんが　ゆれた。\""));
 			for (int i = 0; i < 3 && !said(); i++) {
 				play.Player.Key(KeyCode.Return);
 				play.Player.Wait(40);
