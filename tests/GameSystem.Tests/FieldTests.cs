@@ -366,7 +366,7 @@ namespace GameSystem.Tests
 			play.WaitFor("虹色のはね", 10);
 			Assert.True(play.Shows("いちど行った町や村にしゅんかん移動できる。"));
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// the item: はい / いいえ
-			Assert.True(play.Shows("は　い"), play.Screen);
+			Assert.True(play.Shows("使用しますか？") && play.Shows("は　い"), play.Screen);
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// はい
 			Assert.Equal(0, app.scr_flg[660 + 38]);
 			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();

@@ -107,7 +107,7 @@ namespace GameSystem.Tests
 			Assert.Equal(1, app.scr_flg[400]);
 			for (int i = 0; i < 6 && (app.scr_msg_wait != 0 || app.scr_hensu[0] != 0); i++) K(play, KeyCode.Return, 20);	// through the talk
 			Tile(play, 4);
-			Assert.True(play.Shows(play.Game.quest_name_tbl[0]) && play.Shows("進行中"), play.Screen);
+			Assert.True(play.Shows("村人のしつもん") && play.Shows("進行中"), play.Screen);
 		}
 
 		// A poison cure (item 31, effect 20) on a member who is not poisoned has nothing to cure:
@@ -290,6 +290,7 @@ namespace GameSystem.Tests
 			Tile(play, 6);
 			K(play, KeyCode.Return, 10);	// エイブラム
 			Assert.Equal(1, app.genFlg);
+			Assert.True(play.Shows("森の王者"), play.Screen);
 			K(play, KeyCode.Return, 10);	// スキル
 			Assert.Equal("スキル", app.menu_title);
 			Assert.True(app.have_item_list_max > 0);

@@ -242,9 +242,10 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 10);	// the page's end (%H(170,7)%: jobs 0..2 open), then the list
 			play.WaitFor("バーナード", 60);
 			K(play, KeyCode.Return, 5);	// the member
-			play.WaitFor(play.Game.zoku_name_tbl[1], 10);
+			play.WaitFor("僧侶", 10);
+			Assert.True(play.Shows("タイプ：ヒーラー") && play.Shows("魔法使い"), play.Screen);
 			K(play, KeyCode.Return, 5);	// the first open job
-			play.WaitFor(play.Game.zoku_name_tbl[1] + "に変更しますか？", 10);
+			play.WaitFor("僧侶に変更しますか？", 10);
 			K(play, KeyCode.UpArrow, 3);
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(1, app.scr_hensu[job]);
