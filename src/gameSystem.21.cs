@@ -707,6 +707,13 @@
 
 	    int next_x = x;
 	    int next_y = y;
+	    // どく, まひ の順に横へ (アイコンの絵がないので ran_ijyou_str の名前)
+	    for (int i = 0; i < 2; i++) {
+	      if ((stat & ijyou_tbl[i]) != 0) {
+	        drawString_sub(app, ran_ijyou_str[i], next_x, next_y, 0);
+	        next_x += 48 * scale / 100;
+	      }
+	    }
 	    return (icon_cnt);
 	  }
 	  /// <summary>

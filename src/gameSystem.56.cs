@@ -537,11 +537,11 @@ public partial class gameSystem {
                 set_font_kind(0);
                 if (app.btl_esc_flg)
                 {
-                    sel_window_draw_sub2(app, KEY_DIR_SC_UP, 4, 352, 434, msg, btl_death_msg, btnOff, 4, app.genFlg, KEY_DIR_4, 0, 0, 1);
+                    sel_window_draw_sub2(app, KEY_DIR_SC_UP, 4, 352, 434, msg, btl_death_msg, btnOff, 3, app.genFlg, KEY_DIR_4, 0, 0, 1);
                 }
                 else
                 {
-                    sel_window_draw_sub2(app, KEY_DIR_SC_UP, 4, 352, 434, msg, btl_death_msg2, btnOff, 4, app.genFlg, KEY_DIR_4, 0, 0, 1);
+                    sel_window_draw_sub2(app, KEY_DIR_SC_UP, 4, 352, 434, msg, btl_death_msg2, btnOff, 3, app.genFlg, KEY_DIR_4, 0, 0, 1);
                 }
                 setShadowColor(app, 0);
                 __setColor(app, 16777215);

@@ -165,24 +165,26 @@ namespace GameSystem.Tests
 			Assert.True(play.Shows("メンバー全員が倒れました。"), play.Screen);
 			Assert.True(play.Shows("現在の所持ＤＲＰ：0"), play.Screen);
 			Assert.True(play.Shows("戦闘を継続(ダイヤ100個)") && play.Shows("戦闘を継続する") && play.Shows("タイトルへ戻る"), play.Screen);
-			// row 0, the paid revive, needs 100 points: refused
-			Assert.Equal(0, app.selAsk);
+			// one menu, the battle window: each row once (with its shadow)
+			Assert.Equal(2, play.Player.Screen().Count(l => l.EndsWith("\"タイトルへ戻る\"")));
+			// row 0, the paid revive, needs 100 points: refused by key and by tap
+			Assert.Equal(0, app.genFlg);
 			Press(play, KeyCode.Return);
+			play.Player.Touch(480, 168);
 			play.Player.Wait(2);
 			Assert.Equal((34, 53, 0), (app.gamPha, app.btl_pha, (int)app.q_active2));
-			// row 1: retry from the snapshot, asked first
-			Press(play, KeyCode.DownArrow);
-			Press(play, KeyCode.Return);
+			// row 1, tapped: retry from the snapshot, asked first
+			play.Player.Touch(480, 234);
 			play.Player.Wait(2);
 			Assert.Equal(54, app.btl_pha);
 			Assert.True(play.Shows("戦闘を継続しますか？") && play.Shows("は　い"), play.Screen);
-			Press(play, KeyCode.Return);
+			play.Player.Touch(480, 340);	// は　い
 			for (int i = 0; i < 300 && !(app.gamPha == 34 && app.btl_pha == 2); i++) play.Player.Frame();
 			Assert.Equal((34, 2), (app.gamPha, app.btl_pha));
 			Assert.Equal(30, app.btl_chr_hp[0]);
 			Assert.Equal(3, app.btl_chr_max - app.btl_ply_max);
 			Assert.True(play.Shows("スライム"), play.Screen);
-			// lose again with 100 points: row 0 asks to use them (いいえ), row 2: quit to the title
+			// lose again with 100 points: row 0 asks to use them (いいえ), row 2 tapped: quit to the title
 			app.kakin_hensu[0] = 100;
 			LoseBattle(play, app);
 			Press(play, KeyCode.Return);
@@ -192,16 +194,14 @@ namespace GameSystem.Tests
 			Press(play, KeyCode.Return);
 			play.Player.Wait(2);
 			Assert.Equal((53, 0), (app.btl_pha, (int)app.q_active2));
-			Press(play, KeyCode.DownArrow);
-			Press(play, KeyCode.DownArrow);
-			Press(play, KeyCode.Return);
+			play.Player.Touch(480, 300);
 			play.Player.Wait(2);
 			Assert.Equal(54, app.btl_pha);
 			Assert.True(play.Shows("タイトルへ戻りますか？"), play.Screen);
-			Press(play, KeyCode.Return);
+			play.Player.Touch(480, 340);
 			for (int i = 0; i < 300 && app.gamPha != 7; i++) play.Player.Frame();
 			play.Player.Wait(200);
-			Press(play, KeyCode.Return);	// the press-to-start screen
+			play.Player.Touch(480, 320);	// the press-to-start screen
 			play.WaitFor("はじめから");
 		}
 
@@ -491,6 +491,12 @@ namespace GameSystem.Tests
 			}
 			Assert.NotEqual(0, app.btl_chr_stat[0] & 512);
 			Assert.True(play.Shows("ポイズンスライムのドクアーダ！"), play.Screen);
+			// the member's state beside its line (sys_stat_ico_draw), and each living enemy's HP bar
+			// (emy_hp_bar_draw: its black ground at x 184 of the 720x480 game)
+			play.Player.Wait(1);
+			Assert.True(play.Shows("どく"), play.Screen);
+			int living = Enumerable.Range(app.btl_ply_max, app.btl_chr_max - app.btl_ply_max).Count(i => app.btl_chr_hp[i] > 0);
+			Assert.Equal(living, FrameRecord.Images.Count(e => System.Math.Abs(e.Rect.x - 184 * 4 / 3f) < 1 && e.Color.r + e.Color.g + e.Color.b == 0));
 		}
 
 		[Fact]
