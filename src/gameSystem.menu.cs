@@ -511,7 +511,7 @@ public partial class gameSystem
 	public void menu_skill_init(GameLib app)
 	{
 		int i;
-		app.player_max = (sbyte)player_num_get(app);
+		app.player_max = (sbyte)get_party_num(app);
 		if (app.show_chr_sel == 0) {
 			app.show_chr_sel = 1;
 			app.show_chr = 0;

@@ -282,11 +282,13 @@ namespace GameSystem.Tests
 		}
 
 		// つよさ: the member's page, then its skill page (use_skill_list_set lists the learnt skills).
+		// スキル: its chooser offers each team's leader the menu shows; member 1 lists ヒール.
 		[Fact]
 		public void StatusShowsTheMembersSkillPage()
 		{
 			Play play = NewGame();
 			gameSystem.GameLib app = play.App;
+			play.Member1Joins();
 			Tile(play, 6);
 			K(play, KeyCode.Return, 10);	// エイブラム
 			Assert.Equal(1, app.genFlg);
@@ -294,6 +296,14 @@ namespace GameSystem.Tests
 			Assert.Equal("スキル", app.menu_title);
 			Assert.True(app.have_item_list_max > 0);
 			Assert.True(play.Shows(gameSystem.skill_name_tbl[app.have_item_list[0]]), play.Screen);	// ファイア
+			for (int i = 0; i < 4 && app.mnuFlg != 32; i++) K(play, KeyCode.Escape, 10);
+			K(play, KeyCode.Y, 10);
+			Tile(play, 1);
+			Assert.True(play.Shows("キャラクター2"), play.Screen);
+			K(play, KeyCode.RightArrow, 5);
+			K(play, KeyCode.Return, 10);	// メーティス
+			Assert.Equal("スキル", app.menu_title);
+			Assert.True(play.Shows("ヒール"), play.Screen);
 		}
 
 		[Theory]
