@@ -346,8 +346,8 @@ namespace GameSystem.Tests
 			Assert.False(play.Shows("自動回復しますか？"));
 			Assert.Equal(0, app.heal_auto_pha);
 		}
-			// 虹色のはね (item 38, effect 38 ルーラ in 11.cs): the item menu hands it to the common script
-		// (scr_hensu[3] = 37), which takes the party to the village start (8,8).
+		// 虹色のはね (item 38, effect 38 ルーラ in 11.cs): the item menu hands it to the common script
+		// (scr_hensu[3] = 37), whose warp loads the village (its parameter, map 19) at the start (8,8).
 		[Fact]
 		public void RainbowFeatherFromTheItemMenuTakesThePartyHome()
 		{
@@ -371,6 +371,9 @@ namespace GameSystem.Tests
 			Assert.Equal(0, app.scr_flg[660 + 38]);
 			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();
 			Assert.Equal(19, app.scr_hensu[299]);
+			play.Player.Wait(5);
+			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_019"));	// the village's tiles, not the field's
+			Assert.DoesNotContain(play.Player.Screen(), l => l.EndsWith(" map_020"));
 			play.Player.Wait(60);
 			Assert.Equal(8 * Cell, X(app));
 			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);	// (8,8), walked on up a little
