@@ -27,7 +27,7 @@ public partial class gameSystem
 	public int[][] fall_area_tbl;
 	public int[][] fall_worp_tbl;
 	public int[][] flo_thk_tbl = { new int[] { -1 } };	// {マップ<<2|地名内, マップ内の番号, 軸 0:x 1:y, 始めのセル, 終わりのセル, 端の待ち, 速さ/2, 動き出すフラグ 999:無条件}、-1 で終わり。行の無い床は固定床
-	public int[][] home_map_pos_tbl = { new int[] { 1, 8, 8 }, new int[] { 0, 7, 2 }, new int[] { 2, 3, 5 }, new int[] { 11, 2, 9 }, new int[] { 12, 2, 9 }, new int[] { 13, 2, 9 }, new int[] { 14, 2, 9 }, new int[] { 15, 2, 9 }, new int[] { -1 } };	// {地名, x, y(セル)}, -1 で終わり
+	public int[][] home_map_pos_tbl = { new int[] { 1, 8, 8, 1 }, new int[] { 0, 7, 2, 3 }, new int[] { 2, 3, 5, 1 }, new int[] { 11, 2, 9, 1 }, new int[] { 12, 2, 9, 1 }, new int[] { 13, 2, 9, 1 }, new int[] { 14, 2, 9, 1 }, new int[] { 15, 2, 9, 1 }, new int[] { -1 } };	// {地名, x, y(セル), 位置の無いワープで着いた時の向き（着いてからの4歩が出口や壁に向かわない向き）}, -1 で終わり
 	public int[][] jmp_chk_hosei_tbl = { new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { 0, 63 }, new int[] { 63, 0 }, new int[] { -63, 0 }, new int[] { 63, 0 }, new int[] { 0, -63 }, new int[] { 0, -63 } };	// [向き]{x, y} 2つ目の角の1つ目の角からのずれ（move_point_tbl、64ドットのキャラ）
 	public int[] kumo2_col_tbl = new int[33];	// [マップ-1] 雲の色
 	public int[,,] kumo2_ctrl_tbl;
@@ -386,6 +386,8 @@ public partial class gameSystem
 			set_map_pos(app, app.scr_hensu[260]);
 			x = app.scr_hensu[251];
 			y = app.scr_hensu[252];
+			int h = home_map_idx_get(app, app.scr_hensu[260]);
+			if (app.worpFlg != 0 && h >= 0) muki = (short)home_map_pos_tbl[h][3];	// 位置の無いワープは地名の向きで着く
 		}
 		app.worpFlg = 0;
 		// フィールドの体力は 3718+キャラ（最大 3720+キャラ）に預けてある。新しいゲームでは最初の値

@@ -357,10 +357,7 @@ namespace GameSystem.Tests
 			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
 			play.Player.Wait(60);
-			// face up: the party arrives facing as it was and walks on a little (down would be the warp back)
-			play.Player.Key(KeyCode.UpArrow);
-			play.Player.Wait(15);
-			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
+			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu, facing down as it walked in
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// アイテム
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// どうぐ
 			play.WaitFor("虹色のはね", 10);
@@ -374,9 +371,9 @@ namespace GameSystem.Tests
 			play.Player.Wait(5);
 			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_019"));	// the village's tiles, not the field's
 			Assert.DoesNotContain(play.Player.Screen(), l => l.EndsWith(" map_020"));
+			// it arrives facing up (home_map_pos_tbl) and walks on up, not down onto the exit (8,10)
 			play.Player.Wait(60);
-			Assert.Equal(8 * Cell, X(app));
-			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);	// (8,8), walked on up a little
+			Assert.Equal((19, 8 * Cell, 4 * Cell), (app.scr_hensu[299], X(app), Y(app)));
 		}
 
 		// The map key (joy 512; the iCade key pair O down / G up of its button, icade_key_code_tbl)

@@ -103,17 +103,23 @@ namespace GameSystem.Tests
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(10);
 
-			// a step left, throw the pot away (it lands 3 cells on), and back onto the floor: it warps
+			// a step left, throw the pot away (it lands 3 cells on), and onto the floor from above: it warps
 			play.HoldTo(KeyCode.LeftArrow, 11, 9);
 			play.Player.Key(KeyCode.Return);
 			play.Player.Wait(15);
 			Assert.False(LiftCarrying(play));
 			Assert.Equal((8 * 64, 9 * 64), LiftPotAt(play));
+			play.HoldTo(KeyCode.UpArrow, 11, 8);
+			play.HoldTo(KeyCode.RightArrow, 12, 8);
 			for (int i = 0; i < 6 && app.scr_hensu[299] == 23; i++) {
-				play.Player.Key(KeyCode.RightArrow);
+				play.Player.Key(KeyCode.DownArrow);
 				play.Player.Wait(15);
 			}
 			Assert.Equal(19, app.scr_hensu[299]);
+			// the village start (8,8) facing up: the walk after the warp goes up, not down onto the exit (8,10)
+			for (int i = 0; i < 200 && app.gamPha != 13; i++) play.Player.Frame();
+			play.Player.Wait(60);
+			Assert.Equal((19, 8 * 64, 4 * 64), (app.scr_hensu[299], app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
 		}
 	}
 }
