@@ -346,8 +346,8 @@ namespace GameSystem.Tests
 			Assert.False(play.Shows("自動回復しますか？"));
 			Assert.Equal(0, app.heal_auto_pha);
 		}
-			// 虹色のはね (item 38, effect 38 ルーラ in 11.cs): the item menu hands it to the common script
-		// (scr_hensu[3] = 37), which takes the party to the village start (8,8).
+		// 虹色のはね (item 38, effect 38 ルーラ in 11.cs): the item menu hands it to the common script
+		// (scr_hensu[3] = 37), whose warp loads the village (its parameter, map 19) at the start (8,8).
 		[Fact]
 		public void RainbowFeatherFromTheItemMenuTakesThePartyHome()
 		{
@@ -357,10 +357,7 @@ namespace GameSystem.Tests
 			StandAndFace(play, app, 7, 7, KeyCode.DownArrow);
 			WalkToMap(play, app, KeyCode.DownArrow, 20);
 			play.Player.Wait(60);
-			// face up: the party arrives facing as it was and walks on a little (down would be the warp back)
-			play.Player.Key(KeyCode.UpArrow);
-			play.Player.Wait(15);
-			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu
+			play.Player.Key(KeyCode.Y); play.Player.Wait(10);	// menu, facing down as it walked in
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// アイテム
 			play.Player.Key(KeyCode.Return); play.Player.Wait(10);	// どうぐ
 			play.WaitFor("虹色のはね", 10);
@@ -371,9 +368,12 @@ namespace GameSystem.Tests
 			Assert.Equal(0, app.scr_flg[660 + 38]);
 			for (int i = 0; i < 200 && (app.scr_hensu[299] != 19 || app.gamPha != 13); i++) play.Player.Frame();
 			Assert.Equal(19, app.scr_hensu[299]);
+			play.Player.Wait(5);
+			Assert.Contains(play.Player.Screen(), l => l.EndsWith(" map_019"));	// the village's tiles, not the field's
+			Assert.DoesNotContain(play.Player.Screen(), l => l.EndsWith(" map_020"));
+			// it arrives facing up (home_map_pos_tbl) and walks on up, not down onto the exit (8,10)
 			play.Player.Wait(60);
-			Assert.Equal(8 * Cell, X(app));
-			Assert.InRange(Y(app), 4 * Cell, 8 * Cell);	// (8,8), walked on up a little
+			Assert.Equal((19, 8 * Cell, 4 * Cell), (app.scr_hensu[299], X(app), Y(app)));
 		}
 
 		// The map key (joy 512; the iCade key pair O down / G up of its button, icade_key_code_tbl)
