@@ -332,7 +332,7 @@ gameSystem {
                 weapon_no = app.btl_chr_shokugyou[x];
                 // Job 16 also adds a per-party value before the table lookup.
                 if(weapon_no == 16){
-                    weapon_no += app.scr_hensu[7931 + app.btl_active_party * 4 + c];
+                    weapon_no += app.scr_hensu[7931 + app.btl_active_party * 4 + x];
                 }
                 // Row = parm * 3 + the chr_brain_idx_tbl entry. For example, parm 2 with entry 1
                 // reads row 7, and its 14 columns are copied for that own number.
