@@ -1193,6 +1193,7 @@ public partial class gameSystem
                                         {
                                             if (app.scr_hensu[800 + b] > 0)
                                             {
+                                                app.scr_hensu[800 + b] = 0;
                                                 app.cptDrw |= 2;
                                                 snd_req_sub(app, KEY_DIR_10, 1);
                                                 cy = 1;
