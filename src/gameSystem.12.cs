@@ -9,8 +9,9 @@ public partial class gameSystem {
 		if (flg == 1) {
 			if (num == 0) {
 				// Takes the item number from scr_hensu[302] and clears it, so the stored value is
-				// used once. itemNo keeps the original argument.
+				// used once. itemNo takes the same number.
 				num = app.scr_hensu[302];
+				itemNo = num;
 				app.scr_hensu[302] = (short)0;
 			}
 		}
@@ -552,7 +553,7 @@ public partial class gameSystem {
 						gameLib.efe_draw_flg = 0;
 					}
 				}
-				if (gameLib.efe_end_next_pha != 0) {
+				if (gameLib.efe_end_next_pha > 0) {
 					gameLib.gamPha = gameLib.efe_end_next_pha;
 					gameLib.efe_end_next_pha = -1;
 					// When a fade to black ends together with a phase change, a fade from black
