@@ -575,7 +575,7 @@ public partial class gameSystem{
 					if(app.top_msg_tbl[i][6]	==	0){
 							app.keep_scr_name = string.Empty;
 							app.save_now_scr_msg [0] = string.Empty;
-							app.save_now_scr_msg [1] = get_pname_chg(app, app.top_msg[i]);
+							app.save_now_scr_msg [1] = get_pname_chg(app, app.top_msg[(int)app.top_msg_tbl[i][2]]);
 							for(int j = 2; j < 4; j++) {
 								app.save_now_scr_msg [j]=string.Empty;
 							}
@@ -583,7 +583,7 @@ public partial class gameSystem{
 							app.not_key_zero_cnt_time = 300;
 							app.key_zero_cnt_time = 0;
 							app.top_msg_tbl[i][0]	=	9999;
-							app.top_msg[i]=string.Empty;
+							app.top_msg[(int)app.top_msg_tbl[i][2]]=string.Empty;
 							app.top_msg_tbl_cnt --;
 					}
 				}
