@@ -18,7 +18,7 @@ public partial class gameSystem
         }
         else
         {
-            chr = app.scr_hensu[(int)app.shop_item_list[(int)app.show_chr]];
+            chr = (int)app.shop_item_list[(int)app.show_chr];
         }
         offsY = 0;
         if (m_mode == 0 || m_mode == 1)
