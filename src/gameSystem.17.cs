@@ -19,6 +19,7 @@ public partial class gameSystem {
 			start = chk_scr_dat(app, start, (int)92);
 			if (start >= 0) {
 				num = 1;
+				stringBuilder.Length = 0;
 				bool flag = false;
 				do {
 					num3 = get_scr_code(app, start + num, 0);
