@@ -163,8 +163,7 @@ public partial class gameSystem {
                       // kaiwa_time reaching 270 confirms the choice without input.
                       app.kaiwa_time_add = (sbyte)(int.Parse(
                           this.sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1,
-                                               3)));
-                      app.kaiwa_time_add /= 10;
+                                               3)) / 10);
                       if (app.kaiwa_time_add > KEY_DIR_16) {
                         app.kaiwa_time_add = KEY_DIR_16;
                       }
