@@ -388,7 +388,7 @@ public partial class gameSystem : MonoBehaviour
 								tmp = m;
 								if(tmp > 3)
 								{
-									tmp = (tmp % 3);
+									tmp = ((tmp - 4) % 3);
 								}
 								app.face_type[tmp] = 0;
 								app.mouth_type[tmp] = 0;
@@ -1062,7 +1062,7 @@ public partial class gameSystem : MonoBehaviour
 								if(m == 2)
 								{
 									app.fairy_vec_log[0] = app.gchr_muki[app.plyIdx];
-									app.fairy_vec_dis[i] = 0xff;
+									app.fairy_vec_dis[0] = 0xff;
 								}
 
 								if(get_party_sub_chr(app) > 0)
