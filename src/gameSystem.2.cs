@@ -751,9 +751,11 @@ public partial class gameSystem
 		// ofs / (sy - 1). With sy 100 and dankai 10, the band at ofs 50 is 50/99 of the way.
 		step = sy / dankai;
 		if(step < 1)step = 1;
+		// A 1-dot fill is one band at ofs 0; the divisor sy - 1 must not be 0.
+		if(sy < 2)sy = 2;
 		int r, g, b;
 		int ofs = 0;
-		for(; y1 < y_end - step; y1 += step)
+		for(; y1 <= y_end - step; y1 += step)
 		{
 			r = r1 + (r2 - r1) * ofs / (sy - 1);
 			g = g1 + (g2 - g1) * ofs / (sy - 1);
