@@ -437,6 +437,10 @@ public partial class gameSystem
                                             {
                                                 dakuten_alter_flg = 1;
                                             }
+                                            else
+                                            {
+                                                app.name_input_idx = (short)btn_max;
+                                            }
 
                                         }
                                     }
@@ -614,7 +618,13 @@ public partial class gameSystem
                             // Symbol entries always clear the following slot, so two free slots
                             // are needed. For example, with a length of 10, entry stops at cursor
                             // 9.
-                            if (app.name_input_idx + 1 < moji_idx_len) //!!
+                            // A character still pending is passed over, as on the keypad.
+                            btn_max = app.name_input_idx;
+                            if (app.genCnt > 0)
+                            {
+                                btn_max += app.input_name[btn_max] >= 67 ? 2 : 1;
+                            }
+                            if (btn_max + 1 < moji_idx_len) //!!
                             {
                                 idx = app.selSys + app.itemIdx;
                                 app.name_input_cnt = 0;
@@ -622,6 +632,7 @@ public partial class gameSystem
                                 // end of the table do nothing.
                                 if (idx < (name_input_btn_tbl[app.name_input_mode + app.selOpt].Length))
                                 {
+                                    app.name_input_idx = (short)btn_max;
                                     app.input_name[app.name_input_idx] = name_input_btn_tbl[app.name_input_mode + app.selOpt][idx][app.name_input_cnt];
                                     app.input_name[app.name_input_idx + 1] = -1;
                                     snd_req_sub(app, 14, 1);	// SDS_SE_BTN_OK 1
