@@ -445,10 +445,10 @@ public partial class gameSystem{
 					item_rare=(short)gatya_item_generate(app,0,app.selOpt+1,app.generate_data);
 				}
 			}
-			// Test draws add no weapons or items and charge nothing, but party members (entries
-			// 325 and up) are still added.
+			// Test draws add no weapons or items and charge nothing, but in item mode
+			// (kakin_gatya_mode != 0) party members (entries 325 and up) are still added.
 			j=0;
-			for(;j<app.generate_data[0];++j)
+			for(;app.kakin_gatya_mode!=0&&j<app.generate_data[0];++j)
 			{
 				if(app.generate_data[2+j*2]>=325)
 				{
