@@ -444,7 +444,9 @@ public partial class gameSystem
 							dorw2[pritai2++] = chr;
 						}
 					}
-					cnt_all += chr_para_get(app, chr, 8) - sint_get2(app, app.scr_hensu, vidx + 14, vidx + 14 + 1);
+					if(sint_get2(app, app.scr_hensu, vidx + 14, vidx + 14 + 1) > 0) {
+						cnt_all += chr_para_get(app, chr, 8) - sint_get2(app, app.scr_hensu, vidx + 14, vidx + 14 + 1);
+					}
 				}
 			}
 			if(cnt_all == 0 || pritai > 0 || pritai2 > 0) {
@@ -491,6 +493,9 @@ public partial class gameSystem
 				if(chr != -1) {
 					v2_1 = 4001 + chr * 130;
 					v2_2 = chr_para_get(app, chr, 8) - sint_get2(app, app.scr_hensu, v2_1 + 14, v2_1 + 14 + 1);
+					if(sint_get2(app, app.scr_hensu, v2_1 + 14, v2_1 + 14 + 1) <= 0) {
+						v2_2 = 0;
+					}
 					cnt += v2_2;
 					if(v2_2 != 0 && v1 < 0) {
 						v1 = chr;
