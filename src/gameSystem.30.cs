@@ -106,7 +106,7 @@ public partial class gameSystem
 			ret = ply_act_go(app, num);
 		} else {
 			bool efeWait = false;
-			if (app.ply_efe_num >= 3 || app.ply_efe_num <= 5) {
+			if (app.ply_efe_num >= 3 && app.ply_efe_num <= 5) {
 				if (app.ply_efe_cnt >= 0) {
 					if (num != app.plyIdx) {
 						return 1;
