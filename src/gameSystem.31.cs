@@ -416,6 +416,7 @@ public partial class gameSystem
                 speed = 0;
             }
             code = (sbyte)app.gchr_old_move[num]; // 今までの移動状態を取得
+            org_code = code;
         }
         app.gchr_spd[num] = (short)speed;
         app.gchr_move_muki[num] = (sbyte)(code & KEY_DIR_1);
