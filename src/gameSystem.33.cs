@@ -415,7 +415,7 @@ public partial class gameSystem {
 				{
 					app.gchr_y[num] = app.gchr_object_y[num] += (short)(app.gchr_spd_y[num] / KEY_DIR_18);
 					if (app.gchr_spd_y[num] / KEY_DIR_18 == 0)
-						app.gchr_y[num] = (short)(app.ply_act_mov_pos[old_act + 1] - (app.gchr_atr_size_y[num] / 2));
+						app.gchr_y[num] = (short)(app.ply_act_mov_pos[old_act + 1] - (app.gchr_atr_size_y[num] - 1));
 					if (num < 2)
 						app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
 				}
