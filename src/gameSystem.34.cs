@@ -710,7 +710,7 @@ public partial class gameSystem {
 			else
 			{
 				app.worp_ret	= -1;
-				if( mode == 0 || ( app.map_data[ cell_x ][ cell_y ] & 4095 & 8192 ) != 0 )
+				if( mode == 0 || ( app.map_data[ cell_x ][ cell_y ] & 8192 ) != 0 )
 				{
 					found	= gctrl_chr_idx_search( app, num, (short)chk_x, (short)chk_y, 128 | key_flg | mode );
 					if( found != -1 )
@@ -909,7 +909,7 @@ public partial class gameSystem {
 			}
 
 			atr	= app.map_data[ chk_x / USER_KEY_BUTTON_MAX ][ chk_y / USER_KEY_BUTTON_MAX ] & 4095;
-			if( atr >= app.atrWlk[ KEY_DIR_7 ] && atr <= app.atrWlk[ 7 ] || app.atrWlk[ 7 ] == 0 && atr >= app.atrWlk[ KEY_DIR_7 ] && atr <= app.atrWlk[ 3 ] )
+			if( atr >= app.atrWlk[ KEY_DIR_7 ] && atr <= app.atrWlk[ 7 ] || app.atrWlk[ 7 ] == 0 && atr >= app.atrWlk[ KEY_DIR_7 ] && ( atr <= app.atrWlk[ 3 ] || atr <= app.atrWlk[ 5 ] ) )
 			{
 				if( atr <= app.atrWlk[ 3 ] )
 					continue;
