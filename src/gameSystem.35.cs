@@ -488,7 +488,7 @@ int chr_throw_chk_sub(GameLib app, int num, int masu, int ofsy, int oya)
 			int jyMsx = c / 64;
 			// Off the map on the first pass aborts with -1. Later, it ends the scan at this step.
 			if( b<0 || c<0 || map_over_chk( app, num, jxMsx, jyMsx ) ){			//マップオーバー
-				if( w == 0 ){
+				if( v == 0 ){
 					chk_ret[r] = hc = -1;
 					break;
 				}else{
