@@ -127,7 +127,7 @@ public partial class gameSystem
 		if (tim > 0)
 		{
 			if (soubi_status_chk(app, app.plyIdx, 53248) == 0)
-				tim = 0;
+				app.spike_time = tim = 0;
 			else
 			{
 				--tim;
