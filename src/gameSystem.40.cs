@@ -877,6 +877,7 @@ public partial class gameSystem
 			col = 255;
 			num -= num2;
 		}
+		__setColor(app, (uint)col);
 		draw_kazu_str_sub(app, num, 1, x, y, size, mode, ofx);
 	}
 
