@@ -376,7 +376,7 @@ public partial class gameSystem {
 	private void hako_break_chk( GameLib app, int idx ){
 		//箱を開けようとする仕草
 		if( idx >= app.btl_ply_max && (app.monster_dat_tbl[ idx-app.btl_ply_max ][KEY_DIR_7] & SYS_KEY_BUTTON_ON ) != 0 && app.kibako_open_chr_flg[ idx-app.btl_ply_max ] == false 
-		&& app.btl_emy_no[ idx-app.btl_ply_max ] >= 999 && app.btl_emy_no[ idx-app.btl_ply_max ] < 999 && app.btl_chr_agl[ idx ] == 0 ){
+		&& app.btl_emy_no[ idx-app.btl_ply_max ] >= 999 && app.btl_emy_no[ idx-app.btl_ply_max ] <= 999 && app.btl_chr_agl[ idx ] == 0 ){
 			btl_obj_animation_req( KEY_DIR_19+idx-app.btl_ply_max, emy_anime_name_tbl[2], 0, 0 );
 			app.btl_chr_agl[ idx ] = app.takara_spd[ idx-app.btl_ply_max ];
 			app.takara_num--;
