@@ -401,7 +401,7 @@ public partial class gameSystem
                     app.moji_time = 6;
                     // Range modes: 1 hits every enemy that passes zen_tag_chk, 0 hits the actor's
                     // column, 2 hits the actor's row position, and otherwise only the actor is
-                    // hit. For the column test, areas 5 and 9 both give (area-4)%4 = 1.
+                    // hit. For the column test, areas 5 and 8 both give (area-4)%3 = 1.
                     if (atk_hani_chg_soubi_chk(app, idx, 1) != 0)
                     {
                         for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
@@ -419,7 +419,7 @@ public partial class gameSystem
                         for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
                         {
                             app.nor_atk_hit_flg[i] = false;
-                            if ((app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 4) % 4 == (app.btl_chr_area[i] - 4) % 4 && zen_tag_chk(app, i) != 0)
+                            if ((app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 4) % 3 == (app.btl_chr_area[i] - 4) % 3 && zen_tag_chk(app, i) != 0)
                             {
                                 atk_hit_chk(app, idx, i, 1);
                                 app.nor_atk_hit_flg[i] = app.attack_hit_flg;
