@@ -308,6 +308,9 @@ public partial class gameSystem {
 				break;
 			}
 		}
+		if(i == 0){
+			app.btl_act_que_tbl[0] = (short)idx;
+		}
 	}
 	
 	/// <summary>
