@@ -896,7 +896,7 @@ ItemList.stan_e,ItemList.stan_f,ItemList.stan_g,ItemList.stan_h,ItemList.stan_i,
         		chr_btl_animation_all_stop(app,i,-1);
 				int dat =  app.scr_hensu[7931 + app.btl_active_party * 4 + i];
 				GSYS.cobj_data_obj[8 + dat] = GSYS.cobj_data_obj[i];
-				GSYS.cobj_data_obj[app.scr_hensu[269 + i]] = null;
+				GSYS.cobj_data_obj[i] = null;
 				GSYS.cobj_data_obj[8 + dat].active = false;
 			}
 		}
