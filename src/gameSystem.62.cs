@@ -223,7 +223,7 @@ public partial class gameSystem
 	)
 	{
 		if(draw_pos_bai_flg != 0){ x = x*2; y = y*2; }
-		if(draw_cut_bai_flg != 0){ wx *= 2; wy *= 2; szx *= 2; szy *= 2; }
+		if(draw_cut_bai_flg != 0){ wx *= 2; wy *= 2; szx *= 2; szy *= 2; dsx *= 2; dsy *= 2; }
 		if(mode != 0) {
 			x = x+shared_data.sys_2d_ofs_x + shared_data.offwidth;
 			y = y+shared_data.sys_2d_ofs_y + shared_data.offheight;
@@ -232,7 +232,7 @@ public partial class gameSystem
 		    float sx, sy;
 			sx = sy = 1.0f;
             // Scale is target size over source size: szx 32 with dsx 48 gives 1.5. dsx and dsy are
-            // never doubled, so when draw_cut_bai_flg doubles szx to 64, the same call gives 0.75.
+            // doubled along with szx and szy under draw_cut_bai_flg, so the same call still gives 1.5.
             // A zero szx with a different dsx yields an infinite float, not an exception.
             if (szx != dsx || szy != dsy)
             {
