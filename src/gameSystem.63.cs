@@ -714,11 +714,11 @@ public partial class gameSystem
 		// additive blending.
 		if (shared_data.alpha_mode == 0)
 		{
-			drawLine(x,y,x2,y2,new Color((float)((color >> 16) & 0xff) / 255,(float)((color >> 16) & 0xff) / 255, (float)((color >> 8) & 0xff) / 255, (float)0.5), (float)1.0, Glb.Def.SPR_BLEND_NORMAL);
+			drawLine(x,y,x2,y2,new Color((float)((color >> 16) & 0xff) / 255,(float)((color >> 8) & 0xff) / 255, (float)(color & 0xff) / 255, (float)0.5), (float)1.0, Glb.Def.SPR_BLEND_NORMAL);
 		}
 		else
 		{
-			drawLine(x, y, x2, y2, new Color((float)((color >> 16) & 0xff) / 255, (float)((color >> 16) & 0xff) / 255, (float)((color >> 8) & 0xff) / 255, (float)1.0), (float)1.0, Glb.Def.SPR_BLEND_ADD);
+			drawLine(x, y, x2, y2, new Color((float)((color >> 16) & 0xff) / 255, (float)((color >> 8) & 0xff) / 255, (float)(color & 0xff) / 255, (float)1.0), (float)1.0, Glb.Def.SPR_BLEND_ADD);
 		}
 	}
 	
