@@ -133,7 +133,7 @@ public partial class gameSystem{
 						}else{
 							int num9 = gameSystem.key_newidx[num5];
 							if(num9 != -1 && this.old_mv_x[num9] != -1){
-								this.onTouchEventSub(num9,this.old_mv_x[num5],this.old_mv_y[num5],1);
+								this.onTouchEventSub(num9,this.old_mv_x[num9],this.old_mv_y[num9],1);
 							}
 						}
 						this.set_last_touch_pos(gameSystem.key_newidx[j],gameSystem.key_newx[j],gameSystem.key_newy[j]);
@@ -708,7 +708,7 @@ public partial class gameSystem{
 		this.screen_rotate = 0;
 		this.disp_size_ofs = 0;
 		this.set_draw_ofs(0.0f,0.0f);
-		float num = Glb.Wk.main_camear.pixelWidth / Glb.Wk.main_camear.pixelHeight;
+		float num = (float)Glb.Wk.main_camear.pixelWidth / (float)Glb.Wk.main_camear.pixelHeight;
 		float num2 = 480f * num;
 		if(num2 < 720f){
 			float num3 = 720f / num;
