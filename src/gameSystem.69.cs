@@ -576,10 +576,14 @@ public partial class gameSystem
 					check_dim_key_csr_y = 0;
 				}
 
-				// Columns wrap leftward across the 10-column table.
+				// Columns wrap both ways across the 10-column table.
 				while (check_dim_key_csr_x < 0)
 				{
 					check_dim_key_csr_x += 10;
+				}
+				while (check_dim_key_csr_x >= 10)
+				{
+					check_dim_key_csr_x = 0;
 				}
 
 				dir = dir2 = 0;
@@ -996,7 +1000,7 @@ public partial class gameSystem
 						{
 							// The bit comes from column 11. Joy bits are only added while
 							// icade_btn_on_cnt > 0, but icade_joy_mem is always updated.
-							long bit = 1 << (int)sys_button_key[i, 11];
+							long bit = 1L << (int)sys_button_key[i, 11];
 							if (icade_btn_on_cnt > 0)
 							{
 								gameLibWork.joy |= bit;
@@ -1309,7 +1313,7 @@ public partial class gameSystem
 				// Type 0 yields no bit.
 				if (sbkIdx != 0)
 				{
-					rtn = (1 << sbkIdx);
+					rtn = (1L << sbkIdx);
 				}
 			}
 		}
