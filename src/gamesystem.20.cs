@@ -33,6 +33,9 @@ public partial class gameSystem{
 			} else {
 				rnot = app.scr_hensu[ridx] & 0xffff;
 			}
+			if(rmax == 1 && rnot == 0){
+				rnot = -1;
+			}
 		}
 		do {
 			a = srnd(app) % rmax;
