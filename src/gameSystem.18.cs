@@ -447,7 +447,7 @@ public partial class gameSystem {
               }
               if (app.top_msg_tbl[k][5] > 0) {
                 app.top_msg_tbl[k][0] = 9999;
-                app.top_msg[k] = string.Empty;
+                app.top_msg[(int)app.top_msg_tbl[k][2]] = string.Empty;
               }
             }
             this.double_touch_init(false);
