@@ -126,7 +126,7 @@ public partial class gameSystem{
 							}
 							for(int k = 0;k < 3;k++){
 								if(gameSystem.key_flgp[k] != 0 && gameSystem.key_newidx[k] != -1 && this.old_mv_x[gameSystem.key_newidx[k]] != -1){
-									this.onTouchEventSub(gameSystem.key_newidx[k],this.old_mv_x[k],this.old_mv_y[k],1);
+									this.onTouchEventSub(gameSystem.key_newidx[k],this.old_mv_x[gameSystem.key_newidx[k]],this.old_mv_y[gameSystem.key_newidx[k]],1);
 									touchCount--;
 								}
 							}
