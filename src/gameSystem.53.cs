@@ -529,7 +529,7 @@ public partial class gameSystem
                     {
                         if (app.kibako_open_chr_flg[j - app.btl_ply_max] == true)
                         {
-                            if (app.btl_emy_no[j - app.btl_ply_max] >= 999 && app.btl_emy_no[j - app.btl_ply_max] < 999)
+                            if (app.btl_emy_no[j - app.btl_ply_max] >= 999 && app.btl_emy_no[j - app.btl_ply_max] <= 999)
                             {
                                 if (app.btl_chr_agl[j] == 0)
                                 {
