@@ -613,8 +613,8 @@ public partial class gameSystem
 						if (!rel)
 						{
 							bchk = mov_hit_chk(app, num, ((short)(gcx)), ((short)(gcy)), app.ply_fmov_muki[num], 0);
-							// For a direction with bit 4 set, a blocked step is retried at the
-							// table's slide offset. If that is blocked too, 8192 marks the step as
+							// For a direction with bit 4 set, a passable step is checked again at
+							// the table's slide offset. If that is blocked, 8192 marks the step as
 							// blocked.
 							if ((app.ply_fmov_muki[num] & 4) != 0 && bchk < app.atrWlk[1] && (bchk & 8192) == 0)
 							{
