@@ -307,6 +307,22 @@ namespace GameSystem.Tests
 		}
 
 		[Fact]
+		public void HealPassesOverAKnockedOutMemberAndSpendsNothingOnHim()
+		{
+			Play play = new Play();
+			gameSystem.GameLib app = NewGame(play);
+			Hurt(play, true);
+			app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 14] = 0;	// the hero is down
+			app.scr_hensu[4001 + 130 + 19] = 100;	// her max MP 100: a cast costs 4
+			play.Player.Key(KeyCode.LeftShift);
+			play.WaitFor("自動回復しますか？", 30);
+			play.Player.Key(KeyCode.Return);
+			play.WaitFor("全員のＨＰはすでに最大値です！", 30);
+			Assert.Equal(0, Hp(app));
+			Assert.Equal(10, app.scr_hensu[4001 + 130 + 18]);
+		}
+
+		[Fact]
 		public void HealButtonSaysWhenNobodyIsHurtOrNobodyCanHeal()
 		{
 			Play play = new Play();

@@ -391,19 +391,22 @@ namespace GameSystem.Tests
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(1, app.selGrp);
 			Assert.Equal(151, app.scr_hensu[4001]);	// the record still holds the old name
-			// あ, then 決定 and yes
+			// あ, then か on the next key while あ is still pending (it stays), then 決定 and yes
 			for (int i = 0; i < 3; i++) K(play, KeyCode.UpArrow, 3);
 			for (int i = 0; i < 3; i++) K(play, KeyCode.LeftArrow, 3);
+			K(play, KeyCode.Return, 2);
+			K(play, KeyCode.RightArrow, 2);
 			K(play, KeyCode.Return, 5);
 			play.Player.Wait(60);
-			Assert.Equal(67, app.input_name[0]);	// あ
-			Assert.Equal(2, app.name_input_idx);
+			Assert.Equal(new short[] { 67, -1, 72, -1 }, app.input_name[0..4]);	// あか
+			Assert.Equal(4, app.name_input_idx);
 			for (int i = 0; i < 3; i++) K(play, KeyCode.DownArrow, 3);
-			for (int i = 0; i < 3; i++) K(play, KeyCode.RightArrow, 3);
+			for (int i = 0; i < 2; i++) K(play, KeyCode.RightArrow, 3);
 			K(play, KeyCode.Return, 5);
 			K(play, KeyCode.Return, 5);
 			Assert.Equal(67, app.scr_hensu[4001]);
-			Assert.Equal(-1, app.scr_hensu[4001 + 2]);
+			Assert.Equal(72, app.scr_hensu[4001 + 2]);
+			Assert.Equal(-1, app.scr_hensu[4001 + 4]);
 			play.WalkAndOpenMenu(KeyCode.LeftArrow, 12, 8);
 		}
 
