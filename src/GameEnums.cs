@@ -1,6 +1,6 @@
 // ゲーム情報定義
 // TYPE_*: btl_command_set の com (btl_command_dat[,1])。1 はスキル(データ=スキル番号)、
-// 5 はアイテム(データ=アイテム番号、gameSystem.60.cs)、15 は敵スキル。
+// 5 はアイテム(データ=アイテム番号、gameSystem.battleParty.cs)、15 は敵スキル。
 // ITEM_TYPE_*: アイテム番号(have_item_list / item_effect_no_tbl / item_nam_tbl の添字)。
 // ITEM_TYPE_MP10 以降の回復アイテムは item_heal_hmp_add_tbl[1][n - ITEM_TYPE_MP10] を使う。
 public enum Game_info
@@ -29,7 +29,7 @@ public enum E_DRAW_TYPE
 public enum OBJ2D_TYPE
 {
 	OBJ2D_FIELD = 0,
-	OBJ2D_BATTLE = 1,	// リトライ時に拡大率を戻す(gameSystem.58.cs)
+	OBJ2D_BATTLE = 1,	// リトライ時に拡大率を戻す(gameSystem.battleRetry.cs)
 	_MAX,
 }
 

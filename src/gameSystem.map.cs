@@ -276,7 +276,7 @@ public partial class gameSystem
 	public void gchr_Chara(GameLib app, int num, int x, int y, int img, int muki, int typ, int mov, int sx, int sy, int talk, int eve, int spd, int height, int spc, int flg, int think, int weight)
 	{
 		gchr_Reset(app, num);
-		// 世界(変数299 が0以下)ではキャラ1が船（38.cs・B_OFF が gchr_x[1] に置く）。降りて置いた後(フラグ61)はその場所と向き
+		// 世界(変数299 が0以下)ではキャラ1が船（gameSystem.playerMain.cs・B_OFF が gchr_x[1] に置く）。降りて置いた後(フラグ61)はその場所と向き
 		if (app.scr_hensu[299] <= 0 && num == 1 && app.scr_flg[61] != 0) {
 			x = world_ride_pos_get(app, 0, 0) / USER_KEY_BUTTON_MAX;
 			y = world_ride_pos_get(app, 0, 1) / USER_KEY_BUTTON_MAX;

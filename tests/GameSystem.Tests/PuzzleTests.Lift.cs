@@ -4,8 +4,9 @@ using Xunit;
 namespace GameSystem.Tests
 {
 	// Cave 23 (place 13): a pot (character 2, type 3, weight 1) at (5,5). The party lifts it with
-	// the action button, carries it overhead and throws it with Return (33.cs, 38.cs). A warp floor
-	// (script warp, 4 parameters) at (12,9) leads to the village but not while carrying (37.cs).
+	// the action button, carries it overhead and throws it with Return (gameSystem.playerAction.cs,
+	// gameSystem.playerMain.cs). A warp floor (script warp, 4 parameters) at (12,9) leads to the
+	// village but not while carrying (gameSystem.warpSearch.cs).
 	public partial class PuzzleTests
 	{
 		const int LiftPot = 2;
@@ -13,7 +14,7 @@ namespace GameSystem.Tests
 		static (int, int) LiftPotAt(Play play) => (play.App.gchr_x[LiftPot], play.App.gchr_y[LiftPot]);
 		static bool LiftCarrying(Play play) => (play.App.scr_hensu[3700] & 8) != 0;
 
-		// The field action (joyTrg 67108864, a tap: 38.cs:615) is F1.
+		// The field action (joyTrg 67108864, a tap: gameSystem.playerMain.cs:615) is F1.
 		static void LiftPressAction(Play play)
 		{
 			play.Player.Key(KeyCode.F1, 3);
@@ -94,7 +95,7 @@ namespace GameSystem.Tests
 			Play play = LiftToThePot();
 			gameSystem.GameLib app = play.App;
 			LiftPressAction(play);
-			// with the pot overhead onto the warp floor (12,9): no warp, the dialog of 38.cs:132
+			// with the pot overhead onto the warp floor (12,9): no warp, the dialog of gameSystem.playerMain.cs:132
 			play.HoldTo(KeyCode.RightArrow, 12, 5);
 			play.HoldTo(KeyCode.DownArrow, 12, 9);
 			play.Player.Wait(30);

@@ -23,7 +23,7 @@ namespace GameSystem.Tests
 			app.scr_hensu[317] = (short)p;
 			app.scr_hensu[277] = (short)g;
 			app.scr_hensu[276] = 2;
-			app.scr_msg_wait = 5;	// 18.cs:101: the message waits while the service runs
+			app.scr_msg_wait = 5;	// gameSystem.scriptRunner.cs:101: the message waits while the service runs
 			play.Player.Wait(10);
 		}
 
