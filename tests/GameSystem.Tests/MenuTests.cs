@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GameSystem.Tests
 {
-	// Issue 15: the main menu from the field, driven with keys: Y menu, Return decide, Escape back,
+	// The main menu from the field, driven with keys: Y menu, Return decide, Escape back,
 	// arrows move. The tiles are 5 a row: items, skills, team, tactics, memo / equipment, status,
 	// help, system, shop.
 	public class MenuTests

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GameSystem.Tests
 {
-	// Issue 16: shops and town services, driven with keys (Return decide, Escape back, arrows move).
+	// Shops and town services, driven with keys (Return decide, Escape back, arrows move).
 	// Each service starts at the script command `\G(G=n,P=m)` (msg_game_set): scr_hensu[276] = 2,
 	// [277] = n, [317] = m.
 	public class ShopTests
