@@ -6,7 +6,7 @@ namespace Glb
 	public static class Wk
 	{
 		public static gameSystem game_system;	// ゲーム本体
-		public static Camera main_camear;		// メインカメラ
+		public static Camera main_camera;		// メインカメラ
 		public static int mv_req_flg;			// ムービー再生要求
 		public static int mv_nexus_flg;			// 0:AspectFill 他:Fill
 	}

@@ -20,7 +20,7 @@ public partial class gameSystem
 	void Awake()
 	{
 		Glb.Wk.game_system = this;
-		Glb.Wk.main_camear = camera;
+		Glb.Wk.main_camera = camera;
 		gcam = camera;
 		gameLibWork = new GameLib();
 		shared_data = new SHARED_DATA();

@@ -708,7 +708,7 @@ public partial class gameSystem{
 		this.screen_rotate = 0;
 		this.disp_size_ofs = 0;
 		this.set_draw_ofs(0.0f,0.0f);
-		float num = (float)Glb.Wk.main_camear.pixelWidth / (float)Glb.Wk.main_camear.pixelHeight;
+		float num = (float)Glb.Wk.main_camera.pixelWidth / (float)Glb.Wk.main_camera.pixelHeight;
 		float num2 = 480f * num;
 		if(num2 < 720f){
 			float num3 = 720f / num;
