@@ -38,7 +38,6 @@ public partial class gameSystem {
 					} catch (System.Exception) {
 						num3 = 0;
 					}
-					stringBuilder.Length = 0;
 					if (num3 == chknum || num3 == 9999) {
 						num2 = start + num + 1;
 						app.scr_now_chk_msg = num3;
