@@ -248,8 +248,8 @@ namespace GameSystem.Tests
 		static int Hp(gameSystem.GameLib app) => app.scr_hensu[4001 + app.scr_hensu[7901] * 130 + 14];
 
 		// The hero hurt to 10 HP of 30 and, where asked, member 1 joined first: she knows the
-		// healing skill 19 (one of the heal button's skills, gameSystem.titleSaveLoad.cs kais_dat; heals 100% of her
-		// mind 6, costs 4% of her max MP).
+		// healing skill 19 (one of the heal button's skills, gameSystem.titleSaveLoad.cs kais_dat;
+		// heals 100% of her mind 6, costs 4% of her max MP).
 		static void Hurt(Play play, bool healer)
 		{
 			if (healer) play.Member1Joins();
@@ -362,8 +362,9 @@ namespace GameSystem.Tests
 			Assert.False(play.Shows("自動回復しますか？"));
 			Assert.Equal(0, app.heal_auto_pha);
 		}
-		// 虹色のはね (item 38, effect 38 ルーラ in gameSystem.fieldMenuCtrl.cs): the item menu hands it to the common script
-		// (scr_hensu[3] = 37), whose warp loads the village (its parameter, map 19) at the start (8,8).
+		// 虹色のはね (item 38, effect 38 ルーラ in gameSystem.fieldMenuCtrl.cs): the item menu hands
+		// it to the common script (scr_hensu[3] = 37), whose warp loads the village (its parameter,
+		// map 19) at the start (8,8).
 		[Fact]
 		public void RainbowFeatherFromTheItemMenuTakesThePartyHome()
 		{

@@ -8,7 +8,8 @@ namespace GameSystem.Tests
 	public partial class PuzzleTests
 	{
 		// Climbs the stairs, walks the plateau to column cx and holds Down against the rim: the
-		// step is refused, and after some pushes the jump check runs (gameSystem.playerMain.cs, ply_jmp_cnt).
+		// step is refused, and after some pushes the jump check runs (gameSystem.playerMain.cs,
+		// ply_jmp_cnt).
 		static gameSystem.GameLib JumpPushFrom(Play play, int cx)
 		{
 			play.NewGameToCave(25);
