@@ -297,6 +297,15 @@ public partial class gameSystem
 		drawLine(sx, sy, ex, ey, now_color, 1.0f, Glb.Def.SPR_BLEND_NORMAL);
 	}
 
+	// 枠（setColor の色、1 ドット）
+	public void drawRect(int x, int y, int w, int h)
+	{
+		drawLine(x, y, x + w, y);
+		drawLine(x, y + h, x + w, y + h);
+		drawLine(x, y, x, y + h);
+		drawLine(x + w, y, x + w, y + h);
+	}
+
 	// 線は太さ分の外接矩形で記録
 	public void drawLine(int sx, int sy, int ex, int ey, Color col, float width, int blend)
 	{

@@ -733,7 +733,7 @@ public partial class gameSystem
 		}
 		x += shared_data.sys_2d_ofs_x;
 		y += shared_data.sys_2d_ofs_y;
-		drawRect(x,y,w,h);
+		drawRect((int)x,(int)y,(int)w,(int)h);
 	}
 
 	
