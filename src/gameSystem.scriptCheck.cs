@@ -708,7 +708,6 @@ public partial class gameSystem
 				{
 					num3 = 0;
 				}
-				num2 = 0;
 				// At a block end, makFlg 1 walks every block. Otherwise the walk moves on only
 				// past a failed block that is not the final 254.
 				if (makFlg == 1 || (num3 == 0 && num4 != 254))
@@ -747,6 +746,7 @@ public partial class gameSystem
 							return 0;
 						}
 					}
+					num2 = 0;
 					num3 = 1;
 					r = 0;
 					if (this.get_byte_code(app, start_idx + 1) == 13 && (int)app.scr_flg[2] != 0)
