@@ -741,7 +741,7 @@ public partial class gameSystem
 		{
 			return 0;
 		}
-		if (app.sys_save[KEY_DIR_14] != 0 || (app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1))
+		if (app.sys_save[KEY_DIR_14] == 0 && (app.ply_next_pos_x != -1 || app.ply_next_pos_y != -1))
 		{
 			return 0;
 		}
